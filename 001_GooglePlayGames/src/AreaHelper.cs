@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Links a GameObject back to its owning area.
+/// </summary>
+public class AreaHelper : MonoBehaviour
+{
+    public BaseArea area;
+}

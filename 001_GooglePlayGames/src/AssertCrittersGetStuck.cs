@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Passes the running scene's test as soon as any critter is stuck.
+/// </summary>
+public class AssertCrittersGetStuck : MonoBehaviour {
+
+	private void Check() {
+		// Checked from Update, LateUpdate and FixedUpdate so a short stuck state is not missed,
+		// but this can call Pass more than once before the next scene loads.
+		foreach(var critter in ObjectRegistry.allCritters) {
+			if (critter.isStuck || critter.currentState == critter.stuckState) {
+				AutoTestRunner.Pass();
+			}
+		}
+	}
+
+	void Update() {
+		Check();
+	}
+
+	void LateUpdate() {
+		Check();
+	}
+
+	void FixedUpdate() {
+		Check();
+	}
+}

@@ -1,0 +1,7 @@
+public interface IPowerSource
+{
+    /// <summary>
+    /// Reports whether this source currently supplies power.
+    /// </summary>
+    bool HasPower();
+}

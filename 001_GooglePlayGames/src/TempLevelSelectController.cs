@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class TempLevelSelectController : MonoBehaviour {
+
+	public GameObject buttonPrefab;
+	public Transform startingPoint;
+	public Transform rightEdgePoint;
+	public Vector2 spacing;
+
+	// Use this for initialization
+	void Start () {
+		// How many whole spacing steps fit between the start and right edge, e.g. width 10 over
+		// spacing 3 gives 3.33.
+		float widthRatio = (rightEdgePoint.position.x - startingPoint.position.x) / spacing.x;
+		// Spreads the leftover fraction over the whole steps so buttons fill the width: 3 +
+		// 0.33*3/3 = 4 (three steps of 4 span 12 from 10? no: spacing becomes 3.33, 3 steps = 10).
+		// A width below one spacing floors to zero and divides by zero.
+		spacing.x += (widthRatio - Mathf.Floor(widthRatio)) * spacing.x / Mathf.Floor(widthRatio);
+		// The prefab stays in the scene as a template, so it is hidden and only clones are shown.
+		buttonPrefab.SetActive(false);
+	}
+
+	private void MakeButton(int index, string name, Vector3 pos){
+		GameObject buttonObj = (GameObject)GameObject.Instantiate(buttonPrefab, pos, Quaternion.identity);
+		LevelSelectButton button = buttonObj.GetComponent<LevelSelectButton>();
+		button.controller = this;
+		button.SetData(index, name);
+
+	}
+	
+	public void SelectLevel(string sceneName){
+		SceneManager.LoadScene(sceneName);
+	}
+
+}
