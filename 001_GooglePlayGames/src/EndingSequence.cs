@@ -234,7 +234,7 @@ public class EndingSequence : MonoBehaviour
     IEnumerator BridgeZoomin()
     {
         yield return new WaitForSeconds(1f);
-        bridgeController.ScreenZoomIn();
+        bridgeController.ScreenZoomIn(true);
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ public class GlobalPools : MonoBehaviour {
 		});
 	}
 	static ManagedObjectPool<MeshBuilder> InitMeshBuilder(int numTriangles, int capacity) {
-		ManagedObjectPool<MeshBuilder> pool = new ManagedObjectPool<MeshBuilder>();
+		ManagedObjectPool<MeshBuilder> pool = new ManagedObjectPool<MeshBuilder>(0);
 		for (int i = 0; i < capacity; i++) {
 			pool.PutObject(new MeshBuilder(numTriangles * 3, numTriangles));
 		}

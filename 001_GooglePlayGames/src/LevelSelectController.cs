@@ -640,7 +640,7 @@ public class LevelSelectController : MonoBehaviour
 		}
 
 
-		SceneAudio.instance.FadeOut();
+		SceneAudio.instance.FadeOut(true);
 
 		TransitionCard.Basic(onComplete);
 	}
@@ -1067,7 +1067,7 @@ public class LevelSelectController : MonoBehaviour
 		TransitionCard.LevelSelectToLevel(levelData, cameraController.cam, delegate() {
 			GameController.PlayLevel(levelData);
 		});
-		SceneAudio.instance.FadeOut();
+		SceneAudio.instance.FadeOut(true);
 
 		yield return new WaitForSeconds(1f);
 	}

@@ -71,7 +71,7 @@ public class LevelSelectMothership : MonoBehaviour
 	public void FinalLaunch()
 	{
 		transform.TweenXPosition( transform.position.x + hyperspaceLaunchX, hyperspaceLaunchTween.duration, 
-			ease:hyperspaceLaunchTween.easeType );
+			easeType:hyperspaceLaunchTween.easeType );
 			
 		// Assumes StartHyperspace ran first; hyperspaceSFX is the loop it stored.
 		hyperspaceSFX.Stop(3f);

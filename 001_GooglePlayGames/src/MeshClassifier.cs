@@ -92,7 +92,7 @@ public class MeshClassifier {
 	}
 	public static void ClassifyArea(BaseArea.SubArea area, LineSegment line, BaseOutput<BaseArea.SubArea> output) {
 		Plane plane = line.CreatePlane();
-		float dist = plane.GetDistanceToPoint(area.xform.TransformPoint(area.boundingCircleCenter + area.offset));
+		float dist = plane.GetDistanceToPoint(area.xform.TransformPoint((Vector3)area.boundingCircleCenter + area.offset));
 		float rad = area.boundingCircleRadius;
 
 		if (Mathf.Abs(dist) < rad) {

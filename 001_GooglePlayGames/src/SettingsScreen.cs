@@ -204,7 +204,7 @@ public class SettingsScreen : MonoBehaviour
         buttonContainer.TweenLocalYPosition(0, tweenSettings.duration, tweenSettings.easeType, null, GoUpdateType.TimeScaleIndependentUpdate);
         backgroundSprite.Alpha = 0;
         backgroundSprite.TweenAlpha(1, tweenSettings.duration, tweenSettings.easeType, 0f, GoUpdateType.TimeScaleIndependentUpdate);
-        closeButton.FadeOutSprites(0, instant: true);
+        closeButton.FadeOutSprites(0);
         closeButton.FadeInSprites(tweenSettings.duration, tweenSettings.easeType);
     }
 
@@ -222,7 +222,7 @@ public class SettingsScreen : MonoBehaviour
     /// mid-animation.
     /// </summary>
     IEnumerator CloseSequence() {
-        closeButton.FadeOutSprites(transitionOutTween.duration, transitionOutTween.easeType, instant: true);
+        closeButton.FadeOutSprites(transitionOutTween.duration, transitionOutTween.easeType);
         if (LevelSelectController.instance != null)
             LevelSelectController.instance.OnSettingsStartClosing(transitionOutTween.duration);
         CloseScreenTweens(buttonContainer, backgroundSprite, closeButton, transitionOutTween);

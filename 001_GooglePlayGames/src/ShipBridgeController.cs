@@ -622,7 +622,7 @@ public class ShipBridgeController : MonoBehaviour
 	{
 		mainShipDude.xform.position = rightDoor.transform.position;
 		// Waits long enough to stay still until a new goto state replaces it.
-		mainShipDude.Wait(999);
+		mainShipDude.Wait(999, null);
 	}
 	
 	void OpenDoors( SkeletonAnimation anim )

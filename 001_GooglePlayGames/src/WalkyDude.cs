@@ -1352,7 +1352,7 @@ public class WalkyDude : MonoBehaviour
 
 		Vector3 localPos = target.xform.InverseTransformPoint(this.xform.position.AddX(this.DirectionScaler*1f).SetZ(-this.config.deathPosZ));
 		localPos = new Vector3(this.DirectionScaler*1f, 0, -this.config.deathPosZ);
-		target.xform.TweenLocalPosition(localPos, 0.3f, ease:GoEaseType.BackEaseIn);
+		target.xform.TweenLocalPosition(localPos, 0.3f, easeType:GoEaseType.BackEaseIn);
 		target.xform.TweenLocalScaleVec(new Vector3(1f, 0.8f, 1f), 0.3f);
 		yield return new WaitForSeconds(0.3f);
 

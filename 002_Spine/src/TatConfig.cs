@@ -108,7 +108,7 @@ public struct OnSceneChangeEvent
         TatManager.Instance._state.roomSize = roomSize;
         if (sound != null)
         {
-            sound.Play();
+            sound.Play(TatManager.Instance.transform);
         }
     }
 
@@ -119,7 +119,7 @@ public struct OnSceneChangeEvent
     {
         if (sound != null)
         {
-            TatManager.Stop(sound);
+            TatManager.Stop(sound, TatManager.StopMode.all);
         }
     }
 }

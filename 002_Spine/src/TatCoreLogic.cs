@@ -1011,7 +1011,7 @@ public class TatCoreLogic
         {
             if (soundHierarchy[i].spacialProp != null)
             {
-                if (soundHierarchy[i].spacialProp.FallOff == TatManager.AvailableFallOffs.None)
+                if (soundHierarchy[i].spacialProp.FallOff == TatManager.AvailableFallOffs.Logarithmic)
                 {
                     f = 0;
                 }

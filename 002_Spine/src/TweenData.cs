@@ -265,7 +265,7 @@ public class TweenData
 	
 	static void _tk2dColor( GoTweenConfig config, TweenData data )
 	{
-		config.colorProp( "Color", data.colorTarget );
+		config.colorProp( "color", data.colorTarget );
 	}
 	
 	static void _localPosition( GoTweenConfig config, TweenData data )

@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine's Random: seedable xorshift128 generator with Unity's range rules.
+namespace UnityEngine {
+	public static class Random {
+		static uint s0, s1, s2, s3;
+		static Random() { InitState(System.Environment.TickCount); }
+		public static void InitState(int seed) {
+			s0 = (uint)seed; s1 = s0 * 1812433253u + 1u; s2 = s1 * 1812433253u + 1u; s3 = s2 * 1812433253u + 1u;
+		}
+		static uint Next() {
+			uint t = s0 ^ (s0 << 11);
+			s0 = s1; s1 = s2; s2 = s3;
+			return s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+		}
+		public static float value => (Next() & 0x7FFFFFu) / 8388607f;
+		public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
+		public static int Range(int minInclusive, int maxExclusive) {
+			if (minInclusive == maxExclusive) return minInclusive;
+			if (minInclusive < maxExclusive) return (int)(minInclusive + Next() % (uint)(maxExclusive - minInclusive));
+			return (int)(minInclusive - Next() % (uint)(minInclusive - maxExclusive));
+		}
+	}
+}
