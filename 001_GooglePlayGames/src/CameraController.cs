@@ -108,7 +108,8 @@ public class CameraController : MonoBehaviour
 	{
 		float frames = Time.unscaledDeltaTime * 60f;
 
-		Vector2 keys = new Vector2(Key(KeyCode.RightArrow) - Key(KeyCode.LeftArrow), Key(KeyCode.UpArrow) - Key(KeyCode.DownArrow));
+		// The default axes are the arrow keys.
+		Vector2 keys = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
 		this.isScrolling = this.inputEnabled && keys != Vector2.zero;
 		if (this.isScrolling)
 		{
@@ -141,11 +142,6 @@ public class CameraController : MonoBehaviour
 			this.cam.fieldOfView = this.fovSmoothing.GetValue(this.cam.fieldOfView, this.targetFoV);
 			this.xform.position = ConstrainPoint(this.xform.position, this.ScreenRect);
 		}
-	}
-
-	static float Key(KeyCode key)
-	{
-		return Input.GetKey(key) ? 1f : 0f;
 	}
 
 	/// <summary>

@@ -491,7 +491,7 @@ public class Cutter : MonoBehaviour
                 tv[2].Set(vertThree,uvArr[vThree],cols[vThree],uvArr2[vThree]);
 
 
-                float xx, yy;
+                double xx, yy;
 
                 for (int l = 0; l < triangleVertices.length; l++)
                 {

@@ -225,7 +225,7 @@ public class PhysicsCutter {
         for (int i = 0; i < points.Count; i++) {
             var currentPoint = points[i];
 
-            if (Util.IntersectLineSegmentsV2Double(prevPoint, currentPoint, cutPointOne, cutPointTwo, ref cutVector)) {
+            if (Util.IntersectLineSegmentsV2(prevPoint, currentPoint, cutPointOne, cutPointTwo, ref cutVector)) {
                 intersections.Add(cutVector);
                 pendingCrossbacks.Add(null);
             }
@@ -255,7 +255,7 @@ public class PhysicsCutter {
 
             currentPoly.points.Add(currentPoint);
             
-            if (Util.IntersectLineSegmentsV2Double(currentPoint, nextPoint, cutPointOne, cutPointTwo, ref cutVector)) {
+            if (Util.IntersectLineSegmentsV2(currentPoint, nextPoint, cutPointOne, cutPointTwo, ref cutVector)) {
                 currentPoly.points.Add(cutVector);
 
                 int intIndex = -1;

@@ -274,7 +274,7 @@ public class SplitInputState : BaseInputSystem.InputState {
                 perform2 = seg.end;
             }
 
-            splitManager.Split(perform1, perform2, retractOtherHalf: true);
+            splitManager.Split(perform1, perform2, unsplitUnusedLines: true);
         }
 
         // The preview ends whether the split ran or was rejected.

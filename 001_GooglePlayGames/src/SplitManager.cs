@@ -217,7 +217,7 @@ public class SplitManager : MonoBehaviour
         // locked.
         if (CurrentSplit != null && revealOldSplit && !CurrentSplit.locked)
         {
-            CurrentSplit.lineVisuals.ShowEnabled();
+            CurrentSplit.lineVisuals.ShowEnabled(true);
         }
     }
     

@@ -305,7 +305,7 @@ public class SplittableMesh : MonoBehaviour {
   }
   public Vector2[] GetPhysicsArrayTEMP( int index )
   {
-    return GetPhysics( index ).ListToArrayTEMP();
+    return ArrayConversionUtil.ListToArrayTEMP( GetPhysics( index ) );
   }
   public Vector2[] GetPhysicsRaw( int index )
   {
@@ -342,7 +342,7 @@ public class SplittableMesh : MonoBehaviour {
     // usedPhysics grows to cover the highest index written, so ClearPhysics can reach it later.
     if ( index >= usedPhysics )
       usedPhysics = index + 1;
-    col.points = points.FastListToArrayTEMP();
+    col.points = ArrayConversionUtil.FastListToArrayTEMP( points );
     col.enabled = true;
   }
   public void ClearPhysics()

@@ -178,7 +178,7 @@ public class TitleController : MonoBehaviour {
 		gameController.splitManager.previewer.BeginPreviewing(start, end);
 		gameController.splitManager.previewer.UpdateFoldLines((Vector2)start, (Vector2)end, 0f);
 		gameController.splitManager.previewer.EndPreviewing (1f, false);
-		gameController.splitManager.Split((Vector2)start, (Vector2)end);
+		gameController.splitManager.Split((Vector2)start, (Vector2)end, false);
 			
 		// The short pause lets the new split appear before its shift tweens begin.
 		yield return new WaitForSeconds(0.2f);

@@ -431,19 +431,14 @@ public class TatCoreLogic
     /// </summary>
     private bool Play(TatSoundObject input)
     {
-        // Resetting here clears any state left on the shared asset from its last trigger, before
-        // the playlist and child are chosen.
-        input.objectState.Reset();
-
         if (PlaylistLogic(input))
         {
             bool childClaimed = false;
 
             // A controller already present here came from CheckPlayable's DestroyOldest branch.
             // The oldest voice is reused instead of claiming a new one.
-            if (input.objectState._childController != null)
-                childClaimed = true;
-            else if (input is TatSound)
+            TatChildController reuse = input.objectState._childController;
+            if (input is TatSound)
             {
                 TatSound sound = input as TatSound;
                 // A null clip in the chosen slot leaves childClaimed false. The trigger then fails
@@ -451,14 +446,14 @@ public class TatCoreLogic
                 if (sound.Items[input.objectState._currentIndex].clip != null)
                 {
                     input.objectState._nextSound = sound.Items[input.objectState._currentIndex].clip;
-                    childClaimed = InstanciateChild(input) != null;
+                    childClaimed = InstanciateChild(input, null, reuse) != null;
                 }
             }
             else if (input is TatClip)
             {
                 TatClip clip = input as TatClip;
                 input.objectState._nextSound = clip.clip;
-                childClaimed = InstanciateChild(input, clip.clip) != null;
+                childClaimed = InstanciateChild(input, clip.clip, reuse) != null;
             }
 
             if (childClaimed)
@@ -1227,13 +1222,13 @@ public class TatCoreLogic
     /// released and null is returned. On success the voice is linked into objectState and the
     /// active instance.
     /// </summary>
-    private TatChildController InstanciateChild(TatSoundObject input, AudioClip clip = null)
+    private TatChildController InstanciateChild(TatSoundObject input, AudioClip clip = null, TatChildController reuse = null)
     {
-        TatChildController childAudio = null;
+        TatChildController childAudio = reuse;
       
-        if (input != null)
+        if (childAudio == null && input != null)
             childAudio = TatPoolHostController.Instance.GetVoice(input.Priority);
-        else
+        else if (childAudio == null)
             childAudio = TatPoolHostController.Instance.GetVoice(0);
 
         if (childAudio != null)

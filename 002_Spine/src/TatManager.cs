@@ -164,7 +164,10 @@ public class TatManager : MonoBehaviour
 
     public void SceneChange()
     {
+        Scene previousScene = _state.CurrentScene;
         Reset();
+        _state.PreviousScene = previousScene;
+        _state.CurrentScene = SceneManager.GetActiveScene();
 
         //Stop instances that are named on the cleanup list
         for (int i = TatPoolHostController.Instance.activeInstances.Count - 1; i >= 0; i--)
@@ -183,13 +186,13 @@ public class TatManager : MonoBehaviour
 
         for (int i = 0; i < config.scenes.Count; i++)
         {
-            // Current and previous scene names come from the state that Reset just replaced.
+            // Current and previous scene names were carried over the Reset above.
             if (Instance._state.CurrentScene.name == config.scenes[i].sceneName)
             {
                 config.scenes[i].Trigger();
             }
 
-            if (Instance._state.PreviousScene.name == config.scenes[i].sceneName)
+            if (Instance._state.PreviousScene.name == config.scenes[i].sceneName && Instance._state.PreviousScene.name != Instance._state.CurrentScene.name)
             {
                 config.scenes[i].Stop(config.fadeoutTime);
             }

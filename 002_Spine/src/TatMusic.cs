@@ -298,8 +298,8 @@ public class TatMusic : MonoBehaviour
         {
             //Set properties
             source.outputAudioMixerGroup = TatManager.Instance.config.sfx;
-            // Fades musicChild, not ambChild.
-            musicChild.FadeIn(0.75f);
+            ambChild._triggerVolume = source.volume;
+            ambChild.FadeIn(0.75f);
             source.Play();
         }
     }

@@ -66,6 +66,7 @@ namespace UnityEngine {
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type) {
 			var o = (ScriptableObject)New(type);
+			Fill(o, 0);
 			EngineHost.Call(o, "Awake"); EngineHost.Call(o, "OnEnable");
 			return o;
 		}

@@ -42,6 +42,7 @@ namespace UnityEngine {
 				foreach (var q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (q != null && GetComponent(q) == null) AddComponent(q);
 			var c = (Component)New(componentType);
+			if (c is MonoBehaviour) Fill(c, 0);
 			c.go = this; comps.Add(c); EngineHost.comps.Add(c);
 			EngineHost.Refresh(c, activeInHierarchy);
 			return c;

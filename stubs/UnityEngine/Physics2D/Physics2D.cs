@@ -135,59 +135,60 @@ namespace UnityEngine {
 					size = Mathf.Min(size, s.r > 0 ? s.r : Mathf.Min(s.max.x - s.min.x, s.max.y - s.min.y) / 2);
 				}
 				int n = own.Count == 0 ? 1 : Mathf.Clamp(Mathf.CeilToInt(body.velocity.magnitude * step / Mathf.Max(size / 2, 1e-3f)), 1, 16);
-				for (int k = 0; k < n; k++) {
-					body.transform.position += (Vector3)(body.velocity * (step / n));
+				for (int k = 0; k < 2 * n; k++) {
+					if (k % 2 == 1) body.transform.position += (Vector3)(body.velocity * (step / n));
 					foreach (var a in own)
 						for (int i = 0; i < cols.Count; i++)
-							if (rbs[i] != body && !cols[i].isTrigger && (rbs[i] == null || rbs[i].bodyType != RigidbodyType2D.Dynamic)) Solve(body, a, cols[i]);
+							if (rbs[i] != body && !cols[i].isTrigger && (rbs[i] == null || rbs[i].bodyType != RigidbodyType2D.Dynamic)) Solve(body, a, cols[i], k % 2 == 0 ? 0.01f : 0, step / n);
 				}
 			}
 			Messages(cols, rbs);
 		}
 
-		// Pushes the body's collider ca out of the static collider cb along the contact normals.
-		static void Solve(Rigidbody2D body, Collider2D ca, Collider2D cb) {
+		// Pushes the body's collider ca out of the static collider cb along the contact normals; with a
+		// slop (before the body moves), takes the velocity that would close more than the gap within dt.
+		static void Solve(Rigidbody2D body, Collider2D ca, Collider2D cb, float slop, float dt) {
 			Shape2D sa = ca.World(), sb = cb.World();
-			if (sa.a.Length == 0 || sb.a.Length == 0 || !sa.Overlaps(sb, 0)) return;
+			if (sa.a.Length == 0 || sb.a.Length == 0 || !sa.Overlaps(sb, slop)) return;
 			PhysicsMaterial2D ma = ca.sharedMaterial, mb = cb.sharedMaterial;
 			float mu = Mathf.Sqrt((ma != null ? ma.friction : 0.4f) * (mb != null ? mb.friction : 0.4f));
 			float e = Mathf.Max(ma != null ? ma.bounciness : 0, mb != null ? mb.bounciness : 0), rr = sa.r + sb.r;
-			if (sb.poly != null && Shape2D.InPoly(sb.poly, sa.c)) {
+			if (slop == 0 && sb.poly != null && Shape2D.InPoly(sb.poly, sa.c)) {
 				sb.Dist(sa.c, out Vector2 q);
 				Vector2 n = (q - sa.c).normalized;
-				Push(body, q - sa.c + n * (rr + 1e-3f), n, mu, e);
+				Push(body, q - sa.c + n * (rr + 1e-3f), n, mu, e, 0);
 				sa = ca.World();
 			}
 			for (int j = 0; j < sb.a.Length; j++) {
-				if (!sa.Near(sb.a[j], sb.b[j], sb.r)) continue;
+				if (!sa.Near(sb.a[j], sb.b[j], sb.r + slop)) continue;
 				if (sa.poly != null) {
-					if (Shape2D.Sat(sa.poly, sb.a[j], sb.b[j], sb.r, out Vector2 n, out float depth)) {
-						Push(body, n * depth, n, mu, e);
+					if (Shape2D.Sat(sa.poly, sb.a[j], sb.b[j], sb.r + slop, out Vector2 n, out float depth)) {
+						Push(body, n * (depth - slop), n, mu, e, Mathf.Max(0, slop - depth) / dt);
 						sa = ca.World();
 					}
 					continue;
 				}
 				for (int i = 0; i < sa.a.Length; i++) {
 					float d = Shape2D.SegDist(sa.a[i], sa.b[i], sb.a[j], sb.b[j], out Vector2 pa, out Vector2 pb);
-					if (d >= rr) continue;
+					if (d >= rr + slop) continue;
 					Vector2 n = d > 1e-5f ? (pa - pb) / d : Shape2D.Perp(sb.b[j] - sb.a[j]).normalized;
 					if (d <= 1e-5f && (sb.poly != null ? Shape2D.InPoly(sb.poly, pb + n * 1e-3f) : Vector2.Dot(n, body.velocity) > 0)) n = -n;
-					Push(body, n * (rr - d), n, mu, e);
+					Push(body, n * (rr - d), n, mu, e, slop > 0 ? Mathf.Max(0, d - rr) / dt : 0);
 					sa = ca.World();
 				}
 			}
 		}
 
 		// Moves the body and takes away its velocity into the surface (with friction and bounce).
-		static void Push(Rigidbody2D body, Vector2 delta, Vector2 n, float mu, float e) {
-			body.transform.position += (Vector3)delta;
+		static void Push(Rigidbody2D body, Vector2 delta, Vector2 n, float mu, float e, float gapSpeed) {
+			if (Vector2.Dot(delta, n) > 0) body.transform.position += (Vector3)delta;
 			Vector2 v = body.velocity;
-			float vn = Vector2.Dot(v, n);
+			float v0 = Vector2.Dot(v, n), vn = v0 + gapSpeed;
 			if (vn >= 0) return;
-			Vector2 vt = v - n * vn;
+			Vector2 vt = v - n * v0;
 			float m = vt.magnitude;
 			if (m > 0) vt *= 1 - Mathf.Min(1, mu * -vn / m);
-			body.velocity = vt - n * (vn < -1 ? vn * e : 0);
+			body.velocity = vt + n * (v0 < -1 && e > 0 ? -v0 * e : -gapSpeed);
 		}
 
 		static void Messages(List<Collider2D> cols, List<Rigidbody2D> rbs) {
