@@ -155,6 +155,8 @@ public class BeamTurret : MonoBehaviour
             surfaceSound = null;
         }
 
+        if (currentCollider != null)
+            StopHittingCollider(currentCollider, null);
         currentCollider = null;
     }
 

@@ -92,38 +92,35 @@ public class GameModel
 	}
 
 	/// <summary>
-	/// The main level with the highest index that is open but not completed; a level is open when
-	/// it is the first one or a completed level links to it. With every open level done, the last
-	/// level.
+	/// The main level with the highest index that is open but not completed. A level is open when
+	/// the level select unlocks it: the first level, and the links of completed levels reached from
+	/// it. With every open level done, the last level.
 	/// </summary>
 	public string FarthestUnlockedLevel()
 	{
 		LevelData farthest = null;
-		foreach (LevelData level in Globals.instance.levelData)
+		List<LevelData> open = new List<LevelData> { Globals.instance.FirstLevel };
+		for (int i = 0; i < open.Count; i++)
 		{
-			if (level.type == LevelData.LevelType.Main && !HasCompletedLevel(level.levelID) && IsUnlocked(level)
-				&& (farthest == null || level.index > farthest.index))
+			LevelData level = open[i];
+			if (!HasCompletedLevel(level.levelID))
 			{
-				farthest = level;
+				if (level.type == LevelData.LevelType.Main && (farthest == null || level.index > farthest.index))
+				{
+					farthest = level;
+				}
+				continue;
+			}
+			foreach (string levelID in level.links)
+			{
+				LevelData next = Globals.instance.GetLevelDataByID(levelID);
+				if (next != null && !open.Contains(next))
+				{
+					open.Add(next);
+				}
 			}
 		}
 		return farthest != null ? farthest.levelID : Globals.instance.GetLastLevelID();
-	}
-
-	private bool IsUnlocked(LevelData level)
-	{
-		if (level == Globals.instance.FirstLevel)
-		{
-			return true;
-		}
-		foreach (LevelData other in Globals.instance.levelData)
-		{
-			if (HasCompletedLevel(other.levelID) && Array.IndexOf(other.links, level.levelID) >= 0)
-			{
-				return true;
-			}
-		}
-		return false;
 	}
 
 	public int NumLevelsCompleted(int planetID)

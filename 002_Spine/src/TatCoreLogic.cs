@@ -67,6 +67,7 @@ public class TatCoreLogic
             // leaks into this trigger.
             soundInstance.Reset();
             soundInstance.sound = input;
+            soundInstance.timeStamp = TatUtil.Timestamp();
         }
 
         // The returned flag means the resolved tree has RTPC items. Together with rtpcSubscriber,
@@ -259,10 +260,6 @@ public class TatCoreLogic
             {
                 if (CheckSound(input.containerItems[i].sound))
                 {
-                    // This extra push happens before RunLogic pushes the same child again. The
-                    // child therefore sits in the list twice, and the later Remove takes out only
-                    // the first copy.
-                    soundHierarchy.Add(input.containerItems[i].sound);
                     input.objectState._blendObjects.Add(input.containerItems[i].sound); 
                 }
 
@@ -284,7 +281,6 @@ public class TatCoreLogic
             {
                 if (CheckSound(input.containerItems[input.objectState._currentIndex].sound))
                 {
-                    soundHierarchy.Add(input.containerItems[input.objectState._currentIndex].sound);
                     input.objectState._blendObjects.Add(input.containerItems[input.objectState._currentIndex].sound);
                 }
                 rtpcSubscriber = RunLogic(input.containerItems[input.objectState._currentIndex].sound);

@@ -290,7 +290,7 @@ public class TatInstance
             //Add all the instance children to this one
             for (int i =0; i < target.instanceChildren.Count; i++)
             {
-                instanceChildren.Add(target.instanceChildren[i]);
+                AddChild(target.instanceChildren[i]);
             }
             if (target.rtpcSubscriber)
                 rtpcSubscriber = true;

@@ -368,21 +368,21 @@ public class TatManager : MonoBehaviour
 
     public static void Stop(TatSoundObject target, StopMode mode, float fadeOutTime = -1f)
     {
+        List<TatInstance> plays = TatPoolHostController.Instance.activeInstances.FindAll(p => p.sound == target);
         if (mode == StopMode.oldest)
         {
             TatInstance toStop = null;
-            for (int i = 0; i < target.objectState._instances.Count; i++)
+            for (int i = 0; i < plays.Count; i++)
             {
                 if (toStop == null)
                 {
-                    toStop = target.objectState._instances[i];
+                    toStop = plays[i];
                 }
                 else
                 {
-                    // Uses the larger timestamp, unlike what the mode name suggests.
-                    if (toStop.timeStamp < target.objectState._instances[i].timeStamp)
+                    if (toStop.timeStamp > plays[i].timeStamp)
                     {
-                        toStop = target.objectState._instances[i];
+                        toStop = plays[i];
                     }
                 }
             }
@@ -396,17 +396,17 @@ public class TatManager : MonoBehaviour
         else if (mode == StopMode.youngest)
         {
             TatInstance toStop = null;
-            for (int i = 0; i < target.objectState._instances.Count; i++)
+            for (int i = 0; i < plays.Count; i++)
             {
                 if (toStop == null)
                 {
-                    toStop = target.objectState._instances[i];
+                    toStop = plays[i];
                 }
                 else
                 {
-                    if (toStop.timeStamp > target.objectState._instances[i].timeStamp)
+                    if (toStop.timeStamp < plays[i].timeStamp)
                     {
-                        toStop = target.objectState._instances[i];
+                        toStop = plays[i];
                     }
                 }
             }
@@ -420,10 +420,9 @@ public class TatManager : MonoBehaviour
 
         else if (mode == StopMode.all)
         {
-            // Stopping may change _instances during the loop.
-            for (int i = 0; i < target.objectState._instances.Count; i++)
+            for (int i = 0; i < plays.Count; i++)
             {
-                target.objectState._instances[i].Stop(fadeOutTime);
+                plays[i].Stop(fadeOutTime);
             }
         }
     }

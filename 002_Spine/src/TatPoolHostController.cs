@@ -382,10 +382,6 @@ public class TatPoolHostController : MonoBehaviour
         return returnList;
     }
 
-    /// <summary>
-    /// With oldest true this picks the largest timestamp, assuming the Timestamp order returned by
-    /// TatUtil.
-    /// </summary>
     public TatChildController GetChild(int hash, bool oldest = true)
     {
         List<TatChildController> priorities = KeyQuery(hash);
@@ -395,9 +391,9 @@ public class TatPoolHostController : MonoBehaviour
         {
             if (temp == null)
                 temp = priorities[i];
-            else if (oldest && temp.TimeStamp < priorities[i].TimeStamp)
+            else if (oldest && temp.TimeStamp > priorities[i].TimeStamp)
                 temp = priorities[i];
-            else if (!oldest && temp.TimeStamp > priorities[i].TimeStamp)
+            else if (!oldest && temp.TimeStamp < priorities[i].TimeStamp)
                 temp = priorities[i];
         }
         return temp;

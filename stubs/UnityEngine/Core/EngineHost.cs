@@ -72,6 +72,8 @@ namespace UnityEngine {
 			Invokes();
 			Routines(0);
 			Pass("LateUpdate");
+			// Rendering: each enabled camera calls OnPreRender on the enabled scripts of its object.
+			foreach (var c in comps.ToArray()) if (c is Camera k && k.on) foreach (var s in k.go.comps.ToArray()) if (s is MonoBehaviour && s.on) Call(s, "OnPreRender");
 			Routines(3);
 			for (int i = 0; i < doomed.Count; i++)
 				if (doomed[i].at <= Time.t + 1e-6) { var o = doomed[i].o; doomed.RemoveAt(i--); Kill(o); }

@@ -66,17 +66,18 @@ namespace UnityEngine {
 			return t.GetConstructor(All & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 		}
 
-		// The engine's serializer leaves no serialized field of a script null: strings, arrays, lists and serializable classes start empty.
+		// The engine's serializer leaves no serialized field of a script null: strings (also inside structs), arrays, lists and serializable classes start empty.
 		internal static void Fill(object o, int depth) {
 			if (depth > 7) return;
 			for (var t = o.GetType(); !bases.Contains(t); t = t.BaseType)
 				foreach (var f in t.GetFields(All)) {
-					if (f.IsNotSerialized || f.IsInitOnly || f.IsStatic || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
+					if (f.IsNotSerialized || f.IsInitOnly || f.IsStatic || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !f.FieldType.IsValueType && f.GetValue(o) != null) continue;
 					var ft = f.FieldType;
 					if (ft == typeof(string)) f.SetValue(o, "");
 					else if (!Serialized(ft) || typeof(Object).IsAssignableFrom(ft)) continue;
 					else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
-					else if (ft.IsClass && ft.GetConstructor(Type.EmptyTypes) != null) { var v = Activator.CreateInstance(ft); f.SetValue(o, v); if (!(v is IList)) Fill(v, depth + 1); }
+					else if (ft.IsClass) { var v = New(ft); f.SetValue(o, v); if (!(v is IList)) Fill(v, depth + 1); }
+					else if (ft.IsValueType && ft.IsSerializable && !ft.IsPrimitive && !ft.IsEnum) { var v = f.GetValue(o); Fill(v, depth + 1); f.SetValue(o, v); }
 				}
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking's UnityWebRequest (GET, as used): the request runs through HttpClient.
+// Stand-in for UnityEngine.Networking's UnityWebRequest (GET, as used): the request runs through HttpClient; file:// addresses are read from disk.
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -14,6 +14,8 @@ namespace UnityEngine.Networking {
 
 		// Like Unity, an HTTP error status still gives its body; a failed connection leaves no data.
 		async Task Run() {
+			// A file:// address is read from disk, as the engine does.
+			if (new System.Uri(url).IsFile) { downloadHandler.data = await System.IO.File.ReadAllBytesAsync(new System.Uri(url).LocalPath); return; }
 			using (HttpResponseMessage r = await http.GetAsync(url))
 				downloadHandler.data = await r.Content.ReadAsByteArrayAsync();
 		}

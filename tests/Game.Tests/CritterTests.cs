@@ -1,0 +1,372 @@
+using System;
+using System.Reflection;
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// P8–P11: critters on terrain colliders, reaching the ship, dying, and the level intro.
+public class CritterTests : EngineTest
+{
+	readonly ITestOutputHelper log;
+	readonly WalkyDudeAudioLibrary sounds = ScriptableObject.CreateInstance<WalkyDudeAudioLibrary>();
+	WalkyDudeConfig config;
+
+	public CritterTests(ITestOutputHelper log)
+	{
+		this.log = log;
+		foreach (Type t in new[] { typeof(GameModel), typeof(UserProfile), typeof(Globals), typeof(AudioLibrary), typeof(TatManager), typeof(TatPoolHostController),
+			typeof(TatGroupFader), typeof(TatListener), typeof(TransitionCard), typeof(GameController), typeof(SceneAudio), typeof(AreaManager), typeof(Spaceship) })
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		Globals.PATH_TO_GLOBALS = "Globals";
+		ObjectRegistry.Cleanup();
+		SplittableMesh.meshList.Clear();
+		SplittableMesh.dynamicMeshList.Clear();
+		TatConfig tat = ScriptableObject.CreateInstance<TatConfig>();
+		GameObject tatPrefab = EngineHost.Asset(() =>
+		{
+			GameObject child = new GameObject("TatAudioChild");
+			child.AddComponent<AudioSource>();
+			child.AddComponent<AudioLowPassFilter>();
+			child.AddComponent<AudioHighPassFilter>();
+			child.AddComponent<TatChildController>();
+			GameObject go = new GameObject("TatManager");
+			go.AddComponent<TatManager>().config = tat;
+			go.AddComponent<TatPoolHostController>().AudioChildPrefab = child;
+			go.AddComponent<TatGroupFader>();
+			return go;
+		});
+		EngineHost.RegisterResource("Globals", EngineHost.Asset(() =>
+		{
+			GameObject go = new GameObject("Globals");
+			Globals g = go.AddComponent<Globals>();
+			LevelData(g);
+			g._audioLibrary = go.AddComponent<AudioLibrary>();
+			Sounds(g._audioLibrary);
+			g._tatManagerPrefab = tatPrefab;
+			g.transitionCardPrefab = Card();
+			return go;
+		}));
+		Sounds(sounds);
+		config = EngineHost.Asset(() => new GameObject("DudeConfig").AddComponent<WalkyDudeConfig>());
+		config.layerMask = 1 << Layers.WORLD_INT;
+		config.radius = 0.5f;
+		config.groundDistance = 0.7f;
+		config.wallDistance = 1f;
+		config.extraWallDistance = 0.1f;
+		config.gapHopDistance = 1.5f;
+		config.gapHopForce = new Vector2(2f, 4f);
+		config.jumpForce = new Vector2(1f, 3f);
+		config.jumpForceMode = ForceMode2D.Impulse;
+		config.hopForce = new Vector2(0f, 2.5f);
+		config.hopForceMode = ForceMode2D.Impulse;
+	}
+
+	// A sound library as the game's assets fill it: every sound set, each with one clip.
+	static void Sounds(object library)
+	{
+		foreach (FieldInfo f in library.GetType().GetFields())
+			if (f.FieldType == typeof(TatSoundObject) || f.FieldType == typeof(TatSound))
+			{
+				TatSound sound = ScriptableObject.CreateInstance<TatSound>();
+				sound.name = f.Name;
+				sound.Items.Add(new TatSound.Item { clip = AudioClip.Create(f.Name, 44100, 1, 44100, false) });
+				f.SetValue(library, sound);
+			}
+	}
+
+	// Terrain as the level holds it: a static collider on the World layer.
+	static BoxCollider2D Ground(float x, float y, float w, float h)
+	{
+		GameObject go = new GameObject("Ground") { layer = Layers.WORLD_INT };
+		go.transform.position = new Vector3(x, y, 0);
+		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(w, h);
+		return box;
+	}
+
+	// Terrain as a level holds it: a SplittableMesh with its mesh and a closed edge loop (top edge left to right) on the World layer.
+	static SplittableMesh Block(float x0, float y0, float x1, float y1)
+	{
+		GameObject go = new GameObject("Terrain") { layer = Layers.WORLD_INT };
+		go.SetActive(false);
+		Vector2[] loop = { new Vector2(x0, y1), new Vector2(x1, y1), new Vector2(x1, y0), new Vector2(x0, y0), new Vector2(x0, y1) };
+		go.AddComponent<EdgeCollider2D>().points = loop;
+		Mesh mesh = new Mesh();
+		mesh.vertices = Array.ConvertAll(loop, p => (Vector3)p);
+		mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+		go.AddComponent<MeshFilter>().sharedMesh = mesh;
+		go.AddComponent<MeshRenderer>();
+		SplittableMesh smesh = go.AddComponent<SplittableMesh>();
+		go.SetActive(true);
+		return smesh;
+	}
+
+	// Runs frames and records each state change of the critter.
+	string Run(WalkyDude dude, float seconds)
+	{
+		string seen = "";
+		CritterAIState last = null;
+		WalkyDude.Direction dir = dude.direction;
+		for (int i = 0; i < seconds * 60; i++)
+		{
+			EngineHost.Frame();
+			if (dude.currentState != last || dude.direction != dir)
+			{
+				last = dude.currentState;
+				dir = dude.direction;
+				seen += (seen == "" ? "" : ">") + (last == null ? "none" : last.GetType().Name.Replace("Critter", "").Replace("State", "")) + (dir == WalkyDude.Direction.Right ? "R" : "L");
+				log.WriteLine($"{Time.time:F2} {seen} {dude.xform.position} v={dude.body.velocity} dir={dude.direction}");
+			}
+		}
+		return seen;
+	}
+
+	// A critter as its prefab holds it: body, circle, world object, Spine skeleton child, ship copy; awoken once wired.
+	WalkyDude Critter(float x, float y, Action<WalkyDude> setup = null)
+	{
+		GameObject go = new GameObject("Critter") { layer = Layers.CRITTER_INT };
+		go.SetActive(false);
+		go.transform.position = new Vector3(x, y, 0);
+		Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+		body.constraints = RigidbodyConstraints2D.FreezeRotation;
+		go.AddComponent<CircleCollider2D>().radius = 0.5f;
+		GameObject skin = new GameObject("brent");
+		skin.transform.parent = go.transform;
+		WalkyDude dude = go.AddComponent<WalkyDude>();
+		dude.config = config;
+		dude.soundConfig = sounds;
+		dude.body = body;
+		dude.worldObject = go.AddComponent<WorldObject>();
+		dude.brent = skin.AddComponent<SkeletonAnimation>();
+		dude.meshRenderer = skin.GetComponent<MeshRenderer>();
+		dude.shippyDude = skin.AddComponent<ShippyDude>();
+		dude.shippyDude.spineAnim = dude.brent;
+		dude.shippyDude.enabled = false;
+		dude.speed = 0.5f;
+		dude.maxSpeed = 2f;
+		dude.waitOnStart = false;
+		setup?.Invoke(dude);
+		go.SetActive(true);
+		return dude;
+	}
+
+	// The level's data as Globals keeps it: this level links to a next one on the same planet.
+	static void LevelData(Globals g)
+	{
+		g.levelData.Add(new LevelData { sceneName = "Level1", levelID = "1-1", links = new[] { "1-2" }, planetID = 1, displayName = "1-1" });
+		g.levelData.Add(new LevelData { sceneName = "Level2", levelID = "1-2", links = new string[0], planetID = 1, displayName = "1-2" });
+		g.planetData.Add(new PlanetData { id = 1, levelIDs = new[] { "1-1", "1-2" } });
+		g.lastLevelIndex = 1;
+	}
+
+	// The transition card prefab: its camera, the card with background, circle, centre texts and shadows.
+	static GameObject Card()
+	{
+		return EngineHost.Asset(() =>
+		{
+			TransitionCard t = new GameObject("TransitionCard").AddComponent<TransitionCard>();
+			t.transitionCamera = Part<Camera>("Camera", t.transform);
+			t.transitionCamera.transform.localPosition = new Vector3(0, 0, -10);
+			t.card = Part<Transform>("Card", t.transform);
+			t.background = Part<SimpleQuad>("Background", t.card);
+			t.shadingOverlay = Part<SimpleQuad>("Shading", t.card);
+			t.circleFade = Part<CircleFader>("Circle", t.card);
+			t.centerContent = Part<Transform>("Center", t.card);
+			t.centerText = Part<tk2dTextMesh>("Text", t.centerContent);
+			t.nextCenterText = Part<tk2dTextMesh>("Next", t.centerContent, 3);
+			t.centerTextAlt = Part<tk2dTextMesh>("TextAlt", t.centerContent);
+			t.nextCenterTextAlt = Part<tk2dTextMesh>("NextAlt", t.centerContent, 3);
+			t.leftShadow = Part<tk2dSprite>("Left", t.card);
+			t.rightShadow = Part<tk2dSprite>("Right", t.card);
+			t.topShadow = Part<tk2dSprite>("Top", t.card);
+			t.bottomShadow = Part<tk2dSprite>("Bottom", t.card);
+			return t.gameObject;
+		});
+	}
+
+	static T Part<T>(string name, Transform parent, float x = 0, float y = 0) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(x, y, 0);
+		return go.AddComponent<T>();
+	}
+
+	// The level's systems as every level scene holds them: camera, split and input systems, the
+	// game controller; then the spaceship with its exit area, landed at x = 8 on the terrain.
+	GameController Level(bool ship = true)
+	{
+		GameObject sys = new GameObject("GameSystems");
+		sys.SetActive(false);
+		Camera cam = Part<Camera>("GameCamera", sys.transform);
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0, 0, -20);
+		CameraController cc = cam.gameObject.AddComponent<CameraController>();
+		cc.cam = cam;
+		cam.gameObject.AddComponent<WorldObject>();
+		SplitManager sm = Part<SplitManager>("SplitManager", sys.transform);
+		sm.splitter = sm.gameObject.AddComponent<Splitter>();
+		sm.animator = sm.gameObject.AddComponent<SplitAnimator>();
+		sm.animator.splitManager = sm;
+		sm.dynamicSplitter = sm.gameObject.AddComponent<DynamicSplitter>();
+		sm.dynamicSplitter.splitter = sm.splitter;
+		sm.splitter.cutter = sm.gameObject.AddComponent<Cutter>();
+		sm.input = sm.gameObject.AddComponent<ShiftInputManager>();
+		sm.input.splitManager = sm;
+		sm.input.camController = cc;
+		sm.input.enableClassifierPerfLogs = false;
+		sm.input.undoButton = Part<UndoButton>("UndoButton", sys.transform);
+		sm.input.undoButton.splitManager = sm;
+		sm.input.undoButton.sprite = sm.input.undoButton.gameObject.AddComponent<tk2dSprite>();
+		foreach (TweenData t in new[] { sm.input.undoButton.showTween, sm.input.undoButton.hideTween, sm.input.undoButton.pressTween, sm.input.undoButton.releaseTween, sm.input.undoButton.highlightTween })
+			t.target = sm.input.undoButton.gameObject;
+		InputSystem input = Part<InputSystem>("InputSystem", sys.transform);
+		input.splitManager = sm;
+		input.cameraController = cc;
+		input.worldCamera = cam;
+		GameController gc = sys.AddComponent<GameController>();
+		gc.gameCamera = cam;
+		gc.cameraController = cc;
+		gc.cameraDrunkMovement = cam.gameObject.AddComponent<DrunkMovement>();
+		gc.splitManager = sm;
+		gc.inputSystem = input;
+		gc.colliderQuerySystem = sys.AddComponent<ColliderQuerySystem>();
+		gc.hintButton = Part<tk2dUIItem>("HintButton", sys.transform);
+		Part<SceneAudio>("SceneAudio", sys.transform);
+		sys.SetActive(true);
+		if (!ship) return gc;
+
+		GameObject root = new GameObject("Spaceship");
+		root.SetActive(false);
+		root.transform.position = new Vector3(8, 0, 0);
+		Spaceship s = root.AddComponent<Spaceship>();
+		s.rtpcSpeedModifier = root.AddComponent<RTPCSpeedModifier>();
+		s.takeoffPointOne = Part<Transform>("TakeoffOne", root.transform, 0, 10);
+		s.takeoffPointTwo = Part<Transform>("TakeoffTwo", root.transform, 0, 30);
+		s.shakeyShip = Part<ShakeyShip>("Shakey", root.transform);
+		s.shakeyShip.followTarget = Part<Transform>("FollowTarget", root.transform);
+		s.spineAnim = Part<SkeletonAnimation>("ShipSpine", s.shakeyShip.transform);
+		s.splittableMesh = Block(-1.5f, 0, 1.5f, 2);
+		s.splittableMesh.gameObject.SetActive(false);
+		s.splittableMesh.transform.parent = s.shakeyShip.transform;
+		s.splittableMesh.GetComponent<EdgeCollider2D>().enabled = false;
+		s.wobbler = s.splittableMesh.gameObject.AddComponent<SpaceshipWobbler>();
+		s.critterQuartersContainer = Part<Transform>("Quarters", s.shakeyShip.transform, 0, 1);
+		s.critterQuarters = Part<Transform>("CritterQuarters", s.critterQuartersContainer);
+		s.landingTweenSettings = new SuperSimpleTweenSettings(2f, GoEaseType.SineOut);
+		s.hoverOffset = new Vector3(0, 3, 0);
+		s.critterSlotWidth = 0.5f;
+		s.exitArea = Part<CritterExitArea>("ExitArea", root.transform);
+		s.exitArea.spaceship = s;
+		s.exitArea.subAreas.Add(new BaseArea.SubArea { xform = s.exitArea.transform, parent = s.exitArea, points = { new Vector2(-1, 0), new Vector2(-1, 2), new Vector2(1, 2), new Vector2(1, 0) } });
+		root.SetActive(true);
+		s.splittableMesh.gameObject.SetActive(true);
+		return gc;
+	}
+
+	// Loads the level scene through the game's own scene load, as the level select would.
+	GameController LoadLevel(Action<GameController> build)
+	{
+		EngineHost.RegisterScene("Level1", () => build(Level()));
+		EngineHost.RegisterScene("LevelSelect", () => { });
+		GameController.PlayLevel(Globals.instance.GetLevelDataByID("1-1"));
+		EngineHost.Frame();
+		return GameController.instance;
+	}
+
+	[Fact]
+	public void P11_IntroLandsShipThenStartsCritters()
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(-5, 0.5f, d => d.waitOnStart = true);
+		});
+		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
+		Spaceship ship = gc.spaceship;
+		Assert.True(gc.introSequenceRunning);
+		Assert.Same(dude.levelStartState, dude.currentState);
+		Assert.InRange(ship.transform.position.y, 2.5f, 3f);
+		Assert.False(ship.exitArea.enabled);
+		log.WriteLine(Run(dude, 4));
+		Assert.Equal(8f, ship.transform.position.x, 2);
+		Assert.Equal(0f, ship.transform.position.y, 2);
+		Assert.True(ship.exitArea.enabled);
+		Assert.False(gc.introSequenceRunning);
+		Assert.True(gc.HasLevelStarted);
+		Assert.True(gc.inputSystem.inputEnabled);
+		Assert.Same(dude.walkState, dude.currentState);
+	}
+
+	[Fact]
+	public void P9_CrittersReachShipAndLevelIsWon()
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(3, 0.5f, d => d.waitOnStart = true);
+			Critter(4.5f, 0.5f, d => d.waitOnStart = true);
+		});
+		Spaceship ship = gc.spaceship;
+		Assert.Equal(2, gc.numCritters);
+		EngineHost.RunSeconds(5f);
+		Assert.Equal(2, gc.numCrittersHome);
+		Assert.Equal(2, ship.shipDudes.Count);
+		Assert.True(gc.winning);
+		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
+		EngineHost.RunSeconds(15f);
+		Assert.Equal("LevelSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void P10_CritterDiesAndLevelRestarts()
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(-3, 0.5f, d => d.waitOnStart = true);
+			DeathArea pit = Part<DeathArea>("Lava", null, 0, 0);
+			pit.subAreas.Add(new BaseArea.SubArea { xform = pit.transform, parent = pit, points = { new Vector2(-0.5f, 0), new Vector2(-0.5f, 0.2f), new Vector2(0.5f, 0.2f), new Vector2(0.5f, 0) } });
+		});
+		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
+		EngineHost.RunSeconds(4f);
+		Assert.True(dude.isDead);
+		Assert.True(gc.losing);
+		EngineHost.RunSeconds(10f);
+		Assert.NotSame(gc, GameController.instance);
+		Assert.True(GameController.instance.IsRetry);
+	}
+
+	[Fact]
+	public void P8_CritterWalksAlongGround()
+	{
+		Ground(0, -0.5f, 20, 1);
+		WalkyDude dude = Critter(-5, 0.6f);
+		EngineHost.RunSeconds(2f);
+		log.WriteLine($"{dude.xform.position} {dude.currentState} ground={dude.isOnGround} v={dude.body.velocity}");
+		Assert.Same(dude.walkState, dude.currentState);
+		Assert.True(dude.isOnGround);
+		Assert.InRange(dude.xform.position.x, -3f, 5f);
+		Assert.InRange(dude.xform.position.y, 0.45f, 0.55f);
+	}
+
+	[Theory]
+	[InlineData(0)] [InlineData(1)] [InlineData(2)] [InlineData(3)] [InlineData(4)] [InlineData(5)] [InlineData(6)] [InlineData(7)]
+	public void Explore(int k)
+	{
+		Block(-10, -1, 0, 0);
+		WalkyDude dude = null;
+		if (k == 0) { Block(1, -1, 10, 0); dude = Critter(-5, 0.6f); }
+		if (k == 1) { Block(-2, -1, 0, 2); dude = Critter(-5, 0.6f, d => d.jumpOffEdges = true); }
+		if (k == 2) { Block(-12, -3, 10, -2); dude = Critter(-5, 0.6f, d => { d.canHopGaps = false; d.jumpOffEdges = true; }); }
+		if (k == 3) { dude = Critter(-5, 0.6f); dude.canEdgeBalance = true; }
+		if (k == 4) { Block(-6, -1, -4f, 0.4f); dude = Critter(-8, 0.6f); }
+		if (k == 6) { Block(-6, -1, -4f, 0.4f); config.hopForce = Vector2.zero; dude = Critter(-8, 0.6f); }
+		if (k == 7) { Block(-6, -1, -4f, 0.4f); dude = Critter(-8, 0.6f, d => d.speed = 0.1f); }
+		if (k == 5) { Block(-4, -1, -3.5f, 3); Block(-6.5f, -1, -6, 3); dude = Critter(-5, 0.6f); }
+		log.WriteLine(Run(dude, 12));
+		log.WriteLine($"{dude.xform.position} {dude.currentState} ground={dude.isOnGround} v={dude.body.velocity}");
+	}
+}

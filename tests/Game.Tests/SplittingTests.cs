@@ -1,0 +1,569 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// P1–P7, P20–P22: playing a level — split, shift, undo, taps, speedup, camera, hint, tutorials, pause.
+public class SplittingTests : EngineTest
+{
+	class Level
+	{
+		public Camera cam;
+		public CameraController camCtl;
+		public GameController gc;
+		public SplitManager sm;
+		public InputSystem input;
+		public ShiftInputManager shift;
+		public UndoButton undo;
+		public Globals globals;
+		public SplittableMesh terrain;
+	}
+
+	static readonly Vector2[] Square = { new Vector2(-4, -4), new Vector2(4, -4), new Vector2(4, 4), new Vector2(-4, 4) };
+	// A U: two posts joined at the bottom; a horizontal cut through the posts gives three pieces of outline.
+	static readonly Vector2[] U = { new Vector2(-4, -4), new Vector2(4, -4), new Vector2(4, 4), new Vector2(2, 4), new Vector2(2, -2), new Vector2(-2, -2), new Vector2(-2, 4), new Vector2(-4, 4) };
+
+	public SplittingTests()
+	{
+		foreach (var (t, f) in new[] { (typeof(TatManager), "_instance"), (typeof(Globals), "_instance"), (typeof(AudioLibrary), "_instance"), (typeof(GameModel), "_instance") })
+			t.GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(TatManager).GetField("setupComplete", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		TatPoolHostController._instance = null; TatPoolHostController.hasSetup = false;
+		TatListener._instance = null; TatListener.Transform = null; TatRtpcDict.Subscribers.Clear(); SceneAudio.instance = null;
+		GameController.instance = null; GameController.levelConfig = default;
+		SplittableMesh.meshList.Clear(); SplittableMesh.dynamicMeshList.Clear(); ObjectRegistry.Cleanup();
+		AreaManager.Instance.areas.Clear(); AreaManager.Instance.waterAreas.Clear();
+	}
+
+	static T Add<T>(GameObject go, Action<T> set = null) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		set?.Invoke(c);
+		return c;
+	}
+
+	static GameObject Off(string name, Transform parent = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null) go.transform.parent = parent;
+		return go;
+	}
+
+	static TweenData Tween(GameObject target) { return new TweenData { target = target, type = TweenData.TweenType.scale, vectorTarget = Vector3.one, duration = 0.1f }; }
+
+	// The pooled piece a cut makes: what the game's split-mesh prefab carries.
+	static GameObject PiecePrefab(bool physics)
+	{
+		return EngineHost.Asset(() =>
+		{
+			GameObject go = new GameObject(physics ? "PhysicsSplitMesh" : "SplitMesh");
+			SplitMesh m = null;
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			if (physics) go.AddComponent<EdgeCollider2D>().enabled = false;
+			SplittableMesh sm = go.AddComponent<SplittableMesh>();
+			m = go.AddComponent<SplitMesh>();
+			m.meshFilter = go.GetComponent<MeshFilter>(); m.meshRenderer = go.GetComponent<MeshRenderer>();
+			m.splittableMesh = sm; m.xform = go.transform; m.gameObject = go; m.edgeCollider = go.GetComponent<EdgeCollider2D>();
+			return go;
+		});
+	}
+
+	static TornEdgeGeometry2 Edge(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>();
+		TornEdgeGeometry2 e = go.AddComponent<TornEdgeGeometry2>();
+		e.texSize = new Vector2(1, 1); e.dimensions = new Vector2(0.2f, 60f);
+		return e;
+	}
+
+	static GameObject LinePrefab()
+	{
+		return EngineHost.Asset(() =>
+		{
+			GameObject go = new GameObject("SplitLine");
+			SplitLineVisuals v = go.AddComponent<SplitLineVisuals>();
+			v.sprite = go.AddComponent<tk2dSprite>();
+			v.tornEdgeGeometry = Edge("Tear", go.transform);
+			v.tornEdgeShading = Edge("Shading", go.transform);
+			GameObject container = new GameObject("Container");
+			container.transform.parent = go.transform;
+			GameObject h = new GameObject("Handle");
+			h.transform.parent = container.transform;
+			SplitLineHandle handle = h.AddComponent<SplitLineHandle>();
+			handle.sprite = h.AddComponent<tk2dSprite>();
+			handle.collider = h.AddComponent<BoxCollider>();
+			handle.uiItem = h.AddComponent<tk2dUIItem>();
+			handle.shaker = h.AddComponent<Shaker>();
+			handle.container = container.transform;
+			handle.uiItem.sendMessageTarget = h;
+			handle.uiItem.SendMessageOnDownMethodName = "OnPressHandle";
+			handle.uiItem.SendMessageOnReleaseMethodName = "OnReleaseHandle";
+			v.rightHandle = handle;
+			return go;
+		});
+	}
+
+	static TouchVisuals Marker(string name)
+	{
+		GameObject go = Off(name);
+		TouchVisuals tv = go.AddComponent<TouchVisuals>();
+		tv.sprite = go.AddComponent<tk2dSprite>();
+		return tv;
+	}
+
+	// A level as its scene file would hold it: every object made inactive, its fields wired, then woken together.
+	static Level Build(Vector2[] shape, Action<Globals> tune = null)
+	{
+		Level L = new Level();
+		GameObject tatPrefab = EngineHost.Asset(() =>
+		{
+			GameObject child = new GameObject("TatAudioChild");
+			child.AddComponent<AudioSource>();
+			child.AddComponent<AudioLowPassFilter>();
+			child.AddComponent<AudioHighPassFilter>();
+			child.AddComponent<TatChildController>();
+			GameObject go = new GameObject("TatManager");
+			go.AddComponent<TatManager>().config = ScriptableObject.CreateInstance<TatConfig>();
+			go.AddComponent<TatPoolHostController>().AudioChildPrefab = child;
+			return go;
+		});
+		GameObject globals = EngineHost.Asset(() =>
+		{
+			GameObject go = new GameObject("Globals");
+			L.globals = go.AddComponent<Globals>();
+			L.globals._audioLibrary = go.AddComponent<AudioLibrary>();
+			L.globals._tatManagerPrefab = tatPrefab;
+			L.globals.splitTangentOffset = 0f;
+			tune?.Invoke(L.globals);
+			return go;
+		});
+		EngineHost.RegisterResource("Globals", globals);
+
+		var roots = new List<GameObject>();
+		GameObject camGo = Off("GameCamera"); roots.Add(camGo);
+		camGo.tag = "MainCamera";
+		camGo.transform.position = new Vector3(0, 0, -15);
+		L.cam = Add<Camera>(camGo, c => c.fieldOfView = 60f);
+		L.camCtl = Add<CameraController>(camGo, c => { c.cam = L.cam; c.minFoV = 60f; c.maxFoV = 90f; });
+		L.camCtl.shaker = Add<Shaker>(camGo, s => s._transform = camGo.transform);
+
+		GameObject root = Off("GameController"); roots.Add(root);
+		L.gc = root.AddComponent<GameController>();
+		L.sm = root.AddComponent<SplitManager>();
+		Splitter splitter = root.AddComponent<Splitter>();
+		Cutter cutter = root.AddComponent<Cutter>();
+		SplitAnimator animator = root.AddComponent<SplitAnimator>();
+		SplitPreviewer previewer = root.AddComponent<SplitPreviewer>();
+		L.shift = root.AddComponent<ShiftInputManager>();
+		DynamicSplitter dyn = root.AddComponent<DynamicSplitter>();
+		L.input = root.AddComponent<InputSystem>();
+
+		ObjectPool Pool(string name, GameObject prefab)
+		{
+			GameObject go = Off(name, root.transform);
+			go.SetActive(true);
+			return Add<ObjectPool>(go, p => p.prefab = prefab);
+		}
+		cutter.meshPool = Pool("MeshPool", PiecePrefab(false));
+		cutter.physicsMeshPool = Pool("PhysicsMeshPool", PiecePrefab(true));
+		splitter.cutter = cutter; splitter.worldCamera = L.cam;
+		splitter.splitLineObjectPool = Pool("LinePool", LinePrefab());
+		animator.splitManager = L.sm;
+		GameObject preview = Off("Preview", root.transform); preview.SetActive(true);
+		preview.AddComponent<MeshFilter>(); preview.AddComponent<MeshRenderer>();
+		previewer.previewLine = Add<TornEdgeGeometry>(preview, e => { e.texSize = Vector2.one; e.dimensions = new Vector2(0.2f, 60f); });
+		GameObject swipe = Off("Swipe", root.transform); swipe.SetActive(true);
+		previewer.splitAnimationLine = swipe.AddComponent<tk2dSlicedSprite>();
+		previewer.splitManager = L.sm;
+		dyn.splitter = splitter;
+		L.sm.splitter = splitter; L.sm.previewer = previewer; L.sm.animator = animator; L.sm.input = L.shift; L.sm.dynamicSplitter = dyn;
+
+		GameObject undoGo = Off("UndoButton"); roots.Add(undoGo);
+		L.undo = Add<UndoButton>(undoGo, u => { u.splitManager = L.sm; u.sprite = undoGo.AddComponent<tk2dSprite>(); });
+		foreach (var f in new[] { "pressTween", "releaseTween", "showTween", "hideTween", "highlightTween" })
+			typeof(UndoButton).GetField(f).SetValue(L.undo, Tween(undoGo));
+		Add<tk2dUIItem>(undoGo, i => { i.sendMessageTarget = undoGo; i.SendMessageOnClickMethodName = "OnClickUndoButton"; });
+
+		L.shift.inputCamera = L.cam; L.shift.splitManager = L.sm; L.shift.camController = L.camCtl; L.shift.undoButton = L.undo;
+		L.shift.enableClassifierPerfLogs = false;
+		L.input.worldCamera = L.cam; L.input.splitManager = L.sm; L.input.cameraController = L.camCtl; L.input.uiCamera = L.cam;
+		L.input.touchOneVisuals = Marker("TouchOne"); L.input.touchTwoVisuals = Marker("TouchTwo");
+		roots.Add(L.input.touchOneVisuals.gameObject); roots.Add(L.input.touchTwoVisuals.gameObject);
+		L.gc.cameraController = L.camCtl; L.gc.inputSystem = L.input; L.gc.splitManager = L.sm; L.gc.gameCamera = L.cam; L.gc.uiCamera = L.cam;
+
+		if (shape != null)
+		{
+			GameObject t = Off("Terrain"); roots.Add(t);
+			t.layer = Layers.WORLD_INT;
+			Add<MeshFilter>(t, f => f.sharedMesh = ShapeGenerator.BuildMesh(shape, new ShapeGenerator.ShapeSettings()));
+			t.AddComponent<MeshRenderer>();
+			ShapeGenerator.BuildMeshPhysics(t, shape);
+			L.terrain = t.AddComponent<SplittableMesh>();
+			// The hull the level editor bakes into the scene.
+			ConvexHullGenerator.Compute(t.GetComponent<MeshFilter>().sharedMesh, null, L.terrain.convexHull);
+		}
+		foreach (GameObject go in roots) go.SetActive(true);
+		return L;
+	}
+
+	// Runs the level's start sequence until input is handed to the player.
+	static Level Play(Vector2[] shape, Action<Globals> tune = null)
+	{
+		Level L = Build(shape, tune);
+		EngineHost.RunSeconds(1.2f);
+		Assert.True(L.input.inputEnabled);
+		return L;
+	}
+
+	static Touch T(Vector3 screen, TouchPhase phase, int id = 0) { return new Touch { fingerId = id, position = screen, phase = phase }; }
+
+	static Vector3 Scr(Level L, Vector2 world) { return L.cam.WorldToScreenPoint(new Vector3(world.x, world.y, 0f)); }
+
+	// A finger drawn from a to b over a few frames, then lifted.
+	static void Drag(Level L, Vector2 a, Vector2 b, int steps = 6)
+	{
+		EngineHost.SetTouches(T(Scr(L, a), TouchPhase.Began));
+		EngineHost.Frame();
+		for (int i = 1; i <= steps; i++)
+		{
+			EngineHost.SetTouches(T(Scr(L, a + (b - a) * (i / (float)steps)), TouchPhase.Moved));
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches(T(Scr(L, b), TouchPhase.Ended));
+		EngineHost.Frame();
+	}
+
+	static Vector2[] Tris(SplittableMesh m, out int count)
+	{
+		Mesh mesh = m.meshFilter.sharedMesh;
+		Vector3[] v = mesh.vertices; int[] t = mesh.triangles;
+		var pts = new Vector2[t.Length];
+		for (int i = 0; i < t.Length; i++) pts[i] = v[t[i]] + m.xform.position;
+		count = t.Length / 3;
+		return pts;
+	}
+
+	static float Area(SplittableMesh m)
+	{
+		Vector2[] p = Tris(m, out int n);
+		float a = 0f;
+		for (int i = 0; i < n; i++) a += Mathf.Abs(Vector3.Cross(p[i * 3 + 1] - p[i * 3], p[i * 3 + 2] - p[i * 3]).z) * 0.5f;
+		return a;
+	}
+
+	static List<SplittableMesh> Pieces(SplittableMesh m)
+	{
+		var l = new List<SplittableMesh>();
+		for (int i = 0; i < m.children.Count; i++) l.Add(m.children[i].splittableMesh);
+		return l;
+	}
+
+	static void Tap(Level L, Vector2 at)
+	{
+		EngineHost.SetTouches(T(Scr(L, at), TouchPhase.Began));
+		EngineHost.Frame();
+		EngineHost.SetTouches(T(Scr(L, at), TouchPhase.Ended));
+		EngineHost.Frame();
+	}
+
+	static readonly Vector2 CutA = new Vector2(-1, -6), CutB = new Vector2(1, 6);
+
+	[Fact]
+	public void P1_DrawnLineIsPreviewedThenCutsMeshAndColliders()
+	{
+		Level L = Play(Square);
+		EngineHost.SetTouches(T(Scr(L, CutA), TouchPhase.Began));
+		EngineHost.Frame();
+		EngineHost.SetTouches(T(Scr(L, CutB), TouchPhase.Moved));
+		EngineHost.RunFrames(3);
+		Assert.Same(L.input.splitState, L.input.CurrentState);
+		Assert.True(L.sm.previewer.previewLine.gameObject.activeSelf);
+		Assert.Equal(0, L.sm.NumSplits);
+		EngineHost.SetTouches(T(Scr(L, CutB), TouchPhase.Ended));
+		EngineHost.RunSeconds(1.5f);
+
+		Assert.Equal(1, L.sm.NumSplits);
+		Assert.False(L.terrain.enabled);
+		var pieces = Pieces(L.terrain);
+		Assert.Equal(2, pieces.Count);
+		Assert.Equal(64f, Area(pieces[0]) + Area(pieces[1]), 2);
+		SplitData sd = L.sm.CurrentSplit;
+		foreach (SplittableMesh p in pieces)
+		{
+			Assert.True(p.enabled);
+			Assert.Equal(1, p.NumActivePhysics);
+			Assert.True(p.GetCollider(0).enabled);
+			Assert.InRange(Area(p), 25f, 39f);
+			// Every vertex of a piece lies on its own side of the cut (before the halves slide).
+			Vector2[] v = Tris(p, out _);
+			bool right = sd.rightList.Contains(p);
+			Assert.All(v, q => Assert.True(Cutter.GetSide(sd.start, sd.end, q - (right ? sd.rightOffset : sd.leftOffset)) == right || sd.splitLine.DistanceToPoint(q - (right ? sd.rightOffset : sd.leftOffset)) < 0.01f));
+		}
+		Assert.NotNull(sd.lineVisuals);
+		Assert.False(L.sm.previewer.previewLine.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void P2_DraggingBesideTheLineSlidesTheHalvesApart()
+	{
+		Level L = Play(Square);
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1f);
+		SplitData sd = L.sm.CurrentSplit;
+		var pieces = Pieces(L.terrain);
+		Vector3 r0 = sd.rightList[0].xform.position, l0 = sd.leftList[0].xform.position;
+
+		EngineHost.SetTouches(T(Scr(L, new Vector2(2, -2)), TouchPhase.Began));
+		EngineHost.Frame();
+		Assert.Same(L.input.shiftState, L.input.CurrentState);
+		for (int i = 1; i <= 10; i++)
+		{
+			EngineHost.SetTouches(T(Scr(L, new Vector2(2, -2) + sd.normal * (0.4f * i)), TouchPhase.Moved));
+			EngineHost.Frame();
+		}
+		Assert.True(L.shift.IsShifting);
+		Assert.True(sd.IsUsed);
+		Vector2 moved = sd.rightList[0].xform.position - r0;
+		Assert.True(Vector2.Dot(moved, sd.normal) > 1f, "right half moves with the finger: " + moved);
+		Assert.True(Vector2.Dot((Vector2)(sd.leftList[0].xform.position - l0), sd.normal) < -1f, "left half moves the other way");
+		EngineHost.SetTouches(T(Scr(L, new Vector2(2, 2)), TouchPhase.Ended));
+		EngineHost.RunSeconds(1.5f);
+		Assert.False(L.shift.IsShifting);
+		Assert.True(sd.ShiftDistance > 0.5f);
+		Assert.Equal(sd.rightOffset.x + r0.x, sd.rightList[0].xform.position.x, 3);
+	}
+
+	[Fact]
+	public void P3_UndoButtonAndQuickTapUnsplit()
+	{
+		Level L = Play(Square);
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1f);
+		Assert.True(L.undo.isShowing);
+		L.undo.GetComponent<tk2dUIItem>().SimulateClick();
+		Assert.True(L.sm.animator.IsBusy);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(0, L.sm.NumSplits);
+		Assert.True(L.terrain.enabled);
+		Assert.Equal(0, L.terrain.children.Count);
+		Assert.Equal(Vector3.zero, L.terrain.xform.position);
+		Assert.Equal(1f, Time.timeScale);
+
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(1, L.sm.NumSplits);
+		Tap(L, new Vector2(2, 0));
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(0, L.sm.NumSplits);
+		Assert.True(L.terrain.enabled);
+	}
+
+	[Fact]
+	public void P4_QuickTapTogglesLineLockOrTapsObjects()
+	{
+		Level L = Play(Square, g => { g.tapAnywhereUnsplit = false; g.tapToToggleLineLock = true; });
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1f);
+		Tap(L, new Vector2(2, 0));
+		Assert.True(L.sm.CurrentSplit.locked);
+		EngineHost.RunFrames(2);
+		Tap(L, new Vector2(2, 0));
+		Assert.False(L.sm.CurrentSplit.locked);
+		Assert.Equal(1, L.sm.NumSplits);
+
+		L.globals.tapToToggleLineLock = false;
+		L.input.LockSplitLine(true);
+		Wobbler w = L.terrain.gameObject.AddComponent<Wobbler>();
+		w.splittableMesh = L.terrain;
+		EngineHost.RunFrames(2);
+		Tap(L, new Vector2(-2, 1));
+		EngineHost.RunFrames(3);
+		Assert.NotEqual(0f, Mathf.DeltaAngle(0f, L.terrain.xform.localEulerAngles.z));
+	}
+
+	[Fact]
+	public void P5_HoldOnTheSpeedupMarkerSpeedsUpTime()
+	{
+		Level L = Build(Square);
+		GameObject ui = new GameObject("UICamera");
+		Camera uiCam = Add<Camera>(ui, c => { c.orthographic = true; c.orthographicSize = 5f; });
+		L.input.uiCamera = uiCam;
+		GameObject marker = new GameObject("Speedup");
+		marker.SetActive(false);
+		L.input.speedupVisuals = Add<TimeSpeedupVisuals>(marker, v => { v.autoRotater = marker.AddComponent<AutoRotate>(); v.hitCollider = Add<BoxCollider2D>(new GameObject("SpeedupArea"), b => b.size = new Vector2(100, 100)); });
+		marker.SetActive(true);
+		EngineHost.RunSeconds(1.2f);
+
+		EngineHost.SetTouches(T(new Vector3(300, 300), TouchPhase.Began));
+		EngineHost.RunSeconds(0.3f);
+		Assert.Equal(1f, Time.timeScale);
+		EngineHost.RunSeconds(1.5f);
+		Assert.True(L.input.isSpeedingUp);
+		Assert.Equal(2f, Time.timeScale, 2);
+		Assert.True(marker.transform.localScale.x > 0.5f);
+		EngineHost.SetTouches(T(new Vector3(300, 300), TouchPhase.Ended));
+		EngineHost.Frame();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(L.input.isSpeedingUp);
+		Assert.Equal(0, L.sm.NumSplits);
+	}
+
+	[Fact]
+	public void P6_TwoFingersPanAndPinchZoom()
+	{
+		Level L = Play(Square);
+		Vector3 cam0 = L.cam.transform.position;
+		Vector3 a = new Vector3(800, 500), b = new Vector3(1100, 500);
+		EngineHost.SetTouches(T(a, TouchPhase.Began, 0), T(b, TouchPhase.Began, 1));
+		EngineHost.Frame();
+		Assert.Same(L.input.panState, L.input.CurrentState);
+		for (int i = 1; i <= 5; i++)
+		{
+			EngineHost.SetTouches(T(a + new Vector3(40 * i, 0), TouchPhase.Moved, 0), T(b + new Vector3(40 * i, 0), TouchPhase.Moved, 1));
+			EngineHost.Frame();
+		}
+		Assert.True(L.cam.transform.position.x < cam0.x - 0.5f, "the camera moves against the fingers");
+		Assert.Equal(60f, L.camCtl.targetFoV);
+		for (int i = 1; i <= 5; i++)
+		{
+			EngineHost.SetTouches(T(a + new Vector3(200 - 60 * i, 0), TouchPhase.Moved, 0), T(b + new Vector3(200 + 60 * i, 0), TouchPhase.Moved, 1));
+			EngineHost.Frame();
+		}
+		Assert.Equal(60f, L.camCtl.targetFoV);
+		for (int i = 1; i <= 5; i++)
+		{
+			EngineHost.SetTouches(T(a + new Vector3(200 - 60 * (5 - i), 0), TouchPhase.Moved, 0), T(b + new Vector3(200 + 60 * (5 - i), 0), TouchPhase.Moved, 1));
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches(T(a, TouchPhase.Ended, 0), T(b, TouchPhase.Ended, 1));
+		EngineHost.Frame();
+		Assert.Null(L.input.CurrentState);
+		Assert.Equal(0, L.sm.NumSplits);
+	}
+
+	[Fact]
+	public void P7_CameraBoundsKeepTheViewInsideTheLevel()
+	{
+		Level L = Play(Square);
+		GameObject b = new GameObject("CameraBounds");
+		b.SetActive(false);
+		Ferr2D_Path path = b.AddComponent<Ferr2D_Path>();
+		path.pathVerts = new List<Vector2> { new Vector2(-40, -20), new Vector2(40, -20), new Vector2(40, 20), new Vector2(-40, 20) };
+		Add<CameraBoundsHelper>(b, h => { h.path = path; h.boundsInsetSize = Vector2.zero; });
+		b.SetActive(true);
+		EngineHost.Frame();
+		Assert.True(L.camCtl.hasBoundsConstraints);
+		Assert.Equal(Rect.MinMaxRect(-40, -20, 40, 20), L.camCtl.boundsRect);
+		L.camCtl.AddPanShift(new Vector3(-500, -500));
+		Rect view = L.camCtl.ScreenRect;
+		Assert.Equal(40f, view.xMax, 2);
+		Assert.Equal(20f, view.yMax, 2);
+	}
+
+	[Fact]
+	public void P22_PauseButtonAndEscapeStopTimeAndInput()
+	{
+		Level L = Play(Square);
+		L.gc.pausePrefab = EngineHost.Asset(() => { GameObject p = new GameObject("Pause"); p.AddComponent<PauseScreen>(); return p; });
+		L.gc.uiCenterAnchor = new GameObject("Anchor").transform;
+		L.gc.OnClickPause();
+		Assert.True(L.gc.isPaused);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(L.input.inputEnabled);
+		Assert.True(L.undo.Disabled);
+		EngineHost.RunFrames(2);
+		EngineHost.KeyDown(KeyCode.Escape);
+		EngineHost.Frame();
+		EngineHost.KeyUp(KeyCode.Escape);
+		EngineHost.Frame();
+		Assert.False(L.gc.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(L.input.inputEnabled);
+		Assert.False(L.undo.Disabled);
+	}
+
+	[Fact]
+	public void Cuts_ConcaveShapeKeepsEachPostAsItsOwnColliderAndAMissLeavesTheMeshWhole()
+	{
+		Level L = Play(U);
+		L.sm.Split(new Vector2(-6, 1), new Vector2(6, 1), true);
+		EngineHost.RunSeconds(1f);
+		var pieces = Pieces(L.terrain);
+		Assert.Equal(2, pieces.Count);
+		SplittableMesh top = pieces.Find(p => p.xform.position.y + p.boundingCircleCenter.y > 1f - 0.5f && Area(p) < 20f);
+		SplittableMesh bottom = pieces.Find(p => p != top);
+		Assert.Equal(12f, Area(top), 2);
+		Assert.Equal(28f, Area(bottom), 2);
+		Assert.Equal(2, top.NumActivePhysics);
+		Assert.Equal(1, bottom.NumActivePhysics);
+		foreach (int i in new[] { 0, 1 })
+			Assert.Equal(6f, Mathf.Abs(Util.GetPolygonArea(new FastValueList<Vector2>(top.GetPhysics(i)))), 2);
+
+		// A line past the shape still makes a split, but cuts nothing: the mesh moves whole with its side.
+		L.sm.Split(new Vector2(10, -6), new Vector2(11, 6), true);
+		EngineHost.RunSeconds(1f);
+		SplitData miss = L.sm.CurrentSplit;
+		Assert.Equal(2, L.sm.NumSplits);
+		Assert.Equal(0, miss.createdMeshes.Count);
+		Assert.Equal(0, miss.deactivatedMeshes.Count);
+		Assert.Equal(2, miss.leftList.Count + miss.rightList.Count);
+		Assert.True(top.enabled && bottom.enabled);
+	}
+
+	[Fact]
+	public void Unsplit_UndoesCutsNewestFirstAndRestoresTheWholeMesh()
+	{
+		Level L = Play(Square);
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1f);
+		// An unlocked line turns a touch into a slide, so the line is locked before the next cut.
+		L.input.LockSplitLine(true);
+		Drag(L, new Vector2(-6, 1.5f), new Vector2(6, 0.5f));
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(2, L.sm.NumSplits);
+		SplitData first = L.sm.GetSplit(0), second = L.sm.GetSplit(1);
+		Assert.Equal(4, second.createdMeshes.Count);
+		Assert.Equal(2, second.deactivatedMeshes.Count);
+		Assert.Equal(4, SplittableMesh.meshList.Count);
+		Vector2 p = new Vector2(3, 3);
+		Assert.Equal(p, (Vector2)L.sm.GetUnsplitPosition(L.sm.GetSplitPosition(p)));
+
+		// Two quick presses: the second is queued while the first animates, and they run newest first.
+		var order = new List<SplitData>();
+		L.sm.OnUnSplit += d => order.Add(d);
+		tk2dUIItem undo = L.undo.GetComponent<tk2dUIItem>();
+		undo.SimulateClick();
+		EngineHost.Frame();
+		undo.SimulateClick();
+		EngineHost.RunSeconds(2f);
+		Assert.Equal(new[] { second, first }, order);
+		Assert.Equal(0, L.sm.NumSplits);
+		Assert.True(L.terrain.enabled);
+		Assert.Equal(0, L.terrain.children.Count);
+		Assert.Equal(1, SplittableMesh.meshList.Count);
+		Assert.Equal(Vector3.zero, L.terrain.xform.position);
+		Assert.Equal(64f, Area(L.terrain), 2);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void CameraConstraint_CentresAViewLargerThanTheBounds()
+	{
+		Level L = Play(Square);
+		L.camCtl.SetCameraBoundsRect(Rect.MinMaxRect(-2, -5, 22, 5));
+		L.camCtl.AddPanShift(new Vector3(-3, 4));
+		Assert.Equal(10f, L.cam.transform.position.x, 2);
+		Assert.Equal(0f, L.cam.transform.position.y, 2);
+		L.camCtl.ZoomToTarget(-10f, new Vector3(960, 540));
+		Assert.Equal(60f, L.camCtl.targetFoV);
+		L.camCtl.ZoomToTarget(100f, new Vector3(960, 540));
+		Assert.Equal(90f, L.camCtl.targetFoV);
+		Assert.Equal(10f, L.cam.transform.position.x, 2);
+	}
+}
