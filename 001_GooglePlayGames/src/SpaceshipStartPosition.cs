@@ -13,7 +13,7 @@ public class SpaceshipStartPosition : MonoBehaviour
 
 	void Start()
 	{
-		// Hides the exit area for levels that use a placed start.
-		GameController.instance.exitArea.gameObject.SetActive(false);
+		// Closes the exit area for levels that use a placed start; the ship reopens it on landing.
+		GameController.instance.exitArea.enabled = false;
 	}
 }

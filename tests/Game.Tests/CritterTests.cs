@@ -16,14 +16,19 @@ public class CritterTests : EngineTest
 	{
 		this.log = log;
 		foreach (Type t in new[] { typeof(GameModel), typeof(UserProfile), typeof(Globals), typeof(AudioLibrary), typeof(TatManager), typeof(TatPoolHostController),
-			typeof(TatGroupFader), typeof(TatListener), typeof(TransitionCard), typeof(GameController), typeof(SceneAudio), typeof(AreaManager), typeof(Spaceship) })
+			typeof(TatGroupFader), typeof(TatListener), typeof(TransitionCard), typeof(GameController), typeof(SceneAudio), typeof(Spaceship) })
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 		Globals.PATH_TO_GLOBALS = "Globals";
+		typeof(AreaManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		ObjectRegistry.Cleanup();
 		SplittableMesh.meshList.Clear();
 		SplittableMesh.dynamicMeshList.Clear();
 		TatConfig tat = ScriptableObject.CreateInstance<TatConfig>();
+		tat._mixer = new UnityEngine.Audio.AudioMixer();
+		tat.music = new UnityEngine.Audio.AudioMixerGroup { name = "Music" };
+		tat.sfx = new UnityEngine.Audio.AudioMixerGroup { name = "SFX" };
+		tat.vo = new UnityEngine.Audio.AudioMixerGroup { name = "VO" };
 		GameObject tatPrefab = EngineHost.Asset(() =>
 		{
 			GameObject child = new GameObject("TatAudioChild");
@@ -87,12 +92,12 @@ public class CritterTests : EngineTest
 	}
 
 	// Terrain as a level holds it: a SplittableMesh with its mesh and a closed edge loop (top edge left to right) on the World layer.
-	static SplittableMesh Block(float x0, float y0, float x1, float y1)
+	static SplittableMesh Block(float x0, float y0, float x1, float y1, bool solid = true)
 	{
 		GameObject go = new GameObject("Terrain") { layer = Layers.WORLD_INT };
 		go.SetActive(false);
 		Vector2[] loop = { new Vector2(x0, y1), new Vector2(x1, y1), new Vector2(x1, y0), new Vector2(x0, y0), new Vector2(x0, y1) };
-		go.AddComponent<EdgeCollider2D>().points = loop;
+		if (solid) go.AddComponent<EdgeCollider2D>().points = loop;
 		Mesh mesh = new Mesh();
 		mesh.vertices = Array.ConvertAll(loop, p => (Vector3)p);
 		mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
@@ -104,7 +109,7 @@ public class CritterTests : EngineTest
 	}
 
 	// Runs frames and records each state change of the critter.
-	string Run(WalkyDude dude, float seconds)
+	string Run(WalkyDude dude, float seconds, Action each = null)
 	{
 		string seen = "";
 		CritterAIState last = null;
@@ -112,6 +117,7 @@ public class CritterTests : EngineTest
 		for (int i = 0; i < seconds * 60; i++)
 		{
 			EngineHost.Frame();
+			each?.Invoke();
 			if (dude.currentState != last || dude.direction != dir)
 			{
 				last = dude.currentState;
@@ -170,8 +176,8 @@ public class CritterTests : EngineTest
 			t.transitionCamera = Part<Camera>("Camera", t.transform);
 			t.transitionCamera.transform.localPosition = new Vector3(0, 0, -10);
 			t.card = Part<Transform>("Card", t.transform);
-			t.background = Part<SimpleQuad>("Background", t.card);
-			t.shadingOverlay = Part<SimpleQuad>("Shading", t.card);
+			t.background = Part<MeshFilter>("Background", t.card).gameObject.AddComponent<SimpleQuad>();
+			t.shadingOverlay = Part<MeshFilter>("Shading", t.card).gameObject.AddComponent<SimpleQuad>();
 			t.circleFade = Part<CircleFader>("Circle", t.card);
 			t.centerContent = Part<Transform>("Center", t.card);
 			t.centerText = Part<tk2dTextMesh>("Text", t.centerContent);
@@ -191,7 +197,7 @@ public class CritterTests : EngineTest
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent;
 		go.transform.localPosition = new Vector3(x, y, 0);
-		return go.AddComponent<T>();
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
 	// The level's systems as every level scene holds them: camera, split and input systems, the
@@ -206,6 +212,8 @@ public class CritterTests : EngineTest
 		CameraController cc = cam.gameObject.AddComponent<CameraController>();
 		cc.cam = cam;
 		cam.gameObject.AddComponent<WorldObject>();
+		cam.gameObject.AddComponent<AudioListenerHelper>();
+		cam.gameObject.AddComponent<TatListener>();
 		SplitManager sm = Part<SplitManager>("SplitManager", sys.transform);
 		sm.splitter = sm.gameObject.AddComponent<Splitter>();
 		sm.animator = sm.gameObject.AddComponent<SplitAnimator>();
@@ -230,11 +238,13 @@ public class CritterTests : EngineTest
 		gc.gameCamera = cam;
 		gc.cameraController = cc;
 		gc.cameraDrunkMovement = cam.gameObject.AddComponent<DrunkMovement>();
+		gc.cameraDrunkMovement.relative = true;
+		gc.cameraDrunkMovement.enabled = false;
 		gc.splitManager = sm;
 		gc.inputSystem = input;
 		gc.colliderQuerySystem = sys.AddComponent<ColliderQuerySystem>();
 		gc.hintButton = Part<tk2dUIItem>("HintButton", sys.transform);
-		Part<SceneAudio>("SceneAudio", sys.transform);
+		Part<SceneAudio>("SceneAudio", sys.transform).settings = ScriptableObject.CreateInstance<AudioFaderSettings>();
 		sys.SetActive(true);
 		if (!ship) return gc;
 
@@ -248,22 +258,31 @@ public class CritterTests : EngineTest
 		s.shakeyShip = Part<ShakeyShip>("Shakey", root.transform);
 		s.shakeyShip.followTarget = Part<Transform>("FollowTarget", root.transform);
 		s.spineAnim = Part<SkeletonAnimation>("ShipSpine", s.shakeyShip.transform);
-		s.splittableMesh = Block(-1.5f, 0, 1.5f, 2);
-		s.splittableMesh.gameObject.SetActive(false);
+		s.splittableMesh = Block(6.5f, 0, 9.5f, 2, false);
 		s.splittableMesh.transform.parent = s.shakeyShip.transform;
-		s.splittableMesh.GetComponent<EdgeCollider2D>().enabled = false;
 		s.wobbler = s.splittableMesh.gameObject.AddComponent<SpaceshipWobbler>();
 		s.critterQuartersContainer = Part<Transform>("Quarters", s.shakeyShip.transform, 0, 1);
 		s.critterQuarters = Part<Transform>("CritterQuarters", s.critterQuartersContainer);
 		s.landingTweenSettings = new SuperSimpleTweenSettings(2f, GoEaseType.SineOut);
 		s.hoverOffset = new Vector3(0, 3, 0);
 		s.critterSlotWidth = 0.5f;
-		s.exitArea = Part<CritterExitArea>("ExitArea", root.transform);
+		s.exitArea = Area<CritterExitArea>(0, 0, 1, 2, root.transform);
 		s.exitArea.spaceship = s;
-		s.exitArea.subAreas.Add(new BaseArea.SubArea { xform = s.exitArea.transform, parent = s.exitArea, points = { new Vector2(-1, 0), new Vector2(-1, 2), new Vector2(1, 2), new Vector2(1, 0) } });
 		root.SetActive(true);
-		s.splittableMesh.gameObject.SetActive(true);
 		return gc;
+	}
+
+	// An area as the level editor bakes it: one box subarea, x from -w to w and y from 0 to h around its position.
+	static T Area<T>(float x, float y, float w, float h, Transform parent = null) where T : BaseArea
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(x, y, 0);
+		T area = go.AddComponent<T>();
+		area.subAreas.Add(new BaseArea.SubArea { xform = go.transform, parent = area, points = { new Vector2(-w, 0), new Vector2(-w, h), new Vector2(w, h), new Vector2(w, 0) } });
+		go.SetActive(true);
+		return area;
 	}
 
 	// Loads the level scene through the game's own scene load, as the level select would.
@@ -301,23 +320,96 @@ public class CritterTests : EngineTest
 	}
 
 	[Fact]
+	public void P11_OrangeDudeIntroDropsDudeInThenHandsOverInput()
+	{
+		OrangeDudeIntro intro = null;
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 5, 0);
+			intro = Part<OrangeDudeIntro>("Intro", null);
+			intro.gameObject.SetActive(false);
+			intro.orangeDude = Critter(-3, 4f, d => d.waitOnStart = true);
+			intro.enemyDude = Critter(-9, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
+			intro.secondPosition = Part<Transform>("Second", null, -3, 2);
+			intro.inputLockDelay = 1f;
+			intro.gameObject.SetActive(true);
+		});
+		WalkyDude orange = intro.orangeDude;
+		Assert.False(orange.body.simulated);
+		Assert.False(orange.meshRenderer.enabled);
+		Assert.False(gc.enableInputOnStartup);
+		string seen = Run(orange, 6f);
+		Assert.StartsWith("LevelStartR>FallR>WalkR", seen);
+		Assert.True(orange.meshRenderer.enabled);
+		Assert.Equal(-3f, gc.cameraController.xform.position.x, 2);
+		Assert.Same(intro.enemyDude.walkState, intro.enemyDude.currentState);
+		Assert.True(gc.inputSystem.inputEnabled);
+		Assert.False(gc.tutorialRunning);
+		Assert.True(gc.HasLevelStarted);
+	}
+
+	[Fact]
+	public void P11_RedDudeIntroOnRetryPlacesDudesAndStartsThem()
+	{
+		RedDudeIntro intro = null;
+		GameController first = LoadLevel(g =>
+		{
+			Block(-10, -1, 5, 0);
+			intro = Part<RedDudeIntro>("Intro", null);
+			intro.gameObject.SetActive(false);
+			intro.redDude = Critter(-3, 0.5f, d => { d.waitOnStart = true; d.initiallyRight = false; });
+			intro.blueDudes = new[] { Critter(-6, 0.5f, d => d.waitOnStart = true), Critter(-7, 0.5f, d => d.waitOnStart = true) };
+			intro.enemyDudes = new[] { Critter(2, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; }) };
+			intro.redDudeRestartPos = Part<Transform>("Restart", null, -8, 0.5f);
+			intro.firstPanTarg = intro.secondPosition = intro.redDudeRestartPos;
+			intro.gameObject.SetActive(true);
+		});
+		first.RestartSequence();
+		EngineHost.RunSeconds(3.2f);
+		GameController gc = GameController.instance;
+		Assert.NotSame(first, gc);
+		Assert.True(gc.IsRetry);
+		Assert.True(gc.enableInputOnStartup);
+		Assert.Equal(new Vector3(-3, 0.5f, 0), intro.blueDudes[0].xform.position);
+		Assert.Equal(new Vector3(-5, 0.5f, 0), intro.blueDudes[1].xform.position);
+		Assert.False(intro.enemyDudes[0].gameObject.activeSelf);
+		Assert.Same(intro.redDude.levelStartState, intro.redDude.currentState);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(WalkyDude.Direction.Right, intro.redDude.direction);
+		Assert.All(new[] { intro.redDude, intro.blueDudes[0], intro.blueDudes[1] }, d => Assert.Same(d.walkState, d.currentState));
+		Assert.False(gc.tutorialRunning);
+		EngineHost.RunSeconds(2f);
+		Assert.True(gc.HasLevelStarted);
+		Assert.True(gc.inputSystem.inputEnabled);
+	}
+
+	[Fact]
 	public void P9_CrittersReachShipAndLevelIsWon()
 	{
 		GameController gc = LoadLevel(g =>
 		{
 			Block(-10, -1, 12, 0);
-			Critter(3, 0.5f, d => d.waitOnStart = true);
-			Critter(4.5f, 0.5f, d => d.waitOnStart = true);
+			Critter(-3, 0.5f, d => d.waitOnStart = true);
+			Critter(4, 0.5f, d => d.waitOnStart = true);
 		});
 		Spaceship ship = gc.spaceship;
 		Assert.Equal(2, gc.numCritters);
-		EngineHost.RunSeconds(5f);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(1, gc.numCrittersHome);
+		Assert.False(gc.winning);
+		Assert.False(GameModel.instance.HasCompletedLevel("1-1"));
+		EngineHost.RunSeconds(3f);
 		Assert.Equal(2, gc.numCrittersHome);
 		Assert.Equal(2, ship.shipDudes.Count);
+		Assert.Same(ship.critterQuarters, ship.shipDudes[0].transform.parent);
 		Assert.True(gc.winning);
 		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
 		EngineHost.RunSeconds(15f);
 		Assert.Equal("LevelSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		// The progress was written on leaving the level: a fresh start reads it back.
+		typeof(GameModel).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(UserProfile).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
 	}
 
 	[Fact]
@@ -327,8 +419,7 @@ public class CritterTests : EngineTest
 		{
 			Block(-10, -1, 12, 0);
 			Critter(-3, 0.5f, d => d.waitOnStart = true);
-			DeathArea pit = Part<DeathArea>("Lava", null, 0, 0);
-			pit.subAreas.Add(new BaseArea.SubArea { xform = pit.transform, parent = pit, points = { new Vector2(-0.5f, 0), new Vector2(-0.5f, 0.2f), new Vector2(0.5f, 0.2f), new Vector2(0.5f, 0) } });
+			Area<DeathArea>(0, 0, 0.5f, 0.2f);
 		});
 		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
 		EngineHost.RunSeconds(4f);
@@ -339,34 +430,131 @@ public class CritterTests : EngineTest
 		Assert.True(GameController.instance.IsRetry);
 	}
 
-	[Fact]
-	public void P8_CritterWalksAlongGround()
+	// Crushed under terrain, left inside terrain, or chomped by an enemy: the critter dies and the level is lost.
+	[Theory]
+	[InlineData("squish")]
+	[InlineData("terrain")]
+	[InlineData("enemy")]
+	public void P10_CritterCrushedBuriedOrChompedDies(string kind)
 	{
-		Ground(0, -0.5f, 20, 1);
-		WalkyDude dude = Critter(-5, 0.6f);
-		EngineHost.RunSeconds(2f);
-		log.WriteLine($"{dude.xform.position} {dude.currentState} ground={dude.isOnGround} v={dude.body.velocity}");
-		Assert.Same(dude.walkState, dude.currentState);
-		Assert.True(dude.isOnGround);
-		Assert.InRange(dude.xform.position.x, -3f, 5f);
-		Assert.InRange(dude.xform.position.y, 0.45f, 0.55f);
+		WalkyDude enemy = null;
+		SplittableMesh press = null;
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			if (kind == "squish") press = Block(-4, 1.1f, -1, 3);
+			if (kind == "terrain") Block(-4, -1, -1, 3);
+			if (kind == "enemy") enemy = Critter(0, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
+			Critter(-2.5f, 0.5f, d => d.waitOnStart = true);
+		});
+		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
+		float deathScale = 0;
+		// Terrain pressing down on the critter, as a shifted half would.
+		Run(dude, 2.5f, () =>
+		{
+			if (press != null && press.transform.position.y > -0.7f) press.transform.position += new Vector3(0, -0.01f, 0);
+			if (dude.isDead && deathScale == 0) deathScale = dude.transform.localScale.y;
+		});
+		Assert.True(dude.isDead);
+		if (kind == "squish") Assert.InRange(deathScale, 0.01f, 0.7f);
+		Assert.True(gc.losing);
+		if (enemy != null) Assert.False(enemy.isDead);
+		EngineHost.RunSeconds(3f);
+		Assert.True(dude == null);
 	}
 
-	[Theory]
-	[InlineData(0)] [InlineData(1)] [InlineData(2)] [InlineData(3)] [InlineData(4)] [InlineData(5)] [InlineData(6)] [InlineData(7)]
-	public void Explore(int k)
+	// A critter that kills enemies eats one it meets, and the level goes on.
+	[Fact]
+	public void P10_KillerCritterEatsEnemy()
 	{
+		WalkyDude enemy = null;
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			enemy = Critter(0, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
+			Critter(-2.5f, 0.5f, d => { d.waitOnStart = true; d.killsEnemies = true; });
+		});
+		WalkyDude killer = ObjectRegistry.friendlyCritters[0];
+		Assert.Equal("LevelStartR>WalkR>AttackR>WalkR", Run(killer, 4f));
+		Assert.True(enemy.isDead);
+		Assert.False(killer.isDead);
+		Assert.False(gc.losing);
+	}
+
+	[Fact]
+	public void P8_CritterWalksHopsUpStepAndTurnsAtWall()
+	{
+		Level(false);
 		Block(-10, -1, 0, 0);
-		WalkyDude dude = null;
-		if (k == 0) { Block(1, -1, 10, 0); dude = Critter(-5, 0.6f); }
-		if (k == 1) { Block(-2, -1, 0, 2); dude = Critter(-5, 0.6f, d => d.jumpOffEdges = true); }
-		if (k == 2) { Block(-12, -3, 10, -2); dude = Critter(-5, 0.6f, d => { d.canHopGaps = false; d.jumpOffEdges = true; }); }
-		if (k == 3) { dude = Critter(-5, 0.6f); dude.canEdgeBalance = true; }
-		if (k == 4) { Block(-6, -1, -4f, 0.4f); dude = Critter(-8, 0.6f); }
-		if (k == 6) { Block(-6, -1, -4f, 0.4f); config.hopForce = Vector2.zero; dude = Critter(-8, 0.6f); }
-		if (k == 7) { Block(-6, -1, -4f, 0.4f); dude = Critter(-8, 0.6f, d => d.speed = 0.1f); }
-		if (k == 5) { Block(-4, -1, -3.5f, 3); Block(-6.5f, -1, -6, 3); dude = Critter(-5, 0.6f); }
-		log.WriteLine(Run(dude, 12));
-		log.WriteLine($"{dude.xform.position} {dude.currentState} ground={dude.isOnGround} v={dude.body.velocity}");
+		Block(0, -1, 1, 3);
+		Block(-6, -1, -4, 0.4f);
+		WalkyDude dude = Critter(-8, 0.5f);
+		float farthest = float.MinValue;
+		Assert.Equal("WalkR>WalkL", Run(dude, 5f, () => farthest = Mathf.Max(farthest, dude.xform.position.x)));
+		Assert.InRange(farthest, -1.6f, -0.5f);
+		Assert.True(dude.body.velocity.x < -1f);
+	}
+
+	// At the end of its ground a critter hops a gap, jumps and falls, teeters, swims, or turns, as its kind allows.
+	[Theory]
+	[InlineData("turn", "WalkR>WalkL")]
+	[InlineData("gap", "WalkR>GapHopR>WalkR")]
+	[InlineData("jump", "WalkR>JumpR>FallR>WalkR")]
+	[InlineData("balance", "WalkR>EdgeBalanceR>WalkL")]
+	[InlineData("water", "WalkR>GapHopR>WalkR")]
+	public void P8_AtAnEdgeCritterActsAsItsKindAllows(string kind, string expected)
+	{
+		Level(false);
+		Block(-10, -1, 0, 0);
+		if (kind == "gap") Block(1, -1, 10, 0);
+		if (kind == "jump") Block(-12, -3, 10, -2);
+		if (kind == "water")
+		{
+			Block(0, -5, 10, -4);
+			WaterArea water = Area<WaterArea>(5, -4, 5, 3.5f);
+			water.force = new Vector2(0, 15f);
+			water.splashEffect = EngineHost.Asset(() => new GameObject("Splash"));
+		}
+		WalkyDude dude = Critter(-5, 0.5f, d =>
+		{
+			d.canHopGaps = kind != "jump";
+			d.jumpOffEdges = kind == "jump";
+			d.canEdgeBalance = kind == "balance";
+			d.swimAnimName = "swim";
+		});
+		float landScale = 0;
+		string seen = Run(dude, 5f, () => { if (dude.brent.AnimationName == "land") landScale = dude.brent.state.GetCurrent(0).TimeScale; });
+		// A turn at an edge on a frame without a physics step still reads the old dropoff count,
+		// so the critter may hop forward onto its own ground (CritterWalkState, first commit).
+		if (kind == "turn") Assert.StartsWith(expected, seen); else Assert.Equal(expected, seen);
+		if (kind == "turn") Assert.InRange(dude.xform.position.x, -9.5f, -0.2f);
+		if (kind == "gap") Assert.InRange(dude.xform.position.x, 2f, 9f);
+		if (kind == "jump") Assert.Equal(-1.5f, dude.xform.position.y, 1);
+		// The harder the landing, the faster the landing animation plays.
+		if (kind == "jump") Assert.InRange(landScale, 1.1f, 1.5f);
+		if (kind == "balance") Assert.InRange(dude.xform.position.x, -4f, -1f);
+		if (kind == "water")
+		{
+			Assert.True(dude.isInWater);
+			Assert.Equal(config.waterLinearDrag, dude.body.drag);
+			Assert.Equal("swim", dude.brent.AnimationName);
+			Assert.InRange(dude.xform.position.x, 1f, 9.5f);
+		}
+	}
+
+	// A critter boxed in by walls waits in the stuck state and walks on once a side opens.
+	[Fact]
+	public void P8_BoxedInCritterGetsStuckUntilPathClears()
+	{
+		Level(false);
+		Block(-10, -1, 0, 0);
+		SplittableMesh right = Block(-4, -1, -3.5f, 3);
+		Block(-6.5f, -1, -6, 3);
+		WalkyDude dude = Critter(-5, 0.5f);
+		Assert.Equal("WalkR>StuckR", Run(dude, 2f));
+		Assert.InRange(dude.xform.position.x, -5.1f, -4.9f);
+		UnityEngine.Object.Destroy(right.gameObject);
+		Assert.Equal("StuckR>WalkR", Run(dude, 2f));
+		Assert.True(dude.xform.position.x > -3f);
 	}
 }

@@ -36,6 +36,9 @@ public class ScreenTests : EngineTest
 		Analytics.gua = new GoogleUniversalAnalytics();
 		AndroidJavaObject.calls.Clear();
 		GameController.applicationPauseHack = -1f;
+		SplittableMesh.meshList.Clear();
+		SplittableMesh.dynamicMeshList.Clear();
+		ObjectRegistry.Cleanup();
 	}
 
 	// Quits and starts the game again on the same data folder.
@@ -307,6 +310,124 @@ public class ScreenTests : EngineTest
 		return gc;
 	}
 
+	static GameObject Piece(bool physics)
+	{
+		return EngineHost.Asset(() => {
+			SplitMesh m = Child<SplitMesh>(null, "piece");
+			m.gameObject = m.GetComponent<Transform>().gameObject;
+			m.xform = m.transform;
+			m.meshFilter = m.gameObject.AddComponent<MeshFilter>();
+			m.meshRenderer = m.gameObject.AddComponent<MeshRenderer>();
+			if (physics) (m.edgeCollider = m.gameObject.AddComponent<EdgeCollider2D>()).enabled = false;
+			m.splittableMesh = m.gameObject.AddComponent<SplittableMesh>();
+			return m.gameObject;
+		});
+	}
+
+	static TornEdgeGeometry2 Tear(Transform parent)
+	{
+		TornEdgeGeometry2 e = Child<MeshRenderer>(parent, "tear").gameObject.AddComponent<TornEdgeGeometry2>();
+		e.texSize = Vector2.one;
+		e.dimensions = new Vector2(0.2f, 60f);
+		return e;
+	}
+
+	static ObjectPool Pool(Transform parent, GameObject prefab)
+	{
+		ObjectPool pool = Child<ObjectPool>(parent, "pool");
+		pool.prefab = prefab;
+		return pool;
+	}
+
+	// A game controller with working split, shift, input and camera systems, as the title scene holds them.
+	static GameController SplitSystems(GameObject root)
+	{
+		GameController gc = root.AddComponent<GameController>();
+		gc.isTitle = true;
+		gc.gameCamera = gc.uiCamera = Child<Camera>(root.transform, "camera");
+		gc.gameCamera.transform.position = new Vector3(0f, 0f, -15f);
+		gc.cameraController = gc.gameCamera.gameObject.AddComponent<CameraController>();
+		gc.cameraController.cam = gc.gameCamera;
+		(gc.cameraController.shaker = gc.gameCamera.gameObject.AddComponent<Shaker>())._transform = gc.gameCamera.transform;
+		SplitManager sm = gc.splitManager = root.AddComponent<SplitManager>();
+		sm.splitter = root.AddComponent<Splitter>();
+		sm.splitter.cutter = root.AddComponent<Cutter>();
+		sm.splitter.cutter.meshPool = Pool(root.transform, Piece(false));
+		sm.splitter.cutter.physicsMeshPool = Pool(root.transform, Piece(true));
+		sm.splitter.worldCamera = gc.gameCamera;
+		sm.splitter.splitLineObjectPool = Pool(root.transform, EngineHost.Asset(() => {
+			SplitLineVisuals v = Child<SplitLineVisuals>(null, "line");
+			v.sprite = v.gameObject.AddComponent<tk2dSprite>();
+			v.tornEdgeGeometry = Tear(v.transform);
+			v.tornEdgeShading = Tear(v.transform);
+			Transform container = Child<Transform>(v, "container");
+			SplitLineHandle h = v.rightHandle = Child<SplitLineHandle>(container, "handle");
+			h.container = container;
+			h.sprite = h.gameObject.AddComponent<tk2dSprite>();
+			h.collider = h.gameObject.AddComponent<BoxCollider>();
+			h.uiItem = h.gameObject.AddComponent<tk2dUIItem>();
+			h.shaker = h.gameObject.AddComponent<Shaker>();
+			return v.gameObject;
+		}));
+		(sm.animator = root.AddComponent<SplitAnimator>()).splitManager = sm;
+		sm.previewer = root.AddComponent<SplitPreviewer>();
+		sm.previewer.splitManager = sm;
+		sm.previewer.previewLine = Child<MeshRenderer>(root.transform, "preview").gameObject.AddComponent<TornEdgeGeometry>();
+		sm.previewer.previewLine.texSize = Vector2.one;
+		sm.previewer.splitAnimationLine = Child<tk2dSlicedSprite>(root.transform, "swipe");
+		(sm.dynamicSplitter = root.AddComponent<DynamicSplitter>()).splitter = sm.splitter;
+		ShiftInputManager shift = sm.input = root.AddComponent<ShiftInputManager>();
+		shift.inputCamera = gc.gameCamera;
+		shift.splitManager = sm;
+		shift.camController = gc.cameraController;
+		shift.undoButton = Child<UndoButton>(root.transform, "undo");
+		shift.undoButton.splitManager = sm;
+		shift.undoButton.sprite = shift.undoButton.gameObject.AddComponent<tk2dSprite>();
+		foreach (string f in new[] { "pressTween", "releaseTween", "showTween", "hideTween", "highlightTween" })
+			typeof(UndoButton).GetField(f).SetValue(shift.undoButton, new TweenData { target = shift.undoButton.gameObject, type = TweenData.TweenType.scale, vectorTarget = Vector3.one, duration = 0.1f });
+		InputSystem input = gc.inputSystem = root.AddComponent<InputSystem>();
+		input.worldCamera = input.uiCamera = gc.gameCamera;
+		input.splitManager = sm;
+		input.cameraController = gc.cameraController;
+		input.touchOneVisuals = Child<TouchVisuals>(root.transform, "touch1");
+		input.touchTwoVisuals = Child<TouchVisuals>(root.transform, "touch2");
+		input.touchOneVisuals.sprite = input.touchOneVisuals.gameObject.AddComponent<tk2dSprite>();
+		input.touchTwoVisuals.sprite = input.touchTwoVisuals.gameObject.AddComponent<tk2dSprite>();
+		return gc;
+	}
+
+	// The swipe title: its game systems, the splittable "swipe" text, the white fade and the level select loaded behind it.
+	static SplitTitleInputController BuildSwipeTitle()
+	{
+		GameObject root = new GameObject("Title");
+		root.SetActive(false);
+		TitleController t = root.AddComponent<TitleController>();
+		t.gameController = SplitSystems(root);
+		SplitTitleInputController s = root.AddComponent<SplitTitleInputController>();
+		s.title = t;
+		s.sceneAudio = root.AddComponent<SceneAudio>();
+		s.sceneAudio.settings = ScriptableObject.CreateInstance<AudioFaderSettings>();
+		s.sceneAudio.activateOnStartup = false;
+		s.audioListener = t.gameController.gameCamera.gameObject.AddComponent<AudioListener>();
+		s.whiteFader = Child<tk2dSprite>(root.transform, "white");
+		s.maskTop = s.maskBottom = Child<Transform>(root.transform, "mask").gameObject;
+		s.swipeTextStart = "Swipe to Start";
+		s.swipeTextContinue = "Swipe to Continue";
+		s.swipeText = Child<tk2dTextMesh>(root.transform, "swipeText");
+		Mesh quad = new Mesh { vertices = new[] { new Vector3(-3f, -1f), new Vector3(3f, -1f), new Vector3(3f, 1f), new Vector3(-3f, 1f) }, triangles = new[] { 0, 2, 1, 0, 3, 2 },
+			uv = new[] { Vector2.zero, Vector2.right, Vector2.one, Vector2.up }, colors = new[] { Color.white, Color.white, Color.white, Color.white } };
+		s.swipeText.GetComponent<MeshFilter>().sharedMesh = quad;
+		SplittableMesh text = s.swipeText.gameObject.AddComponent<SplittableMesh>();
+		s.swipeTextAnim = s.swipeText.gameObject.AddComponent<SwipeTextAnimation>();
+		s.swipeTextAnim.text = s.swipeText;
+		s.swipeTextAnim.splittableMesh = text;
+		t.circleFader = Child<CircleFader>(root.transform, "circle");
+		t.playButton = t.playButtonDesktop = Child<tk2dTextMesh>(root.transform, "play");
+		t.cutOne = t.cutTwo = t.cutThree = t.cutFour = t.cutFive = t.cutSix = root.transform;
+		root.SetActive(true);
+		return s;
+	}
+
 	// The title scene with the smallest objects: its cut markers are off, so Play skips the cuts.
 	static TitleController BuildTitle()
 	{
@@ -421,6 +542,10 @@ public class ScreenTests : EngineTest
 		Assert.Equal(100.0, Convert.ToDouble(achievements["GPGS_ACHIEVEMENT_ID_PLANET_ONE"]));
 		Assert.Equal(50.0, Convert.ToDouble(achievements["GPGS_ACHIEVEMENT_ID_PLANET_LAVA"]));
 		Assert.False(achievements.ContainsKey("GPGS_ACHIEVEMENT_ID_CREDITS_GAME"));
+		GameModel.instance.CompleteLevel("d", false);
+		achievements = (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(dataPath, "playgames.json"))))["achievements"];
+		Assert.Equal(100.0, Convert.ToDouble(achievements["GPGS_ACHIEVEMENT_ID_CREDITS_GAME"]));
+		Assert.Equal(100.0, Convert.ToDouble(achievements["GPGS_ACHIEVEMENT_ID_PLANET_LAVA"]));
 	}
 
 	[Fact]
@@ -641,6 +766,40 @@ public class ScreenTests : EngineTest
 	}
 
 	[Fact]
+	public void S2_SwipeSplitsTheTitleOpenOntoTheLevelSelect()
+	{
+		MakeGlobals();
+		EngineHost.RegisterScene(Scenes.TITLE, () => BuildSwipeTitle());
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		SceneManager.LoadScene(Scenes.TITLE);
+		EngineHost.RunSeconds(1f);
+		SplitTitleInputController title = UnityEngine.Object.FindObjectOfType<SplitTitleInputController>();
+		Assert.Equal("Swipe to Start".Localize(), title.swipeText.text);
+		LevelSelectController ls = LevelSelectController.instance;
+		Assert.False(ls.cameraController.cam.enabled);
+		Assert.False(LevelSelectController.readyToStart);
+		Assert.True(Social.localUser.authenticated);
+
+		Camera cam = title.title.gameController.gameCamera;
+		for (int i = 0; i <= 6; i++)
+		{
+			Vector3 p = cam.WorldToScreenPoint(new Vector3(-6f + 2f * i, 0.2f * i, 0f));
+			EngineHost.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches();
+		Assert.Equal(1, title.title.gameController.splitManager.NumSplits);
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(LevelSelectController.readyToStart);
+		Assert.True(ls.cameraController.cam.enabled);
+		EngineHost.RunSeconds(4f);
+		Assert.False(title);
+		Assert.True(ls);
+		Assert.Equal(LevelMarker.Status.Unlocked, ls.firstLevel.status);
+		Assert.True(ls.cameraController.enabled);
+	}
+
+	[Fact]
 	public void S3_ProgressionDrawsTheLinkUnlocksTheNextLevelAndItsMarkerPlaysIt()
 	{
 		MakeGlobals();
@@ -677,12 +836,13 @@ public class ScreenTests : EngineTest
 	{
 		MakeGlobals();
 		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		EngineHost.RegisterScene(Scenes.CREDITS, () => Make<CreditsController>().creditsDuration = 1f);
 		foreach (string id in new[] { "a", "b", "c", "d" }) GameModel.instance.CompleteLevel(id, false);
 		GameModel.instance.ForceSave();
-		LevelSelectController.LoadToFurthestLevel();
-		EngineHost.RunFrames(2);
-		LevelSelectPlanet nine = MarkerOf("x") == null ? null : MarkerOf("x").planet;
-		Assert.Null(nine);
+		CreditsController.Load(true);
+		EngineHost.RunSeconds(1.2f);
+		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
+		Assert.Null(MarkerOf("x"));
 		EngineHost.RunSeconds(10f);
 		Assert.True(GameModel.instance.HasUnlockedBonusLevels);
 		Assert.True(GameModel.instance.IsBonusPlanetRevealed(9));
@@ -811,6 +971,29 @@ public class ScreenTests : EngineTest
 		Assert.False(GameModel.instance.HasCompletedLevel("d"));
 		Assert.Equal(0, CloudSaveUtil.numMerges);
 		Assert.Contains("exception MergeErrorOutdated False", Analytics.gua.hits);
+		iCloudUtility.Init();
+		Assert.Null(iCloudUtility.GetString());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<iCloudUtility>());
+	}
+
+	[Fact]
+	public void Mute_IsKeptAcrossARestartAndSceneFadesLeaveMutedMusicAlone()
+	{
+		MakeGlobals();
+		GameModel.instance.MuteMusic = true;
+		GameModel.instance.ForceSave();
+		Restart();
+		EngineHost.RegisterScene(Scenes.TITLE, () => BuildTitle().gameObject.AddComponent<SceneAudio>().settings = ScriptableObject.CreateInstance<AudioFaderSettings>());
+		SceneManager.LoadScene(Scenes.TITLE);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(0f, TatGroupFader.Instance.MusicVolume, 3);
+		Assert.Equal(1f, TatGroupFader.Instance.SFXVolume, 3);
+		SceneAudio.instance.FadeOut(true);
+		EngineHost.RunSeconds(1.2f);
+		SceneAudio.instance.FadeIn();
+		EngineHost.RunSeconds(1.2f);
+		Assert.Equal(0f, TatGroupFader.Instance.MusicVolume, 3);
+		Assert.Equal(1f, TatGroupFader.Instance.SFXVolume, 3);
 	}
 
 	[Fact]

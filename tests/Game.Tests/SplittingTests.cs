@@ -137,7 +137,7 @@ public class SplittingTests : EngineTest
 		{
 			GameObject go = new GameObject("Globals");
 			L.globals = go.AddComponent<Globals>();
-			L.globals._audioLibrary = go.AddComponent<AudioLibrary>();
+			L.globals._audioLibrary = Sounds(go.AddComponent<AudioLibrary>());
 			L.globals._tatManagerPrefab = tatPrefab;
 			L.globals.splitTangentOffset = 0f;
 			tune?.Invoke(L.globals);
@@ -195,6 +195,7 @@ public class SplittingTests : EngineTest
 		L.input.worldCamera = L.cam; L.input.splitManager = L.sm; L.input.cameraController = L.camCtl; L.input.uiCamera = L.cam;
 		L.input.touchOneVisuals = Marker("TouchOne"); L.input.touchTwoVisuals = Marker("TouchTwo");
 		roots.Add(L.input.touchOneVisuals.gameObject); roots.Add(L.input.touchTwoVisuals.gameObject);
+		L.gc.colliderQuerySystem = root.AddComponent<ColliderQuerySystem>();
 		L.gc.cameraController = L.camCtl; L.gc.inputSystem = L.input; L.gc.splitManager = L.sm; L.gc.gameCamera = L.cam; L.gc.uiCamera = L.cam;
 
 		if (shape != null)
@@ -271,6 +272,81 @@ public class SplittingTests : EngineTest
 		EngineHost.SetTouches(T(Scr(L, at), TouchPhase.Ended));
 		EngineHost.Frame();
 	}
+
+	// A sound library as the game's assets fill it: every sound set, each with one clip.
+	static T Sounds<T>(T library)
+	{
+		foreach (FieldInfo f in library.GetType().GetFields())
+			if (f.FieldType == typeof(TatSoundObject) || f.FieldType == typeof(TatSound))
+			{
+				TatSound sound = ScriptableObject.CreateInstance<TatSound>();
+				sound.Items.Add(new TatSound.Item { clip = AudioClip.Create(f.Name, 4410, 1, 44100, false) });
+				f.SetValue(library, sound);
+			}
+		return library;
+	}
+
+	// Ground a critter walks on: a static collider on the World layer.
+	static void Ground(float x0, float x1, float top)
+	{
+		GameObject go = new GameObject("Ground") { layer = Layers.WORLD_INT };
+		go.transform.position = new Vector3((x0 + x1) * 0.5f, top - 0.5f);
+		go.AddComponent<BoxCollider2D>().size = new Vector2(x1 - x0, 1f);
+	}
+
+	// A critter as its prefab holds it: body, circle, Spine skeleton child; it sets off when the level starts.
+	static WalkyDude Critter(Vector2 at)
+	{
+		WalkyDudeConfig config = EngineHost.Asset(() => new GameObject("DudeConfig").AddComponent<WalkyDudeConfig>());
+		config.layerMask = 1 << Layers.WORLD_INT; config.radius = 0.5f; config.groundDistance = 0.7f; config.wallDistance = 1f;
+		GameObject go = Off("Critter");
+		go.layer = Layers.CRITTER_INT;
+		go.transform.position = at;
+		WalkyDude dude = Add<WalkyDude>(go, d =>
+		{
+			d.config = config; d.soundConfig = Sounds(ScriptableObject.CreateInstance<WalkyDudeAudioLibrary>());
+			d.body = Add<Rigidbody2D>(go, b => b.constraints = RigidbodyConstraints2D.FreezeRotation);
+			Add<CircleCollider2D>(go, c => c.radius = 0.5f);
+			d.worldObject = go.AddComponent<WorldObject>();
+			GameObject skin = new GameObject("brent");
+			skin.transform.parent = go.transform;
+			d.brent = skin.AddComponent<Spine.Unity.SkeletonAnimation>();
+			d.meshRenderer = skin.GetComponent<MeshRenderer>();
+			d.shippyDude = Add<ShippyDude>(skin, s => { s.spineAnim = d.brent; s.enabled = false; });
+			d.speed = 0.5f; d.maxSpeed = 2f;
+		});
+		go.SetActive(true);
+		return dude;
+	}
+
+	// The level's camera start marker, critter tracker and recentre button, as a level scene holds them.
+	static CritterTracker Tracker(Level L, Action<CritterTracker> set)
+	{
+		Add<CameraStart>(new GameObject("CameraStart"));
+		GameObject b = Off("CameraButton");
+		L.gc.cameraButton = b.AddComponent<CameraButton>();
+		Add<tk2dUIItem>(b, i => { i.sendMessageTarget = b; i.SendMessageOnClickMethodName = "OnClick"; });
+		GameObject go = Off("CritterTracker");
+		CritterTracker t = Add<CritterTracker>(go, c => { c.settings = ScriptableObject.CreateInstance<CritterTrackerSettings>(); set(c); });
+		go.SetActive(true);
+		return t;
+	}
+
+	// A turret aiming along +x; a Switchable keeps its beam off until switched on.
+	static BeamTurret Turret(Vector2 at, bool switched = false)
+	{
+		GameObject go = Off("Turret");
+		go.transform.position = at;
+		Transform aimer = new GameObject("Aimer").transform;
+		aimer.SetParent(go.transform, false);
+		aimer.localRotation = Quaternion.AngleAxis(-90, Vector3.forward);
+		if (switched) go.AddComponent<Switchable>();
+		BeamTurret t = Add<BeamTurret>(go, b => { b.aimer = aimer; b.range = 60; b.beamMesh = go.AddComponent<MeshFilter>(); b.raycastLayerMask = 1 << Layers.WORLD_INT; });
+		go.SetActive(true);
+		return t;
+	}
+
+	static float ViewX(Level L, Vector3 world) { return L.cam.WorldToViewportPoint(world).x; }
 
 	static readonly Vector2 CutA = new Vector2(-1, -6), CutB = new Vector2(1, 6);
 
@@ -464,6 +540,82 @@ public class SplittingTests : EngineTest
 		Rect view = L.camCtl.ScreenRect;
 		Assert.Equal(40f, view.xMax, 2);
 		Assert.Equal(20f, view.yMax, 2);
+	}
+
+	[Fact]
+	public void P7_CameraFollowsACritterUntilThePlayerPansAwayThenTheButtonRecentres()
+	{
+		Level L = Build(null);
+		Ground(-10, 80, 0);
+		WalkyDude dude = Critter(new Vector2(-2, 0.5f));
+		CritterTracker tracker = Tracker(L, t => { t.trackX = true; t.hasSafeZoneX = true; t.safeZoneXStart = 0.3f; t.safeZoneXEnd = 0.7f; });
+		EngineHost.RunSeconds(1.2f);
+		Assert.Equal(4f, tracker.cameraOffsetX, 2);
+		EngineHost.RunSeconds(4f);
+		// The critter walked right; the camera kept it, with the offset taken at the start, inside the safe zone.
+		Assert.InRange(dude.xform.position.x, 5f, 12f);
+		Assert.True(L.cam.transform.position.x > dude.xform.position.x - 4f, "camera follows: " + L.cam.transform.position.x);
+		Assert.InRange(ViewX(L, dude.xform.position), 0.5f, 0.7f);
+
+		// Two fingers drag the view back to the left: the tracker gives the camera up and shows the button.
+		Vector3 a = new Vector3(800, 500), b = new Vector3(1100, 500);
+		EngineHost.SetTouches(T(a, TouchPhase.Began, 0), T(b, TouchPhase.Began, 1));
+		EngineHost.Frame();
+		for (int i = 1; i <= 8; i++)
+		{
+			EngineHost.SetTouches(T(a + new Vector3(60 * i, 0), TouchPhase.Moved, 0), T(b + new Vector3(60 * i, 0), TouchPhase.Moved, 1));
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches(T(a + new Vector3(480, 0), TouchPhase.Ended, 0), T(b + new Vector3(480, 0), TouchPhase.Ended, 1));
+		EngineHost.Frame();
+		Assert.True(L.gc.disableCritterTracker);
+		Assert.True(L.gc.cameraButton.gameObject.activeSelf);
+		EngineHost.RunSeconds(1f);
+		float left = L.cam.transform.position.x;
+		Assert.Equal(1f, L.gc.cameraButton.transform.localScale.x, 2);
+		EngineHost.RunSeconds(2f);
+		Assert.Equal(left, L.cam.transform.position.x, 3);
+		Assert.True(ViewX(L, dude.xform.position) > 0.75f);
+
+		// The recentre button hands the camera back: it catches up with the critter.
+		L.gc.cameraButton.GetComponent<tk2dUIItem>().SimulateClick();
+		Assert.False(L.gc.disableCritterTracker);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(0f, L.gc.cameraButton.transform.localScale.x, 2);
+		Assert.InRange(ViewX(L, dude.xform.position), 0.5f, 0.7f);
+		Assert.Same(dude.walkState, dude.currentState);
+	}
+
+	[Fact]
+	public void P7_TrackerZoomsToFitTurretsAndBeamEnds()
+	{
+		Screen.SetResolution(960, 640, true);
+		Level L = Build(null);
+		GameObject helper = Off("FoVHelper");
+		Add<CameraFoVHelper>(helper, f => f.camController = L.camCtl);
+		helper.SetActive(true);
+		Assert.Equal(65f, L.camCtl.minFoV);
+		Assert.Equal(65f, L.cam.fieldOfView);
+		GameObject wall = new GameObject("Wall") { layer = Layers.WORLD_INT };
+		wall.transform.position = new Vector3(20.5f, 0);
+		wall.AddComponent<BoxCollider2D>().size = new Vector2(1, 20);
+		BeamTurret off = Turret(new Vector2(-10, 0), true), on = Turret(new Vector2(-10, -2));
+		Tracker(L, t => { t.trackX = true; t.trackLaserEndpoints = true; t.zoomToFit = true; t.autoCenterX = true; t.grabOffsetXOnStart = false;
+			t.zoomSafeZoneXStart = t.zoomSafeZoneYStart = 0.1f; t.zoomSafeZoneXEnd = t.zoomSafeZoneYEnd = 0.9f; t.zoomOutSpeed = 5f; });
+		EngineHost.RunSeconds(8f);
+		Assert.Equal(20f, on.endpoint.x, 1);
+		Assert.False(off.beamActive);
+		// The idle turret and the beam's far end both fit inside the zoom safe zone, the view centred between them.
+		Rect view = L.camCtl.ScreenRect;
+		Assert.InRange(L.camCtl.targetFoV, 75f, 85f);
+		Assert.Equal(30f, view.width * 0.8f, 0);
+		Assert.Equal(5f, L.cam.transform.position.x, 0);
+
+		off.GetComponent<Switchable>().SwitchOn();
+		EngineHost.RunSeconds(6f);
+		Assert.True(off.beamActive);
+		Assert.Equal(65f, L.camCtl.targetFoV, 1);
+		Assert.Equal(20f, L.cam.transform.position.x, 0);
 	}
 
 	[Fact]

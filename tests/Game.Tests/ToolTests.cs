@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -18,6 +19,9 @@ public class ToolTests : EngineTest
 		typeof(TatManager).GetField("setupComplete", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		TatPoolHostController._instance = null;
 		TatPoolHostController.hasSetup = false;
+		TatListener._instance = null;
+		TatListener.Transform = null;
+		SceneAudio.instance = null;
 		GameController.levelConfig = default;
 		AreaManager.Instance.areas.Clear();
 		SplittableMesh.meshList.Clear();
@@ -67,7 +71,7 @@ public class ToolTests : EngineTest
 		return globals;
 	}
 
-	// A pooled object pool's prefab: a split piece, or the split line with its torn edges and handle.
+	// An object pool whose prefab build makes: a split piece, or the split line with its torn edges and handle.
 	static ObjectPool Pool(Transform parent, Func<GameObject, Component> build)
 	{
 		GameObject prefab = EngineHost.Asset(() =>
@@ -137,6 +141,7 @@ public class ToolTests : EngineTest
 		gc.inputSystem = Add<InputSystem>(gcObj, i => { i.worldCamera = cam; i.splitManager = sm; i.cameraController = cc; i.uiCamera = cam; });
 		gc.cameraController = cc;
 		gc.gameCamera = cam;
+		gc.colliderQuerySystem = gcObj.AddComponent<ColliderQuerySystem>();
 		GameObject terrain = Child("Terrain", root.transform);
 		terrain.layer = Layers.WORLD_INT;
 		Vector2[] square = { new Vector2(-4f, -4f), new Vector2(4f, -4f), new Vector2(4f, 4f), new Vector2(-4f, 4f) };
@@ -310,6 +315,46 @@ public class ToolTests : EngineTest
 	}
 
 
+	// A critter as its prefab holds it, dropped between two walls on the level's terrain, so that it
+	// turns back and forth and then has no way out.
+	static void TrappedCritter(GameObject root)
+	{
+		foreach (float x in new[] { -1.5f, 1.5f })
+		{
+			GameObject wall = Child("Wall", root.transform);
+			wall.layer = Layers.WORLD_INT;
+			wall.transform.position = new Vector3(x, 5f, 0f);
+			wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+		}
+		WalkyDudeConfig config = EngineHost.Asset(() => new GameObject("DudeConfig").AddComponent<WalkyDudeConfig>());
+		config.layerMask = 1 << Layers.WORLD_INT;
+		config.radius = 0.5f;
+		config.groundDistance = 0.7f;
+		config.wallDistance = 1f;
+		config.extraWallDistance = 0.1f;
+		GameObject g = Child("Critter", root.transform);
+		g.layer = Layers.CRITTER_INT;
+		g.transform.position = new Vector3(0f, 4.6f, 0f);
+		Rigidbody2D body = Add<Rigidbody2D>(g, b => b.constraints = RigidbodyConstraints2D.FreezeRotation);
+		g.AddComponent<CircleCollider2D>().radius = 0.5f;
+		GameObject ship = Child("ShippyDude", g.transform);
+		ShippyDude shippy = Add<ShippyDude>(ship, d => d.enabled = false);
+		shippy.spineAnim = ship.AddComponent<SkeletonAnimation>();
+		Add<WalkyDude>(g, d =>
+		{
+			d.config = config;
+			d.soundConfig = ScriptableObject.CreateInstance<WalkyDudeAudioLibrary>();
+			d.body = body;
+			d.worldObject = g.AddComponent<WorldObject>();
+			d.brent = Child("brent", g.transform).AddComponent<SkeletonAnimation>();
+			d.meshRenderer = d.brent.GetComponent<MeshRenderer>();
+			d.shippyDude = shippy;
+			d.speed = 0.5f;
+			d.maxSpeed = 2f;
+			d.waitOnStart = false;
+		});
+	}
+
 	[Fact]
 	public void D2_AutoTestRunnerPassesAndFailsScenesInTurn()
 	{
@@ -320,6 +365,8 @@ public class ToolTests : EngineTest
 			config.passAfterSeconds = 0.5f;
 		}));
 		EngineHost.RegisterScene("T2", () => Level(root => root.AddComponent<TestConfig>().failAfterSeconds = 0.5f));
+		EngineHost.RegisterScene("Stuck", () => Level(root => { TrappedCritter(root); root.AddComponent<AssertCrittersGetStuck>(); }));
+		EngineHost.RegisterScene("NotStuck", () => Level(root => { TrappedCritter(root); root.AddComponent<AssertCrittersNotGetStuck>(); }));
 		GameObject runnerObj = Inactive("runner");
 		AutoTestRunner runner = runnerObj.AddComponent<AutoTestRunner>();
 		runner.scenes = new List<string> { "T1", "T2" };
@@ -342,6 +389,19 @@ public class ToolTests : EngineTest
 		EngineHost.Frame();
 		Assert.Equal("T1", SceneManager.GetActiveScene().name);
 		Assert.Equal(3f, Time.timeScale);
+
+		// A critter boxed in by walls goes to its stuck state: one scene passes on it, the other fails.
+		runner.scenes = new List<string> { "Stuck" };
+		runner.StartTests();
+		int passed = runner.testsPassed;
+		Until(() => runner.testsPassed > passed);
+		WalkyDude dude = ObjectRegistry.allCritters[0];
+		Assert.Same(dude.stuckState, dude.currentState);
+		Assert.Single(runner.failedTests);
+		runner.scenes = new List<string> { "NotStuck" };
+		runner.StartTests();
+		Until(() => runner.failedTests.Count > 1);
+		Assert.Equal("NotStuck", runner.failedTests[1]);
 	}
 
 
@@ -460,40 +520,49 @@ public class ToolTests : EngineTest
 	static float LineSegmentDistance(SplitData d, Vector2 p) => Mathf.Abs(Vector2.Dot(p - d.start, d.tangent));
 
 	[Fact]
-	public void D4_CheatPlanetUnlocksAndDemoGestureResets()
+	public void D4_CheatPlanetUnlocksOrClearsAndDemoGestureResets()
 	{
 		MakeGlobals(new LevelData { levelID = "a", index = 0 }, new LevelData { levelID = "b", index = 1 }, new LevelData { levelID = "x", index = -1 });
 		EngineHost.RegisterScene("LevelSelect", () => new GameObject("select"));
 		EngineHost.RegisterScene("Title", () => new GameObject("title"));
 		CheatPlanet cheat = Make<CheatPlanet>();
 		cheat.UnlockAllLevels();
-		Assert.True(GameModel.instance.HasCompletedLevel("a"));
-		Assert.True(GameModel.instance.HasCompletedLevel("b"));
-		Assert.False(GameModel.instance.HasCompletedLevel("x"));
 		EngineHost.Frame();
 		Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
 		Assert.Equal("a", typeof(LevelSelectController).GetField("entrySequenceTarget", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+		ReloadProgress();
+		Assert.True(GameModel.instance.HasCompletedLevel("a"));
+		Assert.True(GameModel.instance.HasCompletedLevel("b"));
+		Assert.False(GameModel.instance.HasCompletedLevel("x"));
+		Make<CheatPlanet>().ClearProgress();
+		EngineHost.Frame();
+		Assert.Equal("Title", SceneManager.GetActiveScene().name);
+		ReloadProgress();
+		Assert.False(GameModel.instance.HasCompletedLevel("a"));
 
+		GameModel.instance.CompleteLevel("b", false);
 		DemoUtil demo = Make<DemoUtil>();
 		EngineHost.Frame();
 		Assert.False(demo.enabled);
 		demo.enabled = true;
-		Touch[] four = new Touch[4];
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 3; i++)
 		{
-			EngineHost.SetTouches(four);
+			Assert.True(GameModel.instance.HasCompletedLevel("b"));
+			EngineHost.SetTouches(new Touch[4]);
 			EngineHost.Frame();
 			EngineHost.SetTouches();
 			EngineHost.Frame();
 		}
-		Assert.True(GameModel.instance.HasCompletedLevel("a"));
-		EngineHost.SetTouches(four);
+		Assert.False(GameModel.instance.HasCompletedLevel("b"));
 		EngineHost.Frame();
-		EngineHost.SetTouches();
-		EngineHost.RunFrames(2);
-		Assert.False(GameModel.instance.HasCompletedLevel("a"));
-		Assert.Equal("Title", SceneManager.GetActiveScene().name);
+		Assert.Null(GameObject.Find("DemoUtil"));
 		Assert.NotNull(GameObject.Find("title"));
+	}
+
+	static void ReloadProgress()
+	{
+		typeof(GameModel).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(UserProfile).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	[Fact]
@@ -670,5 +739,124 @@ public class ToolTests : EngineTest
 		Assert.Equal(new Vector2(1f, 1.5f), tracker.TargetCenter);
 		debug.gameObject.SetActive(true);
 		EngineHost.Frame();
+	}
+
+	// Rules the jobs rest on.
+
+	[Fact]
+	public void Rules_PostEffectsRegisterByOrderOnlyWithALiveCamera()
+	{
+		PostEffect Effect(string name, int order)
+		{
+			GameObject g = Inactive(name);
+			g.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+			g.AddComponent<MeshRenderer>().sharedMaterial = new Material(new Shader());
+			PostEffect e = Add<PostEffect>(g, x => x.renderOrder = order);
+			g.SetActive(true);
+			return e;
+		}
+		PostEffect early = Effect("early", 0);
+		Camera main = Make<Camera>("main");
+		GameObject camObj = Inactive("fxcam");
+		camObj.AddComponent<Camera>();
+		PostEffectsCamera fxCam = Add<PostEffectsCamera>(camObj, c => c.mainCamera = main);
+		camObj.SetActive(true);
+		PostEffect c3 = Effect("c3", 3), a1 = Effect("a1", 1), b1 = Effect("b1", 1), d2 = Effect("d2", 2);
+		fxCam.AddEffect(a1);
+		Assert.Equal(new[] { a1, b1, d2, c3 }, fxCam.effects);
+		Assert.DoesNotContain(early, fxCam.effects);
+		EngineHost.Frame();
+		Assert.Same(fxCam.renderTexture, main.targetTexture);
+		Assert.Same(fxCam.renderTexture, b1.material.GetTexture("_MainTex"));
+		b1.enabled = false;
+		Assert.Equal(new[] { a1, d2, c3 }, fxCam.effects);
+		UnityEngine.Object.Destroy(camObj);
+		EngineHost.Frame();
+		Assert.Null(PostEffectsCamera.instance);
+		Assert.Null(main.targetTexture);
+	}
+
+	[Theory]
+	[InlineData(1f, 0f)]
+	[InlineData(0.5f, 0.5f)]
+	[InlineData(0.25f, 0.75f)]
+	public void Rules_TornEdge2CropsTextureFromTheLeftAndMapsUV2ByPosition(float maskEnd, float uStart)
+	{
+		GameObject g = Inactive("edge2");
+		g.AddComponent<MeshFilter>();
+		g.AddComponent<MeshRenderer>();
+		TornEdgeGeometry2 edge = Add<TornEdgeGeometry2>(g, e => { e.texSize = new Vector2(4f, 2f); e.dimensions = new Vector2(4f, 2f); e.anchor = tk2dBaseSprite.Anchor.LowerLeft; e.uvRect = new UVRect(0f, 0f, 1f, 1f); });
+		g.SetActive(true);
+		edge.MaskEndX = maskEnd;
+		edge.UV2Offset = new Vector2(0.5f, 0f);
+		EngineHost.Frame();
+		Mesh mesh = g.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(uStart, mesh.uv[0].x, 4);
+		Assert.Equal(1f, mesh.uv[1].x, 4);
+		Assert.Equal(4f * maskEnd, mesh.vertices[1].x, 4);
+		Assert.Equal(0.5f + maskEnd, mesh.uv2[1].x, 4);
+		Assert.Equal(1f, mesh.uv2[3].y, 4);
+	}
+
+	[Fact]
+	public void Rules_ShadingInstancesEachMaterialOnceAndLeavesUnshadedAlone()
+	{
+		TerrainShader area = Make<TerrainShader>();
+		Texture2D tex = new Texture2D(2, 2);
+		Material shadedMat = new Material(new Shader()), plainMat = new Material(new Shader());
+		shadedMat.SetTexture("_ShadingTex", null);
+		SplittableMesh Piece(string tag, Material mat)
+		{
+			GameObject g = new GameObject(tag) { tag = tag };
+			g.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+			g.AddComponent<MeshRenderer>().sharedMaterial = mat;
+			return g.AddComponent<SplittableMesh>();
+		}
+		SplittableMesh a = Piece("ShadedTerrain", shadedMat), b = Piece("ShadedTerrainDecal", shadedMat), c = Piece("ShadedTerrain", plainMat);
+		GameObject overlayObj = new GameObject("overlay");
+		overlayObj.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+		TerrainShaderOverlay overlay = Add<TerrainShaderOverlay>(overlayObj, o => o.meshRenderer = overlayObj.AddComponent<MeshRenderer>());
+		overlayObj.AddComponent<SplittableMesh>();
+		Add<TerrainShaderReplacement>(new GameObject("shading"), r => { r.overlay = overlay; r.terrainShader = area; r.texture = tex; });
+		EngineHost.RunFrames(2);
+		Assert.NotSame(shadedMat, a.meshRenderer.sharedMaterial);
+		Assert.Same(a.meshRenderer.sharedMaterial, b.meshRenderer.sharedMaterial);
+		Assert.Same(plainMat, c.meshRenderer.sharedMaterial);
+		Assert.True(a.hasUV2 && b.hasUV2);
+		Assert.False(c.hasUV2);
+		Assert.Empty(c.meshFilter.sharedMesh.uv2);
+	}
+
+	[Fact]
+	public void Rules_DemoGesturesSpreadOverMoreThanTwoSecondsDoNotReset()
+	{
+		MakeGlobals(new LevelData { levelID = "a" });
+		GameModel.instance.CompleteLevel("a", false);
+		DemoUtil demo = Make<DemoUtil>();
+		EngineHost.Frame();
+		demo.enabled = true;
+		for (int i = 0; i < 3; i++)
+		{
+			EngineHost.SetTouches(new Touch[4]);
+			EngineHost.RunSeconds(0.9f);
+			EngineHost.SetTouches();
+			EngineHost.RunSeconds(0.9f);
+		}
+		Assert.True(GameModel.instance.HasCompletedLevel("a"));
+		Assert.NotNull(GameObject.Find("DemoUtil"));
+	}
+
+	[Fact]
+	public void Rules_TestSceneWithoutRunnerOnlyLogs()
+	{
+		MakeGlobals();
+		TestConfig config = null;
+		Level(root => config = Add<TestConfig>(root, c => { c.passAfterSeconds = 0.2f; c.failAfterSeconds = 0.3f; c.skipGameIntro = true; }));
+		Assert.True(GameController.levelConfig.isRetry);
+		Assert.Equal(1f, Time.timeScale);
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(GameController.instance.disableDeathSequence);
+		Assert.True(GameController.instance.HasLevelStarted);
+		Assert.Equal("", SceneManager.GetActiveScene().name);
 	}
 }

@@ -63,6 +63,7 @@ public class WorldTests : EngineTest
 		Camera cam = root.AddComponent<Camera>();
 		CameraController cc = root.AddComponent<CameraController>();
 		cc.cam = cam; cc.enabled = false; cc.shaker = root.AddComponent<Shaker>();
+		cc.shaker._transform = root.transform;
 		game = root.AddComponent<GameController>();
 		game.enabled = false;
 		game.disableDeathSequence = true;
@@ -96,7 +97,7 @@ public class WorldTests : EngineTest
 	}
 
 	// A block of terrain: mesh, renderer, edge collider loop on the World layer.
-	static SplittableMesh Block(string name, Vector3 pos, Vector2 size, Action<SplittableMesh> wire = null)
+	static SplittableMesh Block(string name, Vector3 pos, Vector2 size, Action<SplittableMesh> wire = null, bool solid = true)
 	{
 		GameObject go = Off(name, pos);
 		go.layer = Layers.WORLD_INT;
@@ -106,7 +107,7 @@ public class WorldTests : EngineTest
 		mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
 		go.AddComponent<MeshFilter>().sharedMesh = mesh;
 		go.AddComponent<MeshRenderer>();
-		go.AddComponent<EdgeCollider2D>().points = pts;
+		if (solid) go.AddComponent<EdgeCollider2D>().points = pts;
 		SplittableMesh sm = go.AddComponent<SplittableMesh>();
 		wire?.Invoke(sm);
 		go.SetActive(true);
@@ -143,6 +144,7 @@ public class WorldTests : EngineTest
 		GameObject brent = new GameObject("brent");
 		brent.transform.SetParent(go.transform, false);
 		dude.brent = brent.AddComponent<Spine.Unity.SkeletonAnimation>();
+		dude.shippyDude = Add<ShippyDude>(brent, d => { d.spineAnim = dude.brent; d.enabled = false; });
 		wire?.Invoke(dude);
 		go.SetActive(true);
 		return dude;
@@ -628,5 +630,322 @@ public class WorldTests : EngineTest
 		Assert.Equal(1, jumpPad.numOccupants);
 		Assert.Equal(-1.5f, dude.xform.position.y, 1);
 		Assert.Equal(0f, dude.body.velocity.y, 1);
+	}
+
+	Rope RopeAt(Vector3 pos, Action<Rope> wire)
+	{
+		GameObject go = Off("rope", pos);
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>();
+		Rope rope = Add<Rope>(go, r => { r.settings = RopeSettings(); r.settings.springLength = 0.3f; });
+		go.AddComponent<AdvancedRopeRenderer>();
+		wire(rope);
+		go.SetActive(true);
+		return rope;
+	}
+
+	[Fact]
+	public void P16_RopeHangsCarriesPowerPulseAndIsCutBySplit()
+	{
+		Level();
+		Powered lamp = new GameObject("lamp").AddComponent<Powered>();
+		lamp.transform.position = new Vector3(4, 5);
+		var (sw, wire) = Source(lamp.gameObject);
+		Rope cable = RopeAt(new Vector3(-4, 5), r => r.oppositeAnchor = lamp.transform);
+		wire.rope = cable;
+		GameObject sparks = Off("sparks", Vector3.zero);
+		sparks.AddComponent<MeshFilter>();
+		sparks.AddComponent<MeshRenderer>();
+		ElectricityVisuals visuals = Add<ElectricityVisuals>(sparks, v => { v.rope = cable; v.powerWire = wire; });
+		sparks.SetActive(true);
+		Rope rope = RopeAt(new Vector3(10, 5), r => r.cuttable = true);
+		new GameObject("wind").AddComponent<WindManager>();
+
+		EngineHost.RunSeconds(1f);
+		Assert.InRange(rope.segments[9].position.y, 1.5f, 2.5f);
+		Assert.Equal(10f, rope.segments[9].position.x, 0);
+		Assert.Equal(new Vector2(4, 5), cable.segments[9].position);
+		Assert.True(lamp.IsPowered);
+		Assert.Equal(1f, visuals.drawEnd);
+		Assert.Equal(0f, visuals.drawStart);
+		Assert.NotEmpty(sparks.GetComponent<MeshFilter>().sharedMesh.vertices);
+		sw.SwitchOff();
+		EngineHost.RunSeconds(0.1f);
+		Assert.InRange(visuals.drawStart, 0.3f, 0.7f);
+		EngineHost.RunSeconds(0.2f);
+		Assert.False(lamp.IsPowered);
+		Assert.Equal(1f, visuals.drawStart);
+
+		game.splitManager.Split(new Vector2(8, 3.6f), new Vector2(12, 3.6f), false);
+		Assert.Equal(3, ObjectRegistry.ropes.Count);
+		Rope loose = ObjectRegistry.ropes.Find(r => r.isCutSegment);
+		Assert.True(rope.numSegments < 10);
+		Assert.Equal(rope.numSegments, rope.segments.Count);
+		Assert.Equal(rope.segments[rope.numSegments - 1].position, loose.segments[0].position);
+		Assert.Equal(3.6f, loose.segments[0].position.y, 2);
+		Assert.Null(loose.anchor);
+		Assert.True(loose.isDestroying);
+		Assert.False(rope.isDestroying);
+		EngineHost.RunSeconds(1f);
+		Assert.True(loose.segments[0].position.y < 3.3f);
+		EngineHost.RunSeconds(2.2f);
+		Assert.DoesNotContain(loose, ObjectRegistry.ropes);
+		Assert.Equal(2, ObjectRegistry.ropes.Count);
+	}
+
+	[Fact]
+	public void P16_CutNearAnchorDropsBothPiecesAndReactingRopeOnlyJiggles()
+	{
+		Level();
+		Rope shortCut = RopeAt(new Vector3(0, 5), r => r.cuttable = true);
+		Rope reacting = RopeAt(new Vector3(3, 6), r => { r.reactToCut = true; r.settings.reactionJiggleForce = new RandomSettings(5, 5); });
+		EngineHost.RunSeconds(1f);
+
+		game.splitManager.Split(new Vector2(-2, 4.5f), new Vector2(5, 4.5f), false);
+		Assert.Equal(3, ObjectRegistry.ropes.Count);
+		Assert.InRange(shortCut.numSegments, 2, 3);
+		Assert.Null(shortCut.anchor);
+		Assert.True(shortCut.isDestroying);
+		Assert.True(ObjectRegistry.ropes.Find(r => r != shortCut && r != reacting).isDestroying);
+		Assert.Equal(10, reacting.numSegments);
+		Assert.False(reacting.isDestroying);
+		Assert.Contains(reacting.segments, s => s.velocity.magnitude > 4f);
+		EngineHost.RunSeconds(3.2f);
+		Assert.Equal(new[] { reacting }, ObjectRegistry.ropes);
+	}
+
+	// A capsule holding a critter on the floor, fed by a generator through a wire.
+	(CritterCapsule, WalkyDude, Switchable) Capsule()
+	{
+		Block("floor", new Vector3(0, -1), new Vector2(30, 2));
+		WalkyDude dude = Critter(new Vector3(0, 0.5f));
+		GameObject go = Off("capsule", new Vector3(0, 0.5f));
+		SplittableMesh glass = Block("glass", new Vector3(0, 0.5f), new Vector2(1.5f, 1.5f), solid: false);
+		CritterCapsule capsule = Add<CritterCapsule>(go, c => { c.critter = dude; c.visuals = glass.gameObject; c.visualsSplittableMesh = glass; });
+		go.SetActive(true);
+		var (sw, _) = Source(go);
+		return (capsule, dude, sw);
+	}
+
+	[Fact]
+	public void P17_CapsuleFreesCritterWhenPowerIsLost()
+	{
+		Level();
+		var (capsule, dude, sw) = Capsule();
+
+		EngineHost.RunSeconds(1f);
+		Assert.Same(dude.prisonState, dude.currentState);
+		Assert.Equal("floor", dude.prisonState.smesh.name);
+		Assert.True(capsule.visualsSplittableMesh.IsVisible);
+		sw.SwitchOff();
+		EngineHost.RunSeconds(0.3f);
+		Assert.Same(dude.waitState, dude.currentState);
+		Assert.False(capsule.visualsSplittableMesh.IsVisible);
+		Assert.Null(capsule.critter);
+		EngineHost.RunSeconds(1f);
+		Assert.Same(dude.walkState, dude.currentState);
+		EngineHost.RunSeconds(1f);
+		Assert.True(dude.xform.position.x > 0.5f);
+	}
+
+	[Fact]
+	public void P17_LevelStartKeepsCaptiveAndRepoweringAfterReleaseOnlyShowsGlass()
+	{
+		Level();
+		var (capsule, dude, sw) = Capsule();
+		EngineHost.RunSeconds(0.5f);
+		dude.BeginLevel();
+		EngineHost.RunSeconds(0.5f);
+		Assert.Same(dude.prisonState, dude.currentState);
+		Assert.Equal(0f, dude.xform.position.x, 2);
+
+		sw.SwitchOff();
+		EngineHost.RunSeconds(0.5f);
+		Assert.False(capsule.visualsSplittableMesh.IsVisible);
+		sw.SwitchOn();
+		EngineHost.RunSeconds(0.2f);
+		Assert.True(capsule.visualsSplittableMesh.IsVisible);
+		EngineHost.RunSeconds(1f);
+		Assert.Same(dude.walkState, dude.currentState);
+		Assert.False(dude.isDead);
+	}
+
+	// The level's spaceship resting at pos: hull, skeleton, shaker, quarters, exit area.
+	Spaceship Ship(Vector3 pos)
+	{
+		GameObject go = Off("ship", pos);
+		GameObject visual = new GameObject("visual");
+		visual.transform.SetParent(go.transform, false);
+		GameObject quarters = new GameObject("quarters");
+		quarters.transform.SetParent(go.transform, false);
+		Spaceship ship = Add<Spaceship>(go, s =>
+		{
+			s.spineAnim = visual.AddComponent<Spine.Unity.SkeletonAnimation>();
+			s.shakeyShip = Add<ShakeyShip>(visual, k => k.followTarget = go.transform);
+			s.wobbler = visual.AddComponent<SpaceshipWobbler>();
+			s.rtpcSpeedModifier = go.AddComponent<RTPCSpeedModifier>();
+			s.critterQuartersContainer = s.critterQuarters = quarters.transform;
+			s.splittableMesh = Block("hull", pos, new Vector2(3, 2), solid: false);
+			s.hoverOffset = new Vector3(0, 3);
+			s.approachTweenSettings = new SuperSimpleTweenSettings(1f, GoEaseType.Linear);
+			s.landingTweenSettings = new SuperSimpleTweenSettings(1f, GoEaseType.Linear);
+			s.landingGearDelay = 0.5f;
+		});
+		go.SetActive(true);
+		ship.exitArea = Area<CritterExitArea>(pos, new Vector2(2, 2), a => a.spaceship = ship);
+		return ship;
+	}
+
+	[Fact]
+	public void P18_PoweredBeaconCallsShipDownFromItsStart()
+	{
+		Level();
+		Spaceship ship = Ship(new Vector3(10, 0));
+		new GameObject("start").transform.position = new Vector3(10, 20);
+		Add<SpaceshipStartPosition>(GameObject.Find("start"));
+		ship.LevelLoaded(false);
+		GameObject go = Off("beacon", Vector3.zero);
+		go.AddComponent<Powered>();
+		LandingBeacon beacon = Add<LandingBeacon>(go, b =>
+		{
+			b.spineAnim = go.AddComponent<Spine.Unity.SkeletonAnimation>();
+			b.splittableMesh = Block("dish", Vector3.zero, Vector2.one);
+			b.shipArrivalDelay = 0.5f;
+		});
+		go.SetActive(true);
+		var (sw, _) = Source(go, false);
+
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal(new Vector3(10, 20), ship.transform.position);
+		Assert.Null(ship.landingBeacon);
+		sw.SwitchOn();
+		EngineHost.RunSeconds(0.2f);
+		Assert.Same(beacon, ship.landingBeacon);
+		Assert.True(beacon.splittableMesh.isDynamic);
+		Assert.Equal("activate", beacon.spineAnim.AnimationName);
+		EngineHost.RunSeconds(0.5f);
+		Assert.False(ship.critterQuartersContainer.gameObject.activeSelf);
+		Assert.InRange(ship.transform.position.y, 12f, 20f);
+		EngineHost.RunSeconds(0.9f);
+		Assert.InRange(ship.transform.position.y, 2.5f, 4f);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(new Vector3(10, 0), ship.transform.position);
+		Assert.True(ship.critterQuartersContainer.gameObject.activeSelf);
+		Assert.True(ship.wobbler.enabled);
+		Assert.False(ship.shakeyShip.enabled);
+		Assert.True(ship.exitArea.enabled);
+		Assert.Equal("landing_bounce", ship.spineAnim.AnimationName);
+		EngineHost.RunSeconds(2f);
+		Assert.False(beacon.splittableMesh.isDynamic);
+
+		game.numCritters = 2;
+		Block("pad", new Vector3(10, -1.5f), new Vector2(6, 2));
+		WalkyDude dude = Critter(new Vector3(10, 0));
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(1, game.numCrittersHome);
+		Assert.Same(ship.critterQuarters, dude.brent.transform.parent);
+	}
+
+	// The level's bullet and explosion pools, and a gun firing from the pool as a shooter would.
+	void Pools()
+	{
+		GameObject bullet = EngineHost.Asset(() =>
+		{
+			GameObject g = new GameObject("bullet");
+			Bullet b = g.AddComponent<Bullet>();
+			b.speed = 10;
+			b.raycastLayerMask = 1 | 1 << Layers.WORLD_INT;
+			return g;
+		});
+		GameObject boom = EngineHost.Asset(() =>
+		{
+			GameObject g = new GameObject("explosion");
+			Explosion e = g.AddComponent<Explosion>();
+			e.explosionSprite = g.AddComponent<tk2dSprite>();
+			e.duration = 0.5f;
+			return g;
+		});
+		GameObject pools = Off("pools", Vector3.zero);
+		game.bulletPool = Add<ObjectPool>(pools, p => { p.prefab = bullet; p.initialPoolSize = 2; });
+		game.explosionPool = Add<ObjectPool>(pools, p => { p.prefab = boom; p.initialPoolSize = 1; });
+		pools.SetActive(true);
+	}
+
+	Bullet Fire(Vector3 from, Vector2 dir)
+	{
+		Bullet b = game.bulletPool.GetObject(from, Quaternion.identity).GetComponent<Bullet>();
+		b.Init(dir);
+		return b;
+	}
+
+	static BulletTarget Target(Vector3 pos, float health)
+	{
+		GameObject go = Off("target", pos);
+		go.layer = Layers.WORLD_INT;
+		go.AddComponent<BoxCollider2D>();
+		go.AddComponent<Rigidbody2D>().gravityScale = 0;
+		BulletTarget t = Add<BulletTarget>(go, b => b.health = health);
+		go.SetActive(true);
+		return t;
+	}
+
+	[Fact]
+	public void P19_BulletHitsTargetExplodesAndKillsIt()
+	{
+		Level();
+		Pools();
+		BulletTarget target = Target(new Vector3(5, 0), 2);
+		Bullet shot = Fire(Vector3.zero, Vector2.right);
+
+		EngineHost.RunSeconds(0.6f);
+		Assert.False(shot.gameObject.activeSelf);
+		Assert.Equal(1f, target.health);
+		Assert.True(target.GetComponent<Rigidbody2D>().velocity.x > 0.5f);
+		Explosion boom = UnityEngine.Object.FindObjectOfType<Explosion>();
+		Assert.Equal(Color.red, boom.explosionSprite.color);
+		Assert.Equal(4.5f, boom.transform.position.x, 1);
+		Assert.Equal(-1f, boom.transform.position.z);
+		EngineHost.RunSeconds(0.5f);
+		Assert.False(boom.gameObject.activeSelf);
+		Assert.Equal(Vector3.one, boom.explosionSprite.scale);
+		Assert.Equal(0f, boom.explosionSprite.Alpha, 3);
+
+		Fire(target.transform.position - new Vector3(3, 0), Vector2.right);
+		EngineHost.RunSeconds(0.5f);
+		Assert.False(target.gameObject.activeSelf);
+		Assert.Equal(2, game.bulletPool.currentPoolSize);
+	}
+
+	[Fact]
+	public void P19_DisabledTargetIsPassedTerrainExplodesWhiteOnDieHandlerAndLifetimeEnd()
+	{
+		Level();
+		Pools();
+		Block("wall", new Vector3(8, 0), new Vector2(2, 4), m => m.gameObject.layer = 0);
+		BulletTarget off = Target(new Vector3(4, 0), 5);
+		off.enabled = false;
+		BulletTarget handled = Target(new Vector3(4, 6), 1);
+		int deaths = 0;
+		handled.OnDie = () => deaths++;
+
+		Bullet shot = Fire(Vector3.zero, Vector2.right);
+		EngineHost.RunSeconds(0.8f);
+		Assert.Equal(5f, off.health);
+		Assert.False(shot.gameObject.activeSelf);
+		Explosion boom = UnityEngine.Object.FindObjectOfType<Explosion>();
+		Assert.Equal(Color.white, boom.explosionSprite.color);
+		Assert.Equal(7f, boom.transform.position.x, 1);
+
+		Fire(new Vector3(0, 6), Vector2.right);
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal(1, deaths);
+		Assert.True(handled.gameObject.activeSelf);
+
+		Bullet stray = Fire(new Vector3(20, 0), Vector2.up);
+		EngineHost.RunSeconds(3.9f);
+		Assert.True(stray.gameObject.activeSelf);
+		EngineHost.RunSeconds(0.2f);
+		Assert.False(stray.gameObject.activeSelf);
+		Assert.Empty(ObjectRegistry.bullets);
 	}
 }

@@ -12,6 +12,7 @@ namespace UnityEngine {
 	[Serializable]
 	public class AnimationCurve {
 		List<Keyframe> k = new List<Keyframe>();
+		public AnimationCurve() {}
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys { get => k.ToArray(); set { k = new List<Keyframe>(value); k.Sort((a, b) => a.time.CompareTo(b.time)); } }
 		public float Evaluate(float time) {
