@@ -216,7 +216,7 @@ public class EndingSequence : MonoBehaviour
         bridgeController.bridgeCamera.transform.position = bridgeController.bridgeCamPosition.position;
         // Not awaited: the zoom-in starts one second into the scan animation and overlaps it.
         StartCoroutine(BridgeZoomin());
-        yield return StartCoroutine(bridgeController.ScanAnimSequence());
+        yield return StartCoroutine(bridgeController.ScanAnimSequence(1));
 
         bridgeController.ScreenZoomIn(false);
 

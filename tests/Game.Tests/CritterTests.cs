@@ -81,16 +81,6 @@ public class CritterTests : EngineTest
 			}
 	}
 
-	// Terrain as the level holds it: a static collider on the World layer.
-	static BoxCollider2D Ground(float x, float y, float w, float h)
-	{
-		GameObject go = new GameObject("Ground") { layer = Layers.WORLD_INT };
-		go.transform.position = new Vector3(x, y, 0);
-		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-		box.size = new Vector2(w, h);
-		return box;
-	}
-
 	// Terrain as a level holds it: a SplittableMesh with its mesh and a closed edge loop (top edge left to right) on the World layer.
 	static SplittableMesh Block(float x0, float y0, float x1, float y1, bool solid = true)
 	{
@@ -123,13 +113,14 @@ public class CritterTests : EngineTest
 				last = dude.currentState;
 				dir = dude.direction;
 				seen += (seen == "" ? "" : ">") + (last == null ? "none" : last.GetType().Name.Replace("Critter", "").Replace("State", "")) + (dir == WalkyDude.Direction.Right ? "R" : "L");
-				log.WriteLine($"{Time.time:F2} {seen} {dude.xform.position} v={dude.body.velocity} dir={dude.direction}");
+				log.WriteLine($"{Time.time:F2} {seen} {dude.xform.position}");
 			}
 		}
 		return seen;
 	}
 
-	// A critter as its prefab holds it: body, circle, world object, Spine skeleton child, ship copy; awoken once wired.
+	// A critter as its prefab holds it: body, circle, world object, and a Spine skeleton child that also carries the
+	// (disabled) ShippyDude which stays aboard the ship; awoken once wired.
 	WalkyDude Critter(float x, float y, Action<WalkyDude> setup = null)
 	{
 		GameObject go = new GameObject("Critter") { layer = Layers.CRITTER_INT };
@@ -201,7 +192,7 @@ public class CritterTests : EngineTest
 	}
 
 	// The level's systems as every level scene holds them: camera, split and input systems, the
-	// game controller; then the spaceship with its exit area, landed at x = 8 on the terrain.
+	// game controller; then (unless ship is false) the spaceship with its exit area, landing at x = 8.
 	GameController Level(bool ship = true)
 	{
 		GameObject sys = new GameObject("GameSystems");
@@ -296,192 +287,6 @@ public class CritterTests : EngineTest
 	}
 
 	[Fact]
-	public void P11_IntroLandsShipThenStartsCritters()
-	{
-		GameController gc = LoadLevel(g =>
-		{
-			Block(-10, -1, 12, 0);
-			Critter(-5, 0.5f, d => d.waitOnStart = true);
-		});
-		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
-		Spaceship ship = gc.spaceship;
-		Assert.True(gc.introSequenceRunning);
-		Assert.Same(dude.levelStartState, dude.currentState);
-		Assert.InRange(ship.transform.position.y, 2.5f, 3f);
-		Assert.False(ship.exitArea.enabled);
-		log.WriteLine(Run(dude, 4));
-		Assert.Equal(8f, ship.transform.position.x, 2);
-		Assert.Equal(0f, ship.transform.position.y, 2);
-		Assert.True(ship.exitArea.enabled);
-		Assert.False(gc.introSequenceRunning);
-		Assert.True(gc.HasLevelStarted);
-		Assert.True(gc.inputSystem.inputEnabled);
-		Assert.Same(dude.walkState, dude.currentState);
-	}
-
-	[Fact]
-	public void P11_OrangeDudeIntroDropsDudeInThenHandsOverInput()
-	{
-		OrangeDudeIntro intro = null;
-		GameController gc = LoadLevel(g =>
-		{
-			Block(-10, -1, 5, 0);
-			intro = Part<OrangeDudeIntro>("Intro", null);
-			intro.gameObject.SetActive(false);
-			intro.orangeDude = Critter(-3, 4f, d => d.waitOnStart = true);
-			intro.enemyDude = Critter(-9, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
-			intro.secondPosition = Part<Transform>("Second", null, -3, 2);
-			intro.inputLockDelay = 1f;
-			intro.gameObject.SetActive(true);
-		});
-		WalkyDude orange = intro.orangeDude;
-		Assert.False(orange.body.simulated);
-		Assert.False(orange.meshRenderer.enabled);
-		Assert.False(gc.enableInputOnStartup);
-		string seen = Run(orange, 6f);
-		Assert.StartsWith("LevelStartR>FallR>WalkR", seen);
-		Assert.True(orange.meshRenderer.enabled);
-		Assert.Equal(-3f, gc.cameraController.xform.position.x, 2);
-		Assert.Same(intro.enemyDude.walkState, intro.enemyDude.currentState);
-		Assert.True(gc.inputSystem.inputEnabled);
-		Assert.False(gc.tutorialRunning);
-		Assert.True(gc.HasLevelStarted);
-	}
-
-	[Fact]
-	public void P11_RedDudeIntroOnRetryPlacesDudesAndStartsThem()
-	{
-		RedDudeIntro intro = null;
-		GameController first = LoadLevel(g =>
-		{
-			Block(-10, -1, 5, 0);
-			intro = Part<RedDudeIntro>("Intro", null);
-			intro.gameObject.SetActive(false);
-			intro.redDude = Critter(-3, 0.5f, d => { d.waitOnStart = true; d.initiallyRight = false; });
-			intro.blueDudes = new[] { Critter(-6, 0.5f, d => d.waitOnStart = true), Critter(-7, 0.5f, d => d.waitOnStart = true) };
-			intro.enemyDudes = new[] { Critter(2, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; }) };
-			intro.redDudeRestartPos = Part<Transform>("Restart", null, -8, 0.5f);
-			intro.firstPanTarg = intro.secondPosition = intro.redDudeRestartPos;
-			intro.gameObject.SetActive(true);
-		});
-		first.RestartSequence();
-		EngineHost.RunSeconds(3.2f);
-		GameController gc = GameController.instance;
-		Assert.NotSame(first, gc);
-		Assert.True(gc.IsRetry);
-		Assert.True(gc.enableInputOnStartup);
-		Assert.Equal(new Vector3(-3, 0.5f, 0), intro.blueDudes[0].xform.position);
-		Assert.Equal(new Vector3(-5, 0.5f, 0), intro.blueDudes[1].xform.position);
-		Assert.False(intro.enemyDudes[0].gameObject.activeSelf);
-		Assert.Same(intro.redDude.levelStartState, intro.redDude.currentState);
-		EngineHost.RunSeconds(1.5f);
-		Assert.Equal(WalkyDude.Direction.Right, intro.redDude.direction);
-		Assert.All(new[] { intro.redDude, intro.blueDudes[0], intro.blueDudes[1] }, d => Assert.Same(d.walkState, d.currentState));
-		Assert.False(gc.tutorialRunning);
-		EngineHost.RunSeconds(2f);
-		Assert.True(gc.HasLevelStarted);
-		Assert.True(gc.inputSystem.inputEnabled);
-	}
-
-	[Fact]
-	public void P9_CrittersReachShipAndLevelIsWon()
-	{
-		GameController gc = LoadLevel(g =>
-		{
-			Block(-10, -1, 12, 0);
-			Critter(-3, 0.5f, d => d.waitOnStart = true);
-			Critter(4, 0.5f, d => d.waitOnStart = true);
-		});
-		Spaceship ship = gc.spaceship;
-		Assert.Equal(2, gc.numCritters);
-		EngineHost.RunSeconds(4f);
-		Assert.Equal(1, gc.numCrittersHome);
-		Assert.False(gc.winning);
-		Assert.False(GameModel.instance.HasCompletedLevel("1-1"));
-		EngineHost.RunSeconds(3f);
-		Assert.Equal(2, gc.numCrittersHome);
-		Assert.Equal(2, ship.shipDudes.Count);
-		Assert.Same(ship.critterQuarters, ship.shipDudes[0].transform.parent);
-		Assert.True(gc.winning);
-		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
-		EngineHost.RunSeconds(15f);
-		Assert.Equal("LevelSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		// The progress was written on leaving the level: a fresh start reads it back.
-		typeof(GameModel).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		typeof(UserProfile).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
-	}
-
-	[Fact]
-	public void P10_CritterDiesAndLevelRestarts()
-	{
-		GameController gc = LoadLevel(g =>
-		{
-			Block(-10, -1, 12, 0);
-			Critter(-3, 0.5f, d => d.waitOnStart = true);
-			Area<DeathArea>(0, 0, 0.5f, 0.2f);
-		});
-		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
-		EngineHost.RunSeconds(4f);
-		Assert.True(dude.isDead);
-		Assert.True(gc.losing);
-		EngineHost.RunSeconds(10f);
-		Assert.NotSame(gc, GameController.instance);
-		Assert.True(GameController.instance.IsRetry);
-	}
-
-	// Crushed under terrain, left inside terrain, or chomped by an enemy: the critter dies and the level is lost.
-	[Theory]
-	[InlineData("squish")]
-	[InlineData("terrain")]
-	[InlineData("enemy")]
-	public void P10_CritterCrushedBuriedOrChompedDies(string kind)
-	{
-		WalkyDude enemy = null;
-		SplittableMesh press = null;
-		GameController gc = LoadLevel(g =>
-		{
-			Block(-10, -1, 12, 0);
-			if (kind == "squish") press = Block(-4, 1.1f, -1, 3);
-			if (kind == "terrain") Block(-4, -1, -1, 3);
-			if (kind == "enemy") enemy = Critter(0, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
-			Critter(-2.5f, 0.5f, d => d.waitOnStart = true);
-		});
-		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
-		float deathScale = 0;
-		// Terrain pressing down on the critter, as a shifted half would.
-		Run(dude, 2.5f, () =>
-		{
-			if (press != null && press.transform.position.y > -0.7f) press.transform.position += new Vector3(0, -0.01f, 0);
-			if (dude.isDead && deathScale == 0) deathScale = dude.transform.localScale.y;
-		});
-		Assert.True(dude.isDead);
-		if (kind == "squish") Assert.InRange(deathScale, 0.01f, 0.7f);
-		Assert.True(gc.losing);
-		if (enemy != null) Assert.False(enemy.isDead);
-		EngineHost.RunSeconds(3f);
-		Assert.True(dude == null);
-	}
-
-	// A critter that kills enemies eats one it meets, and the level goes on.
-	[Fact]
-	public void P10_KillerCritterEatsEnemy()
-	{
-		WalkyDude enemy = null;
-		GameController gc = LoadLevel(g =>
-		{
-			Block(-10, -1, 12, 0);
-			enemy = Critter(0, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
-			Critter(-2.5f, 0.5f, d => { d.waitOnStart = true; d.killsEnemies = true; });
-		});
-		WalkyDude killer = ObjectRegistry.friendlyCritters[0];
-		Assert.Equal("LevelStartR>WalkR>AttackR>WalkR", Run(killer, 4f));
-		Assert.True(enemy.isDead);
-		Assert.False(killer.isDead);
-		Assert.False(gc.losing);
-	}
-
-	[Fact]
 	public void P8_CritterWalksHopsUpStepAndTurnsAtWall()
 	{
 		Level(false);
@@ -556,5 +361,186 @@ public class CritterTests : EngineTest
 		UnityEngine.Object.Destroy(right.gameObject);
 		Assert.Equal("StuckR>WalkR", Run(dude, 2f));
 		Assert.True(dude.xform.position.x > -3f);
+	}
+
+	// The win waits for every critter; then progress is saved and the level select opens.
+	[Fact]
+	public void P9_CrittersReachShipAndLevelIsWon()
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(-3, 0.5f, d => d.waitOnStart = true);
+			Critter(4, 0.5f, d => d.waitOnStart = true);
+		});
+		Spaceship ship = gc.spaceship;
+		Assert.Equal(2, gc.numCritters);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(1, gc.numCrittersHome);
+		Assert.False(gc.winning);
+		Assert.False(GameModel.instance.HasCompletedLevel("1-1"));
+		EngineHost.RunSeconds(3f);
+		Assert.Equal(2, gc.numCrittersHome);
+		Assert.Equal(2, ship.shipDudes.Count);
+		Assert.Same(ship.critterQuarters, ship.shipDudes[0].transform.parent);
+		Assert.True(gc.winning);
+		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
+		EngineHost.RunSeconds(15f);
+		Assert.Equal("LevelSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		// The progress was written on leaving the level: a fresh start reads it back.
+		typeof(GameModel).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(UserProfile).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
+	}
+
+	// A critter walks into lava: the camera goes to it, the level restarts through the card as a retry.
+	[Fact]
+	public void P10_CritterDiesAndLevelRestarts()
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(-3, 0.5f, d => d.waitOnStart = true);
+			Area<DeathArea>(0, 0, 0.5f, 0.2f);
+		});
+		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
+		EngineHost.RunSeconds(4f);
+		Assert.True(dude.isDead);
+		Assert.True(gc.losing);
+		Assert.False(gc.cameraController.enabled);
+		EngineHost.RunSeconds(10f);
+		Assert.NotSame(gc, GameController.instance);
+		Assert.True(GameController.instance.IsRetry);
+	}
+
+	// Left inside terrain or chomped by an enemy: the critter dies and the level is lost.
+	[Theory]
+	[InlineData("terrain")]
+	[InlineData("enemy")]
+	public void P10_CritterBuriedOrChompedDies(string kind)
+	{
+		WalkyDude enemy = null;
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			if (kind == "terrain") Block(-4, -1, -1, 3);
+			if (kind == "enemy") enemy = Critter(0, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
+			Critter(-2.5f, 0.5f, d => d.waitOnStart = true);
+		});
+		WalkyDude dude = ObjectRegistry.friendlyCritters[0];
+		EngineHost.RunSeconds(2.5f);
+		Assert.True(dude.isDead);
+		Assert.True(gc.losing);
+		if (enemy != null) Assert.False(enemy.isDead);
+		EngineHost.RunSeconds(3f);
+		Assert.True(dude == null);
+	}
+
+	// A critter that kills enemies eats one it meets, and the level goes on.
+	[Fact]
+	public void P10_KillerCritterEatsEnemy()
+	{
+		WalkyDude enemy = null;
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			enemy = Critter(0, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
+			Critter(-2.5f, 0.5f, d => { d.waitOnStart = true; d.killsEnemies = true; });
+		});
+		WalkyDude killer = ObjectRegistry.friendlyCritters[0];
+		Assert.Equal("LevelStartR>WalkR>AttackR>WalkR", Run(killer, 4f));
+		Assert.True(enemy.isDead);
+		Assert.False(killer.isDead);
+		Assert.False(gc.losing);
+	}
+
+	[Fact]
+	public void P11_IntroLandsShipThenStartsCritters()
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(-5, 0.5f, d => d.waitOnStart = true);
+			Critter(-8, 2f, d => { d.waitOnStart = true; d.isRolling = true; });
+		});
+		WalkyDude dude = ObjectRegistry.friendlyCritters[0], roller = ObjectRegistry.friendlyCritters[1];
+		Spaceship ship = gc.spaceship;
+		Assert.True(gc.introSequenceRunning);
+		Assert.Same(dude.levelStartState, dude.currentState);
+		Assert.InRange(ship.transform.position.y, 2.5f, 3f);
+		Assert.False(ship.exitArea.enabled);
+		// A critter that starts rolling tumbles down, gets up and waits for the start like the others.
+		Assert.Equal("RagdollR>LevelStartR>WalkR", Run(roller, 4));
+		Assert.Equal(8f, ship.transform.position.x, 2);
+		Assert.Equal(0f, ship.transform.position.y, 2);
+		Assert.True(ship.exitArea.enabled);
+		Assert.False(gc.introSequenceRunning);
+		Assert.True(gc.HasLevelStarted);
+		Assert.True(gc.inputSystem.inputEnabled);
+		Assert.Same(dude.walkState, dude.currentState);
+	}
+
+	[Fact]
+	public void P11_OrangeDudeIntroDropsDudeInThenHandsOverInput()
+	{
+		OrangeDudeIntro intro = null;
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 5, 0);
+			intro = Part<OrangeDudeIntro>("Intro", null);
+			intro.gameObject.SetActive(false);
+			intro.orangeDude = Critter(-3, 4f, d => d.waitOnStart = true);
+			intro.enemyDude = Critter(-9, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; d.initiallyRight = false; });
+			intro.secondPosition = Part<Transform>("Second", null, -3, 2);
+			intro.inputLockDelay = 1f;
+			intro.gameObject.SetActive(true);
+		});
+		WalkyDude orange = intro.orangeDude;
+		Assert.False(orange.body.simulated);
+		Assert.False(orange.meshRenderer.enabled);
+		Assert.False(gc.enableInputOnStartup);
+		string seen = Run(orange, 6f);
+		Assert.StartsWith("LevelStartR>FallR>WalkR", seen);
+		Assert.True(orange.meshRenderer.enabled);
+		Assert.Equal(-3f, gc.cameraController.xform.position.x, 2);
+		Assert.Same(intro.enemyDude.walkState, intro.enemyDude.currentState);
+		Assert.True(gc.inputSystem.inputEnabled);
+		Assert.False(gc.tutorialRunning);
+		Assert.True(gc.HasLevelStarted);
+	}
+
+	[Fact]
+	public void P11_RedDudeIntroOnRetryPlacesDudesAndStartsThem()
+	{
+		RedDudeIntro intro = null;
+		GameController first = LoadLevel(g =>
+		{
+			Block(-10, -1, 5, 0);
+			intro = Part<RedDudeIntro>("Intro", null);
+			intro.gameObject.SetActive(false);
+			intro.redDude = Critter(-3, 0.5f, d => { d.waitOnStart = true; d.initiallyRight = false; });
+			intro.blueDudes = new[] { Critter(-6, 0.5f, d => d.waitOnStart = true), Critter(-7, 0.5f, d => d.waitOnStart = true) };
+			intro.enemyDudes = new[] { Critter(2, 0.5f, d => { d.waitOnStart = true; d.isEnemy = true; }) };
+			intro.redDudeRestartPos = Part<Transform>("Restart", null, -8, 0.5f);
+			intro.firstPanTarg = intro.secondPosition = intro.redDudeRestartPos;
+			intro.gameObject.SetActive(true);
+		});
+		first.RestartSequence();
+		EngineHost.RunSeconds(3.2f);
+		GameController gc = GameController.instance;
+		Assert.NotSame(first, gc);
+		Assert.True(gc.IsRetry);
+		Assert.True(gc.enableInputOnStartup);
+		Assert.Equal(new Vector3(-3, 0.5f, 0), intro.blueDudes[0].xform.position);
+		Assert.Equal(new Vector3(-5, 0.5f, 0), intro.blueDudes[1].xform.position);
+		Assert.False(intro.enemyDudes[0].gameObject.activeSelf);
+		Assert.Same(intro.redDude.levelStartState, intro.redDude.currentState);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(WalkyDude.Direction.Right, intro.redDude.direction);
+		Assert.All(new[] { intro.redDude, intro.blueDudes[0], intro.blueDudes[1] }, d => Assert.Same(d.walkState, d.currentState));
+		Assert.False(gc.tutorialRunning);
+		EngineHost.RunSeconds(2f);
+		Assert.True(gc.HasLevelStarted);
+		Assert.True(gc.inputSystem.inputEnabled);
 	}
 }

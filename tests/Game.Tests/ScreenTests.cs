@@ -24,6 +24,11 @@ public class ScreenTests : EngineTest
 		Fresh();
 	}
 
+	public override void Dispose()
+	{
+		try { base.Dispose(); } finally { Fresh(); }
+	}
+
 	// A fresh process: the statics of the game's screens and services back to their initial values.
 	static void Fresh()
 	{
@@ -510,6 +515,251 @@ public class ScreenTests : EngineTest
 	}
 
 	[Fact]
+	public void S1_TitlePlayOpensTheFirstLevelThenTheLevelSelectAtTheNextLevel()
+	{
+		MakeGlobals();
+		string loaded = null;
+		EngineHost.RegisterScene(Scenes.TITLE, () => BuildTitle());
+		EngineHost.RegisterScene("Level_a", () => loaded = "a");
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		SceneManager.LoadScene(Scenes.TITLE);
+		EngineHost.RunFrames(2);
+		TitleController title = UnityEngine.Object.FindObjectOfType<TitleController>();
+		Assert.True(GameModel.startedFromTitle);
+		Assert.False(title.gameController.inputSystem.enabled);
+		Click(title.playButton.gameObject);
+		Assert.False(title.playButton.GetComponent<tk2dUIItem>().enabled);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal("a", loaded);
+		Assert.Equal(1, PlayerPrefs.GetInt("seenTitle"));
+
+		// Back at the title with the first two levels done: the level select opens at the next one.
+		GameModel.instance.CompleteLevel("a", false);
+		GameModel.instance.CompleteLevel("b", true);
+		SceneManager.LoadScene(Scenes.TITLE);
+		EngineHost.RunFrames(2);
+		Click(UnityEngine.Object.FindObjectOfType<TitleController>().playButton.gameObject);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
+		Assert.Equal(30f, LevelSelectController.instance.cameraController.transform.position.x, 1);
+		Assert.Same(MarkerOf("c").planet, LevelSelectController.instance.CurrentPlanet);
+	}
+
+	[Fact]
+	public void S2_SwipeSplitsTheTitleOpenOntoTheLevelSelect()
+	{
+		MakeGlobals();
+		EngineHost.RegisterScene(Scenes.TITLE, () => BuildSwipeTitle());
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		SceneManager.LoadScene(Scenes.TITLE);
+		EngineHost.RunSeconds(1f);
+		SplitTitleInputController title = UnityEngine.Object.FindObjectOfType<SplitTitleInputController>();
+		Assert.Equal("Swipe to Start".Localize(), title.swipeText.text);
+		LevelSelectController ls = LevelSelectController.instance;
+		Assert.False(ls.cameraController.cam.enabled);
+		Assert.False(LevelSelectController.readyToStart);
+		Assert.True(Social.localUser.authenticated);
+
+		Camera cam = title.title.gameController.gameCamera;
+		for (int i = 0; i <= 6; i++)
+		{
+			Vector3 p = cam.WorldToScreenPoint(new Vector3(-6f + 2f * i, 0.2f * i, 0f));
+			EngineHost.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches();
+		Assert.Equal(1, title.title.gameController.splitManager.NumSplits);
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(LevelSelectController.readyToStart);
+		Assert.True(ls.cameraController.cam.enabled);
+		EngineHost.RunSeconds(4f);
+		Assert.False(title);
+		Assert.True(ls);
+		Assert.Equal(LevelMarker.Status.Unlocked, ls.firstLevel.status);
+		Assert.True(ls.cameraController.enabled);
+	}
+
+	[Fact]
+	public void S3_ProgressionDrawsTheLinkUnlocksTheNextLevelAndItsMarkerPlaysIt()
+	{
+		MakeGlobals();
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		string loaded = null;
+		EngineHost.RegisterScene("Level_b", () => loaded = "b");
+		GameModel.instance.CompleteLevel("a", true);
+		LevelSelectController.LoadForLevelProgression("a");
+		EngineHost.Frame();
+		LevelSelectController ls = LevelSelectController.instance;
+		LevelMarker a = MarkerOf("a"), b = MarkerOf("b");
+		EngineHost.Frame();
+		Assert.Equal(LevelMarker.Status.Completed, a.status);
+		Assert.Equal(LevelMarker.Status.Locked, b.status);
+		Assert.False(ls.cameraController.enabled);
+		EngineHost.RunSeconds(5f);
+		Assert.Equal(LevelMarker.Status.Unlocked, b.status);
+		Assert.Equal(1f, a.GetConnectorForLink(b).Progress, 3);
+		Assert.True(b.visuals.isPulsing);
+		Assert.Equal(LevelMarker.Status.Locked, MarkerOf("c").status);
+		Assert.Equal(LevelMarker.Status.Hidden, MarkerOf("d").status);
+		Assert.True(ls.cameraController.enabled);
+		Assert.Same(a.planet, ls.CurrentPlanet);
+
+		b.visuals.uiItem.SimulateClick();
+		Assert.False(ls.cameraController.enabled);
+		EngineHost.RunSeconds(5f);
+		Assert.Equal("b", loaded);
+		Assert.Equal("Level_b", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void S4_AfterTheCreditsTheBonusPlanetPopsInAndStaysRevealed()
+	{
+		MakeGlobals();
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		EngineHost.RegisterScene(Scenes.CREDITS, () => Make<CreditsController>().creditsDuration = 1f);
+		foreach (string id in new[] { "a", "b", "c", "d" }) GameModel.instance.CompleteLevel(id, false);
+		GameModel.instance.ForceSave();
+		CreditsController.Load(true);
+		EngineHost.RunSeconds(1.2f);
+		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
+		Assert.Null(MarkerOf("x"));
+		EngineHost.RunSeconds(10f);
+		Assert.True(GameModel.instance.HasUnlockedBonusLevels);
+		Assert.True(GameModel.instance.IsBonusPlanetRevealed(9));
+		LevelMarker x = MarkerOf("x");
+		Assert.Equal(Vector3.one, x.planet.transform.localScale);
+		Assert.Equal(LevelMarker.Status.Unlocked, x.status);
+		Assert.True(LevelSelectController.instance.cameraController.enabled);
+
+		Restart();
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		LevelSelectController.LoadToFurthestLevel();
+		EngineHost.RunSeconds(3f);
+		Assert.Equal(LevelMarker.Status.Unlocked, MarkerOf("x").status);
+		Assert.Equal(60f, LevelSelectController.instance.cameraController.transform.position.x, 1);
+	}
+
+	[Fact]
+	public void S5_TheMothershipOpensTheBridgeWithTheCollectedCrittersAndEscReturns()
+	{
+		MakeGlobals(g => { for (int p = 3; p <= 5; p++) g.planetData.Add(new PlanetData { id = p, levelIDs = new[] { "p" + p } }); });
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		EngineHost.RegisterScene(Scenes.SHIPBRIDGE, BuildBridge);
+		GameModel.instance.CompleteLevel("a", false);
+		GameModel.instance.CompleteLevel("c", false);
+		LevelSelectController.LoadAndShowLevel("c");
+		EngineHost.RunSeconds(3f);
+		Click(LevelSelectController.instance.mothership.gameObject, "button");
+		EngineHost.RunSeconds(4f);
+		ShipBridgeController bridge = ShipBridgeController.instance;
+		Assert.Equal("4/10", bridge.critterCounterText.text);
+		Assert.True(bridge.orangeCritter.gameObject.activeSelf);
+		Assert.False(bridge.redCritter.gameObject.activeSelf);
+		Assert.False(bridge.mainShipDude.body.simulated);
+		Assert.True(GameController.instance.tutorialRunning);
+		Assert.True(bridge.exitButton.activeSelf);
+
+		EngineHost.KeyDown(KeyCode.Escape);
+		EngineHost.Frame();
+		EngineHost.KeyUp(KeyCode.Escape);
+		Assert.False(bridge.exitButton.GetComponent<tk2dUIItem>().enabled);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
+		Assert.Equal(-20f, LevelSelectController.instance.cameraController.transform.position.x, 1);
+	}
+
+	[Fact]
+	public void S7_TransitionCardCoversTheScreenWhileTheNextSceneLoads()
+	{
+		MakeGlobals();
+		EngineHost.RegisterScene("Level_b", () => Child<Camera>(null, "levelCamera"));
+		GameObject camGo = new GameObject("camera");
+		camGo.SetActive(false);
+		Camera cam = camGo.AddComponent<Camera>();
+		camGo.AddComponent<CameraController>().cam = cam;
+		camGo.SetActive(true);
+		int loads = 0;
+		TransitionCard.LevelToLevel(Globals.instance.levelData[0], cam, () => { loads++; GameController.PlayLevel(Globals.instance.levelData[1]); });
+		TransitionCard card = UnityEngine.Object.FindObjectOfType<TransitionCard>();
+		EngineHost.Frame();
+		Assert.True(TransitionCard.isRunning);
+		Assert.True(card.card.localPosition.x > 10f);
+		Assert.Equal("1", card.centerText.text);
+		Assert.Equal("2", card.nextCenterText.text);
+		Assert.False(camGo.GetComponent<CameraController>().enabled);
+		EngineHost.RunSeconds(3.2f);
+		Assert.Equal(0f, card.card.localPosition.x, 2);
+		Assert.Equal(0, loads);
+		EngineHost.RunSeconds(1.2f);
+		Assert.Equal(1, loads);
+		Assert.Equal(-3f, card.centerContent.localPosition.x, 2);
+		Assert.Equal("Level_b", SceneManager.GetActiveScene().name);
+		EngineHost.RunSeconds(3.5f);
+		Assert.False(TransitionCard.isRunning);
+		Assert.True(card.card.localPosition.x < -10f);
+		Assert.False(card.transitionCamera.enabled);
+
+		// A restart comes down from above and goes back up; a basic card runs at double speed with no centre.
+		TransitionCard.RestartLevel(null, null, () => loads++);
+		EngineHost.Frame();
+		Assert.True(card.card.localPosition.y > 10f);
+		EngineHost.RunSeconds(6.5f);
+		Assert.True(card.card.localPosition.y > 10f);
+		TransitionCard.Basic(() => loads++);
+		EngineHost.RunSeconds(3.5f);
+		Assert.Equal(3, loads);
+		Assert.False(TransitionCard.isRunning);
+		Assert.Equal(0f, card.circleFade.Radius);
+	}
+
+	[Fact]
+	public void S8_SettingsToggleAudioSignInOutAndOpenTheCredits()
+	{
+		MakeGlobals();
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		EngineHost.RegisterScene(Scenes.SETTINGS, BuildSettings);
+		EngineHost.RegisterScene(Scenes.CREDITS, () => Make<CreditsController>().creditsDuration = 2f);
+		LevelSelectController.LoadAndShowLevel("a");
+		EngineHost.RunSeconds(3f);
+		LevelSelectController ls = LevelSelectController.instance;
+		Click(ls.settingsButton);
+		EngineHost.Frame();
+		SettingsScreen s = UnityEngine.Object.FindObjectOfType<SettingsScreen>();
+		Assert.True(SettingsScreen.isOpen);
+		Assert.False(ls.inputSystem.InputEnabled);
+
+		Click(s.audioOption, "music");
+		Click(s.audioOption, "sfx");
+		Assert.True(GameModel.instance.MuteMusic && GameModel.instance.MuteSFX);
+		Assert.False(s.musicCheck.activeSelf);
+		Assert.Equal(0f, TatGroupFader.Instance.MusicVolume, 3);
+		Click(s.gpgsOption);
+		Assert.True(Social.localUser.authenticated);
+		Assert.Equal("Sign Out", s.gpgsText.text);
+		Click(s.gpgsOption);
+		Assert.False(Social.localUser.authenticated);
+		Assert.True(GameModel.instance.SignedOut);
+		Click(s.achievementsOption);
+		Assert.True(Social.localUser.authenticated);
+
+		Click(s.closeButton);
+		EngineHost.RunSeconds(1.5f);
+		Assert.False(SettingsScreen.isOpen);
+		Assert.False(s);
+		Assert.True(ls.inputSystem.InputEnabled);
+		Assert.Contains("\"muteMusic\":true", UserProfileWrapper.Unwrap(File.ReadAllBytes(SaveFile)));
+
+		Click(ls.settingsButton);
+		EngineHost.Frame();
+		Click(UnityEngine.Object.FindObjectOfType<SettingsScreen>().creditsOption);
+		EngineHost.RunSeconds(3f);
+		Assert.Equal(Scenes.CREDITS, SceneManager.GetActiveScene().name);
+		EngineHost.RunSeconds(2.5f);
+		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
+		Assert.Contains("event Credits FinishEndCredits", Analytics.gua.hits);
+	}
+
+	[Fact]
 	public void S9_ProgressIsSavedToTheDataFolderAndLoadedOnTheNextRun()
 	{
 		MakeGlobals();
@@ -627,6 +877,27 @@ public class ScreenTests : EngineTest
 	}
 
 	[Fact]
+	public void S14_ShareVideoStaysHiddenWithoutARecording()
+	{
+		MakeGlobals(g => g.allowScreenRecording = true);
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
+		Assert.False(RecordingUtil.OnLevelStart());
+		GameModel.instance.AllowRecording = true;
+		Assert.False(RecordingUtil.StartRecording());
+		RecordingUtil.WarmupRecorder();
+		Assert.True(RecordingUtil.DidDiscardLastVideo());
+		LevelSelectController.LoadAndShowLevel("a");
+		EngineHost.RunSeconds(3f);
+		LevelSelectController ls = LevelSelectController.instance;
+		Assert.False(ls.ShowShareVideoButton);
+		Assert.False(ls.shareVideoButton.activeSelf);
+		ls.SendMessage("OnClickShareVideo");
+		EngineHost.RunFrames(40);
+		Assert.False(ls.shareVideoButton.activeSelf);
+		Assert.True(ls.settingsButton.activeSelf);
+	}
+
+	[Fact]
 	public void S15_ResolutionAndFullScreenAreAppliedAndRemembered()
 	{
 		ResolutionManager.Initialize();
@@ -661,270 +932,30 @@ public class ScreenTests : EngineTest
 		Assert.Equal("a", GameModel.instance.FarthestUnlockedLevel());
 	}
 
+	// The rules the screens rest on: which level opens next, save files, cloud merges and mute settings.
 	[Fact]
-	public void S1_TitlePlayOpensTheFirstLevelThenTheLevelSelectAtTheNextLevel()
+	public void Progress_NextLevelFollowsLinksAndBonusUnlocks()
 	{
 		MakeGlobals();
-		string loaded = null;
-		EngineHost.RegisterScene(Scenes.TITLE, () => BuildTitle());
-		EngineHost.RegisterScene("Level_a", () => loaded = "a");
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		SceneManager.LoadScene(Scenes.TITLE);
-		EngineHost.RunFrames(2);
-		TitleController title = UnityEngine.Object.FindObjectOfType<TitleController>();
-		Assert.True(GameModel.startedFromTitle);
-		Assert.False(title.gameController.inputSystem.enabled);
-		Click(title.playButton.gameObject);
-		Assert.False(title.playButton.GetComponent<tk2dUIItem>().enabled);
-		EngineHost.RunSeconds(1.5f);
-		Assert.Equal("a", loaded);
-		Assert.Equal(1, PlayerPrefs.GetInt("seenTitle"));
-
-		// Back at the title with the first two levels done: the level select opens at the next one.
-		GameModel.instance.CompleteLevel("a", false);
-		GameModel.instance.CompleteLevel("b", true);
-		SceneManager.LoadScene(Scenes.TITLE);
-		EngineHost.RunFrames(2);
-		Click(UnityEngine.Object.FindObjectOfType<TitleController>().playButton.gameObject);
-		EngineHost.RunSeconds(4f);
-		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
-		Assert.Equal(30f, LevelSelectController.instance.cameraController.transform.position.x, 1);
-		Assert.Same(MarkerOf("c").planet, LevelSelectController.instance.CurrentPlanet);
-	}
-
-	[Fact]
-	public void S5_TheMothershipOpensTheBridgeWithTheCollectedCrittersAndEscReturns()
-	{
-		MakeGlobals(g => { for (int p = 3; p <= 5; p++) g.planetData.Add(new PlanetData { id = p, levelIDs = new[] { "p" + p } }); });
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		EngineHost.RegisterScene(Scenes.SHIPBRIDGE, BuildBridge);
-		GameModel.instance.CompleteLevel("a", false);
-		GameModel.instance.CompleteLevel("c", false);
-		LevelSelectController.LoadAndShowLevel("c");
-		EngineHost.RunSeconds(3f);
-		Click(LevelSelectController.instance.mothership.gameObject, "button");
-		EngineHost.RunSeconds(4f);
-		ShipBridgeController bridge = ShipBridgeController.instance;
-		Assert.Equal("4/10", bridge.critterCounterText.text);
-		Assert.True(bridge.orangeCritter.gameObject.activeSelf);
-		Assert.False(bridge.redCritter.gameObject.activeSelf);
-		Assert.False(bridge.mainShipDude.body.simulated);
-		Assert.True(GameController.instance.tutorialRunning);
-		Assert.True(bridge.exitButton.activeSelf);
-
-		EngineHost.KeyDown(KeyCode.Escape);
-		EngineHost.Frame();
-		EngineHost.KeyUp(KeyCode.Escape);
-		Assert.False(bridge.exitButton.GetComponent<tk2dUIItem>().enabled);
-		EngineHost.RunSeconds(4f);
-		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
-		Assert.Equal(-20f, LevelSelectController.instance.cameraController.transform.position.x, 1);
-	}
-
-	[Fact]
-	public void S7_TransitionCardCoversTheScreenWhileTheNextSceneLoads()
-	{
-		MakeGlobals();
-		EngineHost.RegisterScene("Level_b", () => Child<Camera>(null, "levelCamera"));
-		GameObject camGo = new GameObject("camera");
-		camGo.SetActive(false);
-		Camera cam = camGo.AddComponent<Camera>();
-		camGo.AddComponent<CameraController>().cam = cam;
-		camGo.SetActive(true);
-		int loads = 0;
-		TransitionCard.LevelToLevel(Globals.instance.levelData[0], cam, () => { loads++; GameController.PlayLevel(Globals.instance.levelData[1]); });
-		TransitionCard card = UnityEngine.Object.FindObjectOfType<TransitionCard>();
-		EngineHost.Frame();
-		Assert.True(TransitionCard.isRunning);
-		Assert.True(card.card.localPosition.x > 10f);
-		Assert.Equal("1", card.centerText.text);
-		Assert.Equal("2", card.nextCenterText.text);
-		Assert.False(camGo.GetComponent<CameraController>().enabled);
-		EngineHost.RunSeconds(3.2f);
-		Assert.Equal(0f, card.card.localPosition.x, 2);
-		Assert.Equal(0, loads);
-		EngineHost.RunSeconds(1.2f);
-		Assert.Equal(1, loads);
-		Assert.Equal(-3f, card.centerContent.localPosition.x, 2);
-		Assert.Equal("Level_b", SceneManager.GetActiveScene().name);
-		EngineHost.RunSeconds(3.5f);
-		Assert.False(TransitionCard.isRunning);
-		Assert.True(card.card.localPosition.x < -10f);
-		Assert.False(card.transitionCamera.enabled);
-
-		// A restart comes down from above and goes back up; a basic card runs at double speed with no centre.
-		TransitionCard.RestartLevel(null, null, () => loads++);
-		EngineHost.Frame();
-		Assert.True(card.card.localPosition.y > 10f);
-		EngineHost.RunSeconds(6.5f);
-		Assert.True(card.card.localPosition.y > 10f);
-		TransitionCard.Basic(() => loads++);
-		EngineHost.RunSeconds(3.5f);
-		Assert.Equal(3, loads);
-		Assert.False(TransitionCard.isRunning);
-		Assert.Equal(0f, card.circleFade.Radius);
-	}
-
-	[Fact]
-	public void S2_SwipeSplitsTheTitleOpenOntoTheLevelSelect()
-	{
-		MakeGlobals();
-		EngineHost.RegisterScene(Scenes.TITLE, () => BuildSwipeTitle());
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		SceneManager.LoadScene(Scenes.TITLE);
-		EngineHost.RunSeconds(1f);
-		SplitTitleInputController title = UnityEngine.Object.FindObjectOfType<SplitTitleInputController>();
-		Assert.Equal("Swipe to Start".Localize(), title.swipeText.text);
-		LevelSelectController ls = LevelSelectController.instance;
-		Assert.False(ls.cameraController.cam.enabled);
-		Assert.False(LevelSelectController.readyToStart);
-		Assert.True(Social.localUser.authenticated);
-
-		Camera cam = title.title.gameController.gameCamera;
-		for (int i = 0; i <= 6; i++)
-		{
-			Vector3 p = cam.WorldToScreenPoint(new Vector3(-6f + 2f * i, 0.2f * i, 0f));
-			EngineHost.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
-			EngineHost.Frame();
-		}
-		EngineHost.SetTouches();
-		Assert.Equal(1, title.title.gameController.splitManager.NumSplits);
-		EngineHost.RunSeconds(0.5f);
-		Assert.True(LevelSelectController.readyToStart);
-		Assert.True(ls.cameraController.cam.enabled);
-		EngineHost.RunSeconds(4f);
-		Assert.False(title);
-		Assert.True(ls);
-		Assert.Equal(LevelMarker.Status.Unlocked, ls.firstLevel.status);
-		Assert.True(ls.cameraController.enabled);
-	}
-
-	[Fact]
-	public void S3_ProgressionDrawsTheLinkUnlocksTheNextLevelAndItsMarkerPlaysIt()
-	{
-		MakeGlobals();
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		string loaded = null;
-		EngineHost.RegisterScene("Level_b", () => loaded = "b");
-		GameModel.instance.CompleteLevel("a", true);
-		LevelSelectController.LoadForLevelProgression("a");
-		EngineHost.Frame();
-		LevelSelectController ls = LevelSelectController.instance;
-		LevelMarker a = MarkerOf("a"), b = MarkerOf("b");
-		EngineHost.Frame();
-		Assert.Equal(LevelMarker.Status.Completed, a.status);
-		Assert.Equal(LevelMarker.Status.Locked, b.status);
-		Assert.False(ls.cameraController.enabled);
-		EngineHost.RunSeconds(5f);
-		Assert.Equal(LevelMarker.Status.Unlocked, b.status);
-		Assert.Equal(1f, a.GetConnectorForLink(b).Progress, 3);
-		Assert.True(b.visuals.isPulsing);
-		Assert.Equal(LevelMarker.Status.Locked, MarkerOf("c").status);
-		Assert.Equal(LevelMarker.Status.Hidden, MarkerOf("d").status);
-		Assert.True(ls.cameraController.enabled);
-		Assert.Same(a.planet, ls.CurrentPlanet);
-
-		b.visuals.uiItem.SimulateClick();
-		Assert.False(ls.cameraController.enabled);
-		EngineHost.RunSeconds(5f);
-		Assert.Equal("b", loaded);
-		Assert.Equal("Level_b", SceneManager.GetActiveScene().name);
-	}
-
-	[Fact]
-	public void S4_AfterTheCreditsTheBonusPlanetPopsInAndStaysRevealed()
-	{
-		MakeGlobals();
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		EngineHost.RegisterScene(Scenes.CREDITS, () => Make<CreditsController>().creditsDuration = 1f);
-		foreach (string id in new[] { "a", "b", "c", "d" }) GameModel.instance.CompleteLevel(id, false);
-		GameModel.instance.ForceSave();
-		CreditsController.Load(true);
-		EngineHost.RunSeconds(1.2f);
-		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
-		Assert.Null(MarkerOf("x"));
-		EngineHost.RunSeconds(10f);
-		Assert.True(GameModel.instance.HasUnlockedBonusLevels);
-		Assert.True(GameModel.instance.IsBonusPlanetRevealed(9));
-		LevelMarker x = MarkerOf("x");
-		Assert.Equal(Vector3.one, x.planet.transform.localScale);
-		Assert.Equal(LevelMarker.Status.Unlocked, x.status);
-		Assert.True(LevelSelectController.instance.cameraController.enabled);
-
-		Restart();
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		LevelSelectController.LoadToFurthestLevel();
-		EngineHost.RunSeconds(3f);
-		Assert.Equal(LevelMarker.Status.Unlocked, MarkerOf("x").status);
-		Assert.Equal(60f, LevelSelectController.instance.cameraController.transform.position.x, 1);
-	}
-
-	[Fact]
-	public void S8_SettingsToggleAudioSignInOutAndOpenTheCredits()
-	{
-		MakeGlobals();
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		EngineHost.RegisterScene(Scenes.SETTINGS, BuildSettings);
-		EngineHost.RegisterScene(Scenes.CREDITS, () => Make<CreditsController>().creditsDuration = 2f);
-		LevelSelectController.LoadAndShowLevel("a");
-		EngineHost.RunSeconds(3f);
-		LevelSelectController ls = LevelSelectController.instance;
-		Click(ls.settingsButton);
-		EngineHost.Frame();
-		SettingsScreen s = UnityEngine.Object.FindObjectOfType<SettingsScreen>();
-		Assert.True(SettingsScreen.isOpen);
-		Assert.False(ls.inputSystem.InputEnabled);
-
-		Click(s.audioOption, "music");
-		Click(s.audioOption, "sfx");
-		Assert.True(GameModel.instance.MuteMusic && GameModel.instance.MuteSFX);
-		Assert.False(s.musicCheck.activeSelf);
-		Assert.Equal(0f, TatGroupFader.Instance.MusicVolume, 3);
-		Click(s.gpgsOption);
-		Assert.True(Social.localUser.authenticated);
-		Assert.Equal("Sign Out", s.gpgsText.text);
-		Click(s.gpgsOption);
-		Assert.False(Social.localUser.authenticated);
-		Assert.True(GameModel.instance.SignedOut);
-		Click(s.achievementsOption);
-		Assert.True(Social.localUser.authenticated);
-
-		Click(s.closeButton);
-		EngineHost.RunSeconds(1.5f);
-		Assert.False(SettingsScreen.isOpen);
-		Assert.False(s);
-		Assert.True(ls.inputSystem.InputEnabled);
-		Assert.Contains("\"muteMusic\":true", UserProfileWrapper.Unwrap(File.ReadAllBytes(SaveFile)));
-
-		Click(ls.settingsButton);
-		EngineHost.Frame();
-		Click(UnityEngine.Object.FindObjectOfType<SettingsScreen>().creditsOption);
-		EngineHost.RunSeconds(3f);
-		Assert.Equal(Scenes.CREDITS, SceneManager.GetActiveScene().name);
-		EngineHost.RunSeconds(2.5f);
-		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
-		Assert.Contains("event Credits FinishEndCredits", Analytics.gua.hits);
-	}
-
-	[Fact]
-	public void S14_ShareVideoStaysHiddenWithoutARecording()
-	{
-		MakeGlobals(g => g.allowScreenRecording = true);
-		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => BuildLevelSelect());
-		Assert.False(RecordingUtil.OnLevelStart());
-		GameModel.instance.AllowRecording = true;
-		Assert.False(RecordingUtil.StartRecording());
-		RecordingUtil.WarmupRecorder();
-		Assert.True(RecordingUtil.DidDiscardLastVideo());
-		LevelSelectController.LoadAndShowLevel("a");
-		EngineHost.RunSeconds(3f);
-		LevelSelectController ls = LevelSelectController.instance;
-		Assert.False(ls.ShowShareVideoButton);
-		Assert.False(ls.shareVideoButton.activeSelf);
-		ls.SendMessage("OnClickShareVideo");
-		EngineHost.RunFrames(40);
-		Assert.False(ls.shareVideoButton.activeSelf);
-		Assert.True(ls.settingsButton.activeSelf);
+		GameModel model = GameModel.instance;
+		Assert.Equal("a", model.FarthestUnlockedLevel());
+		model.CompleteLevel("b", false);
+		Assert.Equal("a", model.FarthestUnlockedLevel());
+		model.CompleteLevel("a", false);
+		Assert.Equal("c", model.FarthestUnlockedLevel());
+		model.CompleteLevel("c", false);
+		model.CompleteLevel("d", false);
+		Assert.True(model.HasCompletedLastLevel);
+		Assert.Equal("d", model.FarthestUnlockedLevel());
+		Assert.Equal(2, model.NumLevelsCompleted(2));
+		Assert.Equal(8, model.NumCrittersCollected());
+		Assert.Equal(1, model.NumCrittersCollectedOfType(WalkyDude.Type.Orange));
+		Assert.False(model.IsBonusPlanetRevealed(9));
+		model.MarkBonusPlanetRevealed(9, true);
+		Assert.True(model.IsBonusPlanetRevealed(9));
+		model.ResetData();
+		Assert.False(model.IsBonusPlanetRevealed(9));
+		Assert.Equal(0, model.NumCrittersCollected());
 	}
 
 	[Fact]
@@ -994,30 +1025,5 @@ public class ScreenTests : EngineTest
 		EngineHost.RunSeconds(1.2f);
 		Assert.Equal(0f, TatGroupFader.Instance.MusicVolume, 3);
 		Assert.Equal(1f, TatGroupFader.Instance.SFXVolume, 3);
-	}
-
-	[Fact]
-	public void Progress_NextLevelFollowsLinksAndBonusUnlocks()
-	{
-		MakeGlobals();
-		GameModel model = GameModel.instance;
-		Assert.Equal("a", model.FarthestUnlockedLevel());
-		model.CompleteLevel("b", false);
-		Assert.Equal("a", model.FarthestUnlockedLevel());
-		model.CompleteLevel("a", false);
-		Assert.Equal("c", model.FarthestUnlockedLevel());
-		model.CompleteLevel("c", false);
-		model.CompleteLevel("d", false);
-		Assert.True(model.HasCompletedLastLevel);
-		Assert.Equal("d", model.FarthestUnlockedLevel());
-		Assert.Equal(2, model.NumLevelsCompleted(2));
-		Assert.Equal(8, model.NumCrittersCollected());
-		Assert.Equal(1, model.NumCrittersCollectedOfType(WalkyDude.Type.Orange));
-		Assert.False(model.IsBonusPlanetRevealed(9));
-		model.MarkBonusPlanetRevealed(9, true);
-		Assert.True(model.IsBonusPlanetRevealed(9));
-		model.ResetData();
-		Assert.False(model.IsBonusPlanetRevealed(9));
-		Assert.Equal(0, model.NumCrittersCollected());
 	}
 }

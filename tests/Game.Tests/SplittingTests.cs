@@ -200,14 +200,8 @@ public class SplittingTests : EngineTest
 
 		if (shape != null)
 		{
-			GameObject t = Off("Terrain"); roots.Add(t);
-			t.layer = Layers.WORLD_INT;
-			Add<MeshFilter>(t, f => f.sharedMesh = ShapeGenerator.BuildMesh(shape, new ShapeGenerator.ShapeSettings()));
-			t.AddComponent<MeshRenderer>();
-			ShapeGenerator.BuildMeshPhysics(t, shape);
-			L.terrain = t.AddComponent<SplittableMesh>();
-			// The hull the level editor bakes into the scene.
-			ConvexHullGenerator.Compute(t.GetComponent<MeshFilter>().sharedMesh, null, L.terrain.convexHull);
+			L.terrain = Piece("Terrain", shape);
+			roots.Add(L.terrain.gameObject);
 		}
 		foreach (GameObject go in roots) go.SetActive(true);
 		return L;
@@ -344,6 +338,91 @@ public class SplittingTests : EngineTest
 		BeamTurret t = Add<BeamTurret>(go, b => { b.aimer = aimer; b.range = 60; b.beamMesh = go.AddComponent<MeshFilter>(); b.raycastLayerMask = 1 << Layers.WORLD_INT; });
 		go.SetActive(true);
 		return t;
+	}
+
+	// A splittable piece of the level, inactive: mesh, colliders and the hull the level editor bakes into the scene.
+	static SplittableMesh Piece(string name, Vector2[] shape, Transform parent = null)
+	{
+		GameObject t = Off(name, parent);
+		t.layer = Layers.WORLD_INT;
+		Add<MeshFilter>(t, f => f.sharedMesh = ShapeGenerator.BuildMesh(shape, new ShapeGenerator.ShapeSettings()));
+		t.AddComponent<MeshRenderer>();
+		ShapeGenerator.BuildMeshPhysics(t, shape);
+		SplittableMesh m = t.AddComponent<SplittableMesh>();
+		ConvexHullGenerator.Compute(t.GetComponent<MeshFilter>().sharedMesh, null, m.convexHull);
+		return m;
+	}
+
+	static Transform Child(string name, Transform parent, float x = 0, float y = 0)
+	{
+		Transform t = new GameObject(name).transform;
+		t.parent = parent;
+		t.localPosition = new Vector3(x, y);
+		return t;
+	}
+
+	// The spaceship as its prefab holds it, landed at land; its placed start position keeps it up at start until called down.
+	static Spaceship Ship(Vector2 land, Vector2 start)
+	{
+		GameObject root = Off("Spaceship");
+		root.transform.position = land;
+		Spaceship s = root.AddComponent<Spaceship>();
+		s.rtpcSpeedModifier = root.AddComponent<RTPCSpeedModifier>();
+		s.shakeyShip = Child("Shakey", root.transform).gameObject.AddComponent<ShakeyShip>();
+		s.shakeyShip.followTarget = Child("FollowTarget", root.transform);
+		s.spineAnim = Child("ShipSpine", s.shakeyShip.transform).gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+		s.splittableMesh = Piece("ShipMesh", new[] { new Vector2(-1.5f, 0), new Vector2(1.5f, 0), new Vector2(1.5f, 2), new Vector2(-1.5f, 2) }, s.shakeyShip.transform);
+		s.wobbler = s.splittableMesh.gameObject.AddComponent<SpaceshipWobbler>();
+		s.critterQuartersContainer = Child("Quarters", s.shakeyShip.transform, 0, 1);
+		s.critterQuarters = Child("CritterQuarters", s.critterQuartersContainer);
+		s.takeoffPointOne = Child("TakeoffOne", root.transform, 0, 10);
+		s.takeoffPointTwo = Child("TakeoffTwo", root.transform, 0, 30);
+		s.landingTweenSettings = new SuperSimpleTweenSettings(2f, GoEaseType.SineOut);
+		s.hoverOffset = new Vector3(0, 3, 0);
+		s.exitArea = Child("ExitArea", root.transform).gameObject.AddComponent<CritterExitArea>();
+		s.exitArea.spaceship = s;
+		s.exitArea.subAreas.Add(new BaseArea.SubArea { xform = s.exitArea.transform, parent = s.exitArea, points = { new Vector2(-1, 0), new Vector2(-1, 2), new Vector2(1, 2), new Vector2(1, 0) } });
+		root.SetActive(true);
+		s.splittableMesh.gameObject.SetActive(true);
+		Add<SpaceshipStartPosition>(new GameObject("ShipStart")).transform.position = start;
+		return s;
+	}
+
+	static TutorialHand Hand()
+	{
+		GameObject go = Off("TutorialHand");
+		TutorialHand h = go.AddComponent<TutorialHand>();
+		h.hand = Child("Hand", go.transform).gameObject;
+		h.hand.AddComponent<tk2dSprite>();
+		h.rightClickSprite = Child("RightClick", go.transform).gameObject.AddComponent<tk2dSprite>();
+		go.SetActive(true);
+		return h;
+	}
+
+	static TutorialHand.TutorialSettings Gesture(params Vector2[] points)
+	{
+		return new TutorialHand.TutorialSettings { points = Array.ConvertAll(points, p => Child("Point", null, p.x, p.y)) };
+	}
+
+	// The hand lies on the gesture from a to b, mapped to the UI camera.
+	static void OnGesture(Level L, TutorialHand h, Vector2 a, Vector2 b)
+	{
+		Vector2 ha = L.cam.ScreenToWorldPoint(Scr(L, a)), hb = L.cam.ScreenToWorldPoint(Scr(L, b)), p = h.transform.position;
+		Assert.True(Vector2.Distance(p, LineSegment.ClosestPointOnLineSegment(ha, hb, p)) < 0.01f, "hand at " + p);
+	}
+
+	// A finger pressed beside the line and slid along its normal, then lifted.
+	static void Slide(Level L, Vector2 from, Vector2 dir)
+	{
+		EngineHost.SetTouches(T(Scr(L, from), TouchPhase.Began));
+		EngineHost.Frame();
+		for (int i = 1; i <= 10; i++)
+		{
+			EngineHost.SetTouches(T(Scr(L, from + dir * (0.4f * i)), TouchPhase.Moved));
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches(T(Scr(L, from + dir * 4f), TouchPhase.Ended));
+		EngineHost.Frame();
 	}
 
 	static float ViewX(Level L, Vector3 world) { return L.cam.WorldToViewportPoint(world).x; }
@@ -523,6 +602,63 @@ public class SplittingTests : EngineTest
 		Assert.Equal(0, L.sm.NumSplits);
 	}
 
+	// One finger held then dragged by dx screen pixels over 8 frames, then lifted.
+	static void Swipe(Vector3 at, float dx)
+	{
+		EngineHost.SetTouches(T(at, TouchPhase.Began));
+		EngineHost.Frame();
+		for (int i = 1; i <= 8; i++)
+		{
+			EngineHost.SetTouches(T(at + new Vector3(dx * i / 8f, 0), TouchPhase.Moved));
+			EngineHost.Frame();
+		}
+		EngineHost.SetTouches(T(at + new Vector3(dx, 0), TouchPhase.Ended));
+		EngineHost.Frame();
+	}
+
+	[Fact]
+	public void P6_OneFingerPansInSingleTouchControlAndOnTheLevelSelect()
+	{
+		Level L = Play(Square, g => g.controlType = InputSystem.ControlType.SingleTouchPan);
+		EngineHost.SetTouches(T(new Vector3(900, 500), TouchPhase.Began));
+		EngineHost.Frame();
+		Assert.IsType<PanAltInputState>(L.input.CurrentState);
+		Assert.True(L.camCtl.isPanning);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(L.camCtl.zoomFoV, L.camCtl.targetFoV, 1);
+		EngineHost.SetTouches(T(new Vector3(900, 500), TouchPhase.Ended));
+		EngineHost.Frame();
+		float x0 = L.cam.transform.position.x;
+		Swipe(new Vector3(900, 500), 300);
+		Assert.True(L.cam.transform.position.x < x0 - 1f, "the camera moves against the finger");
+		Assert.Null(L.input.CurrentState);
+		Assert.Equal(0, L.sm.NumSplits);
+
+		// The level select map: one finger pans with a throw that carries on after release, two fingers switch to the pinch pan.
+		GameObject map = Off("LevelSelectCamera");
+		Camera cam = Add<Camera>(map, c => c.fieldOfView = 60f);
+		map.transform.position = new Vector3(0, 0, -15);
+		CameraController cc = Add<CameraController>(map, c => c.cam = cam);
+		LevelSelectInputSystem ls = Add<LevelSelectInputSystem>(map, s => { s.worldCamera = cam; s.cameraController = cc; });
+		L.gc.gameObject.SetActive(false);
+		map.SetActive(true);
+		EngineHost.RunFrames(3);
+		Swipe(new Vector3(900, 500), -300);
+		float released = map.transform.position.x;
+		Assert.True(released > 1f);
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(map.transform.position.x > released + 0.1f, "the throw carries on");
+		EngineHost.SetTouches(T(new Vector3(900, 500), TouchPhase.Began, 0));
+		EngineHost.Frame();
+		Assert.IsType<SingleTouchPanState>(ls.CurrentState);
+		EngineHost.SetTouches(T(new Vector3(900, 500), TouchPhase.Moved, 0), T(new Vector3(1200, 500), TouchPhase.Began, 1));
+		EngineHost.Frame();
+		Assert.IsType<PanInputState>(ls.CurrentState);
+		EngineHost.SetTouches(T(new Vector3(900, 500), TouchPhase.Ended, 0), T(new Vector3(1200, 500), TouchPhase.Ended, 1));
+		EngineHost.Frame();
+		Assert.Null(ls.CurrentState);
+	}
+
 	[Fact]
 	public void P7_CameraBoundsKeepTheViewInsideTheLevel()
 	{
@@ -616,6 +752,220 @@ public class SplittingTests : EngineTest
 		Assert.True(off.beamActive);
 		Assert.Equal(65f, L.camCtl.targetFoV, 1);
 		Assert.Equal(20f, L.cam.transform.position.x, 0);
+	}
+
+	[Fact]
+	public void P20_HintUndoesTheSplitsAndDrawsEachSolutionCut()
+	{
+		Level L = Build(Square);
+		CritterTracker tracker = Tracker(L, t => { });
+		GameObject hb = Off("HintButton");
+		hb.AddComponent<CommonButton>();
+		L.gc.hintButton = hb.AddComponent<tk2dUIItem>();
+		GameObject h = Off("LevelHint");
+		foreach (Vector2 p in new[] { CutA, CutB, new Vector2(-6, 1.5f), new Vector2(6, 0.5f) })
+		{
+			Transform m = new GameObject("Marker").transform;
+			m.parent = h.transform;
+			m.position = p;
+		}
+		LevelHint hint = Add<LevelHint>(h, x => { x.revealTime = 2; x.lineTween = new SuperSimpleTweenSettings(0.5f);
+			x.hintLinePrefab = EngineHost.Asset(() => Add<tk2dTiledSprite>(new GameObject("HintLine"), t => t.dimensions = new Vector2(20, 20)).gameObject); });
+		h.SetActive(true);
+		EngineHost.RunSeconds(1.2f);
+		Drag(L, new Vector2(-6, -3), new Vector2(6, -2));
+		Assert.False(hb.activeSelf);
+		EngineHost.RunSeconds(3.5f);
+		Assert.True(hb.activeSelf);
+		Assert.Equal(1f, hb.transform.localScale.x, 2);
+		Assert.Equal(1, L.sm.NumSplits);
+
+		hb.GetComponent<tk2dUIItem>().SimulateClick();
+		Assert.True(hint.running);
+		Assert.False(tracker.enabled);
+		Assert.False(L.gc.hintButton.enabled);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(0, L.sm.NumSplits);
+		Assert.True(L.terrain.enabled);
+		EngineHost.RunSeconds(1.5f);
+		var lines = UnityEngine.Object.FindObjectsOfType<tk2dTiledSprite>();
+		Assert.Equal(2, lines.Length);
+		tk2dTiledSprite first = Array.Find(lines, l => l.transform.position == (Vector3)CutA);
+		// Along the cut, in whole 20 px tiles at 100 px a unit: 12.17 units need 61 tiles.
+		Assert.Equal(-Mathf.Atan2(2, 12) * Mathf.Rad2Deg, Mathf.DeltaAngle(0, first.transform.eulerAngles.z), 1);
+		Assert.Equal(1220f, first.dimensions.y, 1);
+		Assert.True(tracker.enabled);
+		Assert.Equal(0, L.sm.NumSplits);
+		EngineHost.RunSeconds(3.5f);
+		Assert.False(hint.running);
+		Assert.True(L.gc.hintButton.enabled);
+		Assert.Equal(1f, hb.transform.localScale.x, 2);
+		EngineHost.RunSeconds(2f);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<tk2dTiledSprite>());
+	}
+
+	[Fact]
+	public void P21_FirstTutorialTeachesSplitShiftUndoThenCallsTheShip()
+	{
+		// The tutorial starts before the game controller, so input stays locked for it.
+		FirstTutorial ft = Off("FirstTutorial").AddComponent<FirstTutorial>();
+		Level L = Build(Square);
+		Ground(-12, 30, -4);
+		WalkyDude dude = Critter(new Vector2(-8, -3.5f));
+		Spaceship ship = Ship(new Vector2(10, -4), new Vector2(10, 20));
+		ft.tutorial = Hand(); ft.critter = dude; ft.minShiftDistance = 1f; ft.landingSequenceWaitTime = 1f;
+		ft.splitAnim = Gesture(CutA, CutB); ft.shiftAnim = Gesture(new Vector2(2, -2), new Vector2(4, -2)); ft.unsplitAnim = Gesture();
+		ft.validAreaStart = Child("A", null, -3, 5); ft.validAreaEnd = Child("B", null, 3, 5);
+		ft.validAreaStart2 = Child("C", null, -3, -5); ft.validAreaEnd2 = Child("D", null, 3, -5);
+		ft.gameObject.SetActive(true);
+		TutorialHand hand = ft.tutorial;
+		EngineHost.RunSeconds(2.5f);
+		Assert.True(L.gc.tutorialRunning);
+		Assert.True(hand.tutorialActive);
+		Assert.True(L.input.inputEnabled);
+		Assert.Same(dude.levelStartState, dude.currentState);
+		Assert.Equal(20f, ship.transform.position.y, 2);
+
+		// A cut that misses the taught place is refused; the taught one is made.
+		Drag(L, new Vector2(-6, 1), new Vector2(6, 1.5f));
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(0, L.sm.NumSplits);
+		EngineHost.RunSeconds(1.5f);
+		OnGesture(L, hand, CutA, CutB);
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(1, L.sm.NumSplits);
+		Assert.False(L.input.allowSplits);
+		Assert.True(hand.tutorialActive);
+		OnGesture(L, hand, new Vector2(2, -2), new Vector2(4, -2));
+
+		// Sliding the halves ends the shift lesson; the undo button comes in.
+		Slide(L, new Vector2(2, -2), L.sm.CurrentSplit.normal);
+		Assert.False(hand.tutorialActive);
+		EngineHost.RunSeconds(2f);
+		Assert.True(L.sm.CurrentSplit.ShiftDistance > 1f);
+		Assert.True(L.undo.isShowing);
+		Assert.True(hand.tutorialActive);
+		Assert.True(L.input.allowUnsplits);
+
+		L.undo.GetComponent<tk2dUIItem>().SimulateClick();
+		EngineHost.RunSeconds(1.5f);
+		Assert.Equal(0, L.sm.NumSplits);
+		Assert.False(hand.tutorialActive);
+		Assert.False(L.gc.tutorialRunning);
+		Assert.True(L.input.allowSplits);
+		Assert.Same(dude.walkState, dude.currentState);
+		EngineHost.RunSeconds(4f);
+		Assert.True(Vector2.Distance(new Vector2(10, -4), ship.transform.position) < 0.01f, "ship at " + ship.transform.position);
+		Assert.True(ship.exitArea.enabled);
+	}
+
+	[Fact]
+	public void P21_PanningTutorialWaitsForAPanThenTheTapHandFollowsTheCritter()
+	{
+		PanningTutorial pan = Off("PanningTutorial").AddComponent<PanningTutorial>();
+		TapCritterTutorial tap = Off("TapCritterTutorial").AddComponent<TapCritterTutorial>();
+		MultisplitTutorial multi = Off("MultisplitTutorial").AddComponent<MultisplitTutorial>();
+		Level L = Build(null);
+		Ground(-12, 40, 0);
+		WalkyDude dude = Critter(new Vector2(-6, 0.5f));
+		pan.tutorial = Hand(); pan.panAnim = Gesture(new Vector2(-2, 0), new Vector2(2, 0));
+		tap.tutorial = multi.tutorial = Hand(); tap.tapTutorial = Gesture(); tap.critter = dude;
+		tap.triggerObject = Child("Trigger", null, -3, 0).gameObject.AddComponent<WorldObject>();
+		foreach (Component c in new Component[] { pan, tap, multi }) c.gameObject.SetActive(true);
+		EngineHost.RunSeconds(1.5f);
+		Assert.True(L.gc.tutorialRunning);
+		Assert.False(pan.tutorial.tutorialActive);
+		EngineHost.RunSeconds(1f);
+		Assert.True(pan.tutorial.tutorialActive);
+		Assert.False(L.input.allowSplits);
+		Assert.Same(dude.levelStartState, dude.currentState);
+		OnGesture(L, pan.tutorial, new Vector2(-2, 0), new Vector2(2, 0));
+
+		Vector3 a = new Vector3(800, 500), b = new Vector3(1100, 500);
+		EngineHost.SetTouches(T(a, TouchPhase.Began, 0), T(b, TouchPhase.Began, 1));
+		EngineHost.Frame();
+		EngineHost.SetTouches(T(a + new Vector3(40, 0), TouchPhase.Moved, 0), T(b + new Vector3(40, 0), TouchPhase.Moved, 1));
+		EngineHost.RunFrames(2);
+		Assert.False(pan.tutorial.tutorialActive);
+		Assert.False(L.input.allowSplits);
+		Assert.True(L.gc.tutorialRunning);
+		EngineHost.SetTouches(T(a, TouchPhase.Ended, 0), T(b, TouchPhase.Ended, 1));
+		EngineHost.RunFrames(2);
+		Assert.True(L.input.allowSplits);
+		Assert.False(L.gc.tutorialRunning);
+
+		// The level starts: once the critter walks past the trigger the tap hand follows it.
+		EngineHost.RunSeconds(1f);
+		Assert.Same(dude.walkState, dude.currentState);
+		Assert.False(tap.tutorial.tutorialActive);
+		for (int i = 0; i < 600 && !tap.tutorial.tutorialActive; i++) EngineHost.Frame();
+		Assert.InRange(dude.xform.position.x, -3f, -2.9f);
+		Assert.Same(dude, tap.tutorial.critter);
+		EngineHost.RunSeconds(1f);
+		Assert.InRange(tap.tutorial.transform.position.x - dude.xform.position.x, -1f, 0.1f);
+		// It gives up after tapAnimDuration, 4 s.
+		EngineHost.RunSeconds(2.9f);
+		Assert.True(tap.tutorial.tutorialActive);
+		EngineHost.RunSeconds(0.2f);
+		Assert.False(tap.tutorial.tutorialActive);
+	}
+
+	[Fact]
+	public void P7_ParallaxLockedLayerMovesAgainstTheCameraAfterASplit()
+	{
+		Level L = Build(Square);
+		SplittableMesh back = Piece("Backdrop", Square);
+		back.transform.position = new Vector3(0, 0, 7.5f);
+		back.lockParallaxOnSplit = true;
+		back.gameObject.SetActive(true);
+		GameObject go = Off("ParallaxLocker");
+		Add<ParallaxLocker>(go, p => { p.splitManager = L.sm; p.cameraController = L.camCtl; });
+		go.SetActive(true);
+		EngineHost.RunSeconds(1.2f);
+		L.camCtl.AddPanShift(new Vector3(-1, 0));
+		EngineHost.Frame();
+		Assert.Equal(7.5f, back.xform.position.z);
+		Assert.Equal(0f, back.xform.position.x);
+
+		L.sm.Split(CutA, CutB, true);
+		EngineHost.RunSeconds(1f);
+		var backs = Pieces(back);
+		var fronts = Pieces(L.terrain);
+		Vector3[] b0 = backs.ConvertAll(m => m.xform.position).ToArray(), f0 = fronts.ConvertAll(m => m.xform.position).ToArray();
+		// A locked piece at half the far depth shifts by half the camera's move, the other way; the front layer stays.
+		L.camCtl.AddPanShift(new Vector3(-2, 0));
+		EngineHost.Frame();
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.Equal(b0[i].x - 1f, backs[i].xform.position.x, 3);
+			Assert.Equal(f0[i].x, fronts[i].xform.position.x, 3);
+		}
+	}
+
+	[Fact]
+	public void P7_ActivatedBeaconSwapsInTheNextTracker()
+	{
+		Level L = Build(null);
+		Ship(new Vector2(10, -4), new Vector2(10, 20));
+		CritterTracker first = Tracker(L, t => { });
+		CritterTracker next = Add<CritterTracker>(Off("NextTracker"), c => c.settings = first.settings);
+		GameObject trig = Off("TrackerTrigger");
+		Add<CritterTrackerTrigger>(trig, t => t.newTracker = next);
+		trig.SetActive(true);
+		SplittableMesh dish = Piece("Beacon", new[] { new Vector2(-1, -4), new Vector2(1, -4), new Vector2(0, -2) });
+		Switchable power = dish.gameObject.AddComponent<Switchable>();
+		Add<LandingBeacon>(dish.gameObject, b => { b.spineAnim = dish.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>(); b.splittableMesh = dish; b.shipArrivalDelay = 30f; });
+		dish.gameObject.SetActive(true);
+		EngineHost.RunSeconds(1.5f);
+		Assert.Same(first, L.gc.critterTracker);
+		power.SwitchOn();
+		EngineHost.RunSeconds(0.9f);
+		Assert.True(first.gameObject.activeSelf);
+		EngineHost.RunSeconds(0.2f);
+		Assert.False(first.gameObject.activeSelf);
+		Assert.True(next.gameObject.activeSelf);
+		Assert.Same(next, L.gc.critterTracker);
 	}
 
 	[Fact]

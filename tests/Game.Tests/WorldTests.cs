@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -453,6 +452,17 @@ public class WorldTests : EngineTest
 		power.SwitchOff();
 		EngineHost.Frame();
 		Assert.False(outlet.hasPower);
+
+		turret.killsCritters = false;
+		Block("floor", new Vector3(0, -1.5f), new Vector2(10, 2));
+		WalkyDude needy = Critter(new Vector3(4, 0), d => { d.needsPower = true; d.powerLevel = 0; });
+		power.SwitchOn();
+		EngineHost.RunFrames(2);
+		Assert.False(needy.isDead);
+		Assert.Equal(1f, needy.powerLevel);
+		power.SwitchOff();
+		EngineHost.Frame();
+		Assert.Equal(0f, needy.powerLevel);
 	}
 
 	// A platform driver at pos whose dynamic deck it carries.
@@ -466,6 +476,18 @@ public class WorldTests : EngineTest
 		return p;
 	}
 
+	// A track quad scrolling its texture with platforms; returns its renderer.
+	static MeshRenderer Track(Action<MovingPlatformTrack> wire)
+	{
+		GameObject go = Off("track", new Vector3(0, -2));
+		go.AddComponent<MeshFilter>();
+		MeshRenderer r = go.AddComponent<MeshRenderer>();
+		r.sharedMaterial = new Material((Shader)null);
+		Add(go, wire);
+		go.SetActive(true);
+		return r;
+	}
+
 	[Fact]
 	public void P14_PlatformCarriesCritterScrollsTrackAndTeeterTilts()
 	{
@@ -473,11 +495,7 @@ public class WorldTests : EngineTest
 		Transform end = new GameObject("end").transform;
 		end.position = new Vector3(4.5f, 0);
 		MovingPlatform platform = Platform(Vector3.zero, new Vector2(4, 0.5f), p => { p.waypoints.Add(end); p.delayBetweenWaypoints = 5; });
-		GameObject trackGo = Off("track", new Vector3(0, -2));
-		trackGo.AddComponent<MeshFilter>();
-		trackGo.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		MovingPlatformTrack track = Add<MovingPlatformTrack>(trackGo, t => t.movingPlatform = platform);
-		trackGo.SetActive(true);
+		MeshRenderer track = Track(t => t.movingPlatform = platform);
 		WalkyDude rider = Critter(new Vector3(0, 0.75f));
 		MovingPlatform teeter = Platform(new Vector3(10, 0), new Vector2(4, 0.2f), p => p.applyRotation = true);
 		TeeterTotterPlatform tilt = Add<TeeterTotterPlatform>(teeter.gameObject, t => t.platform = teeter);
@@ -490,7 +508,7 @@ public class WorldTests : EngineTest
 		Assert.Equal(new Vector3(4.5f, 0), platform.target.transform.position);
 		Assert.Equal(4.5f, rider.xform.position.x, 1);
 		Assert.Equal(0.75f, rider.xform.position.y, 1);
-		Assert.Equal(-0.5f, trackGo.GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset.x, 2);
+		Assert.Equal(-0.5f, track.sharedMaterial.mainTextureOffset.x, 2);
 
 		Assert.True(teeter.dudes.Contains(sitter));
 		EngineHost.RunSeconds(3f);
@@ -504,21 +522,15 @@ public class WorldTests : EngineTest
 		Level();
 		Transform end = new GameObject("end").transform;
 		end.position = new Vector3(4.5f, 0);
-		PowerWire wire = null;
 		Switchable sw = null;
 		MovingPlatform platform = Platform(Vector3.zero, new Vector2(4, 0.5f), p =>
 		{
 			p.gameObject.AddComponent<Powered>();
 			p.waypoints.Add(end);
 			p.delayBetweenWaypoints = 0.5f;
-			(sw, wire) = Source(p.gameObject, false);
+			(sw, _) = Source(p.gameObject, false);
 		});
-		GameObject trackGo = Off("track", new Vector3(0, -2));
-		trackGo.AddComponent<MeshFilter>();
-		Material mat = new Material((Shader)null);
-		trackGo.AddComponent<MeshRenderer>().sharedMaterial = mat;
-		MovingPlatformTrack track = Add<MovingPlatformTrack>(trackGo, t => t.filteredPlatforms.Add(new MovingPlatformTrack.PlatformFilterTrack { platform = platform, waypointIndex = 1 }));
-		trackGo.SetActive(true);
+		MeshRenderer track = Track(t => t.filteredPlatforms.Add(new MovingPlatformTrack.PlatformFilterTrack { platform = platform, waypointIndex = 1 }));
 		Transform deck = platform.target.transform;
 
 		EngineHost.RunSeconds(0.5f);
@@ -536,11 +548,11 @@ public class WorldTests : EngineTest
 		sw.SwitchOn();
 		EngineHost.RunSeconds(0.6f);
 		Assert.Equal(4.5f, deck.position.x, 3);
-		Assert.Equal(-0.5f, trackGo.GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset.x, 2);
+		Assert.Equal(-0.5f, track.sharedMaterial.mainTextureOffset.x, 2);
 		EngineHost.RunSeconds(1.5f);
 		Assert.Equal(0f, deck.position.x, 3);
 		Assert.Equal(0, platform.CurrentWaypoint);
-		Assert.Equal(-0.5f, trackGo.GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset.x, 2);
+		Assert.Equal(-0.5f, track.sharedMaterial.mainTextureOffset.x, 2);
 	}
 
 	// Tuned so the springs stay stable at the 0.02 s physics step.
@@ -658,7 +670,7 @@ public class WorldTests : EngineTest
 		sparks.AddComponent<MeshRenderer>();
 		ElectricityVisuals visuals = Add<ElectricityVisuals>(sparks, v => { v.rope = cable; v.powerWire = wire; });
 		sparks.SetActive(true);
-		Rope rope = RopeAt(new Vector3(10, 5), r => r.cuttable = true);
+		Rope rope = RopeAt(new Vector3(10, 5), r => { r.cuttable = true; r.GetComponent<AdvancedRopeRenderer>().endWidth = 0; });
 		new GameObject("wind").AddComponent<WindManager>();
 
 		EngineHost.RunSeconds(1f);
@@ -686,6 +698,8 @@ public class WorldTests : EngineTest
 		Assert.Null(loose.anchor);
 		Assert.True(loose.isDestroying);
 		Assert.False(rope.isDestroying);
+		Assert.InRange(rope.ropeRenderer.endWidth, 0.1f, 0.9f);
+		Assert.Equal(rope.ropeRenderer.endWidth, loose.ropeRenderer.startWidth);
 		EngineHost.RunSeconds(1f);
 		Assert.True(loose.segments[0].position.y < 3.3f);
 		EngineHost.RunSeconds(2.2f);
@@ -947,5 +961,51 @@ public class WorldTests : EngineTest
 		EngineHost.RunSeconds(0.2f);
 		Assert.False(stray.gameObject.activeSelf);
 		Assert.Empty(ObjectRegistry.bullets);
+	}
+
+	LandingBeacon Beacon(Vector3 pos, Action<GameObject> power)
+	{
+		GameObject go = Off("beacon", pos);
+		power(go);
+		LandingBeacon beacon = Add<LandingBeacon>(go, b =>
+		{
+			b.spineAnim = go.AddComponent<Spine.Unity.SkeletonAnimation>();
+			b.splittableMesh = Block("dish", pos, Vector2.one);
+			b.shipArrivalDelay = 0.5f;
+		});
+		go.SetActive(true);
+		return beacon;
+	}
+
+	[Fact]
+	public void P18_FlickerDoesNotRecallShipAndSecondBeaconTakesOver()
+	{
+		Level();
+		Spaceship ship = Ship(new Vector3(10, 0));
+		Switchable sw = null;
+		LandingBeacon a = Beacon(Vector3.zero, go => { go.AddComponent<Powered>(); (sw, _) = Source(go, false); });
+		Switchable lever = null;
+		LandingBeacon b = Beacon(new Vector3(20, 0), go => lever = go.AddComponent<Switchable>());
+		ship.LevelLoaded(false);
+
+		sw.SwitchOn();
+		EngineHost.RunSeconds(4f);
+		Assert.Same(a, ship.landingBeacon);
+		Assert.Equal(new Vector3(10, 0), ship.transform.position);
+		sw.SwitchOff();
+		EngineHost.RunSeconds(0.5f);
+		sw.SwitchOn();
+		EngineHost.RunSeconds(1f);
+		Assert.Same(a, ship.landingBeacon);
+		Assert.Equal(new Vector3(10, 0), ship.transform.position);
+		Assert.True(ship.critterQuartersContainer.gameObject.activeSelf);
+
+		lever.SwitchOn();
+		EngineHost.RunSeconds(0.1f);
+		Assert.Same(b, ship.landingBeacon);
+		Assert.True(b.activated);
+		EngineHost.RunSeconds(0.6f);
+		Assert.False(ship.critterQuartersContainer.gameObject.activeSelf);
+		Assert.True(ship.transform.position.y > 0.5f);
 	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -24,7 +25,8 @@ namespace UnityEngine {
 		static int stamp;
 
 		public static void Reset(string dataPath = null) {
-			foreach (var g in gos.ToArray()) if ((object)g.transform.par == null) Kill(g);
+			// Scene objects go before assets (prefabs), which their OnDisable/OnDestroy may still read.
+			foreach (var g in gos.OrderBy(g => g.sc == null).ToArray()) if ((object)g.transform.par == null) Kill(g);
 			gos.Clear(); comps.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear();
 			asset = false;
 			SceneManager.Reset(); Time.Reset(); Input.Reset(); Screen.Reset(); Resources.Reset();
