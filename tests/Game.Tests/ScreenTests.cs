@@ -449,18 +449,20 @@ public class ScreenTests : EngineTest
 		return t;
 	}
 
-	// The mothership bridge: screen, doors, terminals and the ship's critters (parked, as they wait in the ship).
+	// The mothership bridge: screen, doors, terminals, its game systems under coreGameSystems, and the ship's critters (parked, as they wait in the ship).
 	static void BuildBridge()
 	{
 		GameObject root = new GameObject("Bridge");
 		root.SetActive(false);
 		Transform parked;
-		Systems(root, out parked);
+		GameObject core = Child<Transform>(root.transform, "core").gameObject;
+		core.SetActive(false);
+		Systems(core, out parked);
 		ShipBridgeController b = root.AddComponent<ShipBridgeController>();
 		root.AddComponent<AudioLibraryIntroSequence>();
 		b.sceneAudio = root.AddComponent<SceneAudio>();
 		b.sceneAudio.settings = ScriptableObject.CreateInstance<AudioFaderSettings>();
-		b.coreGameSystems = Child<Transform>(b, "core").gameObject;
+		b.coreGameSystems = core;
 		b.cameraStart = Child<Transform>(b, "cameraStart").gameObject;
 		b.bridgeUICamera = Child<Transform>(b, "ui").gameObject;
 		b.bridgeCamera = Child<Camera>(b, "bridgeCamera");
@@ -473,14 +475,100 @@ public class ScreenTests : EngineTest
 		b.leftDoor = b.rightDoor = b.lowerLeftDoor = b.lowerRightDoor = Child<Spine.Unity.SkeletonAnimation>(b, "door");
 		b.leftTerminal = b.rightTerminal = Child<Spine.Unity.SkeletonAnimation>(b, "terminal");
 		b.exitButton = Button(b, "exit", root, "ReturnToLevelSelect");
-		b.mainShipDude = Child<WalkyDude>(parked, "shipDude");
-		b.mainShipDude.body = b.mainShipDude.gameObject.AddComponent<Rigidbody2D>();
-		b.mainShipDude.worldObject = b.mainShipDude.gameObject.AddComponent<WorldObject>();
-		b.mainShipDude.meshRenderer = b.mainShipDude.gameObject.AddComponent<MeshRenderer>();
-		b.mainShipDude.config = b.mainShipDude.gameObject.AddComponent<WalkyDudeConfig>();
+		b.mainShipDude = Dude(parked, "shipDude", 10f);
 		b.orangeCritter = Child<WalkyDude>(parked, "orange");
 		b.redCritter = Child<WalkyDude>(parked, "red");
 		root.SetActive(true);
+	}
+
+	// A sound library as the game's assets fill it: every sound set, each with one clip.
+	static void Sounds(object library)
+	{
+		foreach (FieldInfo f in library.GetType().GetFields())
+			if (f.FieldType.IsAssignableFrom(typeof(TatSound))) f.SetValue(library, Sound(f.Name));
+	}
+
+	// A critter as its prefab holds it (body, circle, Spine skeleton, config), standing at x on the floor's line.
+	static WalkyDude Dude(Transform parent, string name, float x)
+	{
+		GameObject go = new GameObject(name) { layer = Layers.CRITTER_INT };
+		go.SetActive(false);
+		go.transform.parent = parent;
+		go.transform.position = new Vector3(x, 0.5f, 0f);
+		go.AddComponent<CircleCollider2D>().radius = 0.5f;
+		WalkyDude d = go.AddComponent<WalkyDude>();
+		(d.body = go.AddComponent<Rigidbody2D>()).constraints = RigidbodyConstraints2D.FreezeRotation;
+		d.worldObject = go.AddComponent<WorldObject>();
+		d.brent = Child<Spine.Unity.SkeletonAnimation>(d, "brent");
+		d.meshRenderer = d.brent.GetComponent<MeshRenderer>();
+		d.config = go.AddComponent<WalkyDudeConfig>();
+		d.config.layerMask = 1 << Layers.WORLD_INT;
+		d.config.radius = 0.5f;
+		d.config.groundDistance = 0.7f;
+		d.config.wallDistance = 1f;
+		d.soundConfig = ScriptableObject.CreateInstance<WalkyDudeAudioLibrary>();
+		Sounds(d.soundConfig);
+		d.speed = 0.5f;
+		d.maxSpeed = 2f;
+		go.SetActive(true);
+		return d;
+	}
+
+	static Animation Clip(GameObject go)
+	{
+		Animation a = go.AddComponent<Animation>();
+		a.clip = new AnimationClip();
+		return a;
+	}
+
+	// The level select's ending parts: the saucer with its fly-in animation, and the mothership's liftoff animation and drift.
+	static LevelSelectController Ending(LevelSelectController ls)
+	{
+		EndingSequence e = ls.introSequence = ls.bonusController.endingSequence;
+		LevelSelectMothership m = ls.mothership;
+		e.mothership = m.gameObject;
+		e.camController = ls.cameraController;
+		ls.cameraController.gameObject.AddComponent<DrunkMovement>().enabled = false;
+		(m.drunkMovement = m.gameObject.AddComponent<DrunkMovement>()).relative = true;
+		m.drunkMovement.enabled = false;
+		e.mothershipRTPCtracker = m.rtpcTracker = m.gameObject.AddComponent<RTPCSpeedModifier>();
+		e.mothershipLiftoffData.mothershipAnimation = Clip(m.gameObject);
+		e.mothershipLiftoffData.starfieldEnd = m.transform;
+		GameObject ship = new GameObject("saucer");
+		ship.SetActive(false);
+		ship.transform.position = new Vector3(32f, 2f, 0f);
+		Spaceship s = e.spaceship = ship.AddComponent<Spaceship>();
+		e.spaceshipAnim = Clip(ship);
+		s.rtpcSpeedModifier = ship.AddComponent<RTPCSpeedModifier>();
+		s.shakeyShip = Child<ShakeyShip>(s, "shakey");
+		s.shakeyShip.followTarget = ship.transform;
+		s.spineAnim = Child<Spine.Unity.SkeletonAnimation>(s.shakeyShip, "spine");
+		s.splittableMesh = Child<MeshRenderer>(s.shakeyShip, "mesh").gameObject.AddComponent<SplittableMesh>();
+		s.splittableMesh.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 2, 1 } };
+		s.wobbler = s.splittableMesh.gameObject.AddComponent<SpaceshipWobbler>();
+		s.critterQuartersContainer = Child<Transform>(s.shakeyShip, "quarters");
+		ship.SetActive(true);
+		return ls;
+	}
+
+	// The bridge's ending parts: a floor, the critter at its post, the hangar saucer carrying the ship's critter, camera marks and stars.
+	static void EndingBridge(ShipBridgeController b)
+	{
+		GameObject floor = new GameObject("floor") { layer = Layers.WORLD_INT };
+		floor.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-20f, 0f), new Vector2(20f, 0f) };
+		Sounds(b.GetComponent<AudioLibraryIntroSequence>());
+		b.bridgeCritterOne = Dude(b.transform, "bridgeDude", -6f);
+		b.leftTerminal.transform.position = new Vector3(-3f, 0.5f, 0f);
+		b.rightDoor.transform.position = new Vector3(6f, 0.5f, 0f);
+		b.bridgeCamPosition = b.hangarCamPosition = b.screenZoomTransform = Child<Transform>(b, "camMark");
+		b.shipDudeFinalPosition = Child<Transform>(b, "post");
+		b.shipDudeFinalPosition.position = new Vector3(2f, 0.5f, 0f);
+		b.shipController = Child<EndSequenceShipController>(b, "hangarSaucer");
+		b.shipController.gameObject.SetActive(false);
+		b.shipController.spineAnim = b.shipController.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+		b.spaceshipAnimator = Clip(b.shipController.gameObject);
+		b.mainShipDude.transform.parent = b.shipController.transform;
+		Child<Transform>(b.warpStarfield.transform, "star").gameObject.SetActive(false);
 	}
 
 	static LevelMarker MarkerOf(string id)
@@ -666,6 +754,48 @@ public class ScreenTests : EngineTest
 		EngineHost.RunSeconds(4f);
 		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
 		Assert.Equal(-20f, LevelSelectController.instance.cameraController.transform.position.x, 1);
+	}
+
+	[Fact]
+	public void S6_EndingPlaysThroughToTheCredits()
+	{
+		MakeGlobals(g => { Sounds(g._audioLibrary); for (int p = 3; p <= 5; p++) g.planetData.Add(new PlanetData { id = p, levelIDs = new[] { "p" + p } }); });
+		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, () => Ending(BuildLevelSelect()));
+		EngineHost.RegisterScene(Scenes.SHIPBRIDGE, () => { BuildBridge(); EndingBridge(ShipBridgeController.instance); });
+		EngineHost.RegisterScene(Scenes.CREDITS, () => Make<CreditsController>().creditsDuration = 2f);
+		foreach (string id in new[] { "a", "b", "c", "d" }) GameModel.instance.CompleteLevel(id, false);
+		LevelSelectController.LoadAndShowEnding(true);
+		EngineHost.Frame();
+		LevelSelectController ls = LevelSelectController.instance;
+		Animation liftoff = ls.introSequence.mothershipLiftoffData.mothershipAnimation;
+		float shipX = ls.mothership.transform.position.x;
+		string seen = "";
+		bool sent = false;
+		for (int i = 0; i < 60 * 60 && SceneManager.GetActiveScene().name == Scenes.LEVEL_SELECT; i++)
+		{
+			EngineHost.Frame();
+			ShipBridgeController b = ShipBridgeController.instance;
+			if (b == null) continue;
+			// The liftoff clip's events, sent as the engine would when the clip reaches them.
+			if (liftoff.isPlaying && !sent && (sent = true))
+				foreach (string e in new[] { "StartWarpstarSpawn", "StartHyperspace", "pausetracker" }) liftoff.gameObject.SendMessage(e);
+			foreach (var m in new[] {
+				Tuple.Create("bridge", b.bridgeCamera.enabled && !ls.cameraController.cam.enabled),
+				Tuple.Create("landed", b.shipController.spineAnim.state?.GetCurrent(0)?.Animation.Name == "landing_bounce"),
+				Tuple.Create("disembarked", b.mainShipDude.transform.parent == null && b.mainShipDude.body.simulated),
+				Tuple.Create("celebrate", b.bridgeCritterOne.currentState == b.bridgeCritterOne.playAnimState),
+				Tuple.Create("liftoff", liftoff.isPlaying && ls.cameraController.cam.enabled),
+				Tuple.Create("launched", ls.mothership.transform.position.x > shipX + 19f) })
+				if (m.Item2 && !seen.Contains(m.Item1)) seen += m.Item1 + " ";
+		}
+		Assert.Equal("bridge disembarked landed celebrate liftoff launched ", seen);
+		Assert.Equal(Scenes.CREDITS, SceneManager.GetActiveScene().name);
+		Assert.False(ShipBridgeController.endingSequence);
+		EngineHost.RunSeconds(15f);
+		Assert.Equal(Scenes.LEVEL_SELECT, SceneManager.GetActiveScene().name);
+		Assert.True(GameModel.instance.HasUnlockedBonusLevels);
+		Assert.True(GameModel.instance.IsBonusPlanetRevealed(9));
+		Assert.Equal(LevelMarker.Status.Unlocked, MarkerOf("x").status);
 	}
 
 	[Fact]
