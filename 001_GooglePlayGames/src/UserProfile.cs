@@ -282,7 +282,7 @@ public class UserProfile{
                 }
                 else if(pair.Value is int || pair.Value is long)
                 {
-                    if(myData[key] != pair.Value)
+                    if(Convert.ToInt32(myData[key]) != Convert.ToInt32(pair.Value))
                     {
                         changed = true;
                     }

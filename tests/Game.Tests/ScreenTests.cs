@@ -1123,6 +1123,8 @@ public class ScreenTests : EngineTest
 		Assert.Equal(1, CloudSaveUtil.numMerges);
 		Assert.Equal("d", GameModel.instance.FarthestUnlockedLevel());
 		Assert.True(((Dictionary<string, object>)CloudSave()["completedLevels"]).ContainsKey("c"));
+		GPSavedGameUtil.Init();
+		Assert.Equal(1, CloudSaveUtil.numMerges);
 		Restart();
 		Assert.True(GameModel.instance.HasCompletedLevel("c"));
 
