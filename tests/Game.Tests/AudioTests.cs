@@ -32,19 +32,7 @@ public class AudioTests : EngineTest
 	// The manager prefab as the game keeps it: TatManager, the voice pool (voices are AudioSources with filters) and the bus fader.
 	GameObject ManagerPrefab()
 	{
-		return EngineHost.Asset(() =>
-		{
-			GameObject child = new GameObject("TatAudioChild");
-			child.AddComponent<AudioSource>().playOnAwake = false;
-			child.AddComponent<AudioLowPassFilter>();
-			child.AddComponent<AudioHighPassFilter>();
-			child.AddComponent<TatChildController>();
-			GameObject go = new GameObject("TatManager");
-			go.AddComponent<TatManager>().config = config;
-			go.AddComponent<TatPoolHostController>().AudioChildPrefab = child;
-			go.AddComponent<TatGroupFader>();
-			return go;
-		});
+		return TatManagerPrefab(config);
 	}
 
 	TatPoolHostController Boot()

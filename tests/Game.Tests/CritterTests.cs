@@ -29,19 +29,7 @@ public class CritterTests : EngineTest
 		tat.music = new UnityEngine.Audio.AudioMixerGroup { name = "Music" };
 		tat.sfx = new UnityEngine.Audio.AudioMixerGroup { name = "SFX" };
 		tat.vo = new UnityEngine.Audio.AudioMixerGroup { name = "VO" };
-		GameObject tatPrefab = EngineHost.Asset(() =>
-		{
-			GameObject child = new GameObject("TatAudioChild");
-			child.AddComponent<AudioSource>();
-			child.AddComponent<AudioLowPassFilter>();
-			child.AddComponent<AudioHighPassFilter>();
-			child.AddComponent<TatChildController>();
-			GameObject go = new GameObject("TatManager");
-			go.AddComponent<TatManager>().config = tat;
-			go.AddComponent<TatPoolHostController>().AudioChildPrefab = child;
-			go.AddComponent<TatGroupFader>();
-			return go;
-		});
+		GameObject tatPrefab = TatManagerPrefab(tat);
 		EngineHost.RegisterResource("Globals", EngineHost.Asset(() =>
 		{
 			GameObject go = new GameObject("Globals");

@@ -22,6 +22,25 @@ public abstract class EngineTest : IDisposable
 		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 	}
 
+	// The audio manager prefab as the game keeps it: TatManager with its config, the voice pool (voices are
+	// AudioSources with filters) and the bus fader.
+	protected static GameObject TatManagerPrefab(TatConfig config = null)
+	{
+		return EngineHost.Asset(() =>
+		{
+			GameObject voice = new GameObject("TatAudioChild");
+			voice.AddComponent<AudioSource>().playOnAwake = false;
+			voice.AddComponent<AudioLowPassFilter>();
+			voice.AddComponent<AudioHighPassFilter>();
+			voice.AddComponent<TatChildController>();
+			GameObject go = new GameObject("TatManager");
+			go.AddComponent<TatManager>().config = config ?? ScriptableObject.CreateInstance<TatConfig>();
+			go.AddComponent<TatPoolHostController>().AudioChildPrefab = voice;
+			go.AddComponent<TatGroupFader>();
+			return go;
+		});
+	}
+
 	public virtual void Dispose()
 	{
 		Assert.Empty(EngineHost.exceptions);

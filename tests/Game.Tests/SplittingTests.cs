@@ -121,18 +121,7 @@ public class SplittingTests : EngineTest
 	static Level Build(Vector2[] shape, Action<Globals> tune = null)
 	{
 		Level L = new Level();
-		GameObject tatPrefab = EngineHost.Asset(() =>
-		{
-			GameObject child = new GameObject("TatAudioChild");
-			child.AddComponent<AudioSource>();
-			child.AddComponent<AudioLowPassFilter>();
-			child.AddComponent<AudioHighPassFilter>();
-			child.AddComponent<TatChildController>();
-			GameObject go = new GameObject("TatManager");
-			go.AddComponent<TatManager>().config = ScriptableObject.CreateInstance<TatConfig>();
-			go.AddComponent<TatPoolHostController>().AudioChildPrefab = child;
-			return go;
-		});
+		GameObject tatPrefab = TatManagerPrefab();
 		GameObject globals = EngineHost.Asset(() =>
 		{
 			GameObject go = new GameObject("Globals");

@@ -53,18 +53,7 @@ public class ToolTests : EngineTest
 	// Globals with the audio library and the audio system's prefab, as the project's Resources hold them.
 	static Globals MakeGlobals(params LevelData[] levels)
 	{
-		GameObject tat = EngineHost.Asset(() =>
-		{
-			GameObject voice = new GameObject("TatAudioChild");
-			voice.AddComponent<AudioSource>();
-			voice.AddComponent<AudioLowPassFilter>();
-			voice.AddComponent<AudioHighPassFilter>();
-			voice.AddComponent<TatChildController>();
-			GameObject g = new GameObject("TatManager");
-			g.AddComponent<TatManager>().config = ScriptableObject.CreateInstance<TatConfig>();
-			g.AddComponent<TatPoolHostController>().AudioChildPrefab = voice;
-			return g;
-		});
+		GameObject tat = TatManagerPrefab();
 		Globals globals = EngineHost.Asset(() => Add<Globals>(new GameObject("Globals"), g => { g._audioLibrary = g.gameObject.AddComponent<AudioLibrary>(); g._tatManagerPrefab = tat; }));
 		globals.levelData = new List<LevelData>(levels);
 		EngineHost.RegisterResource("Globals", globals.gameObject);

@@ -40,14 +40,7 @@ public class WorldTests : EngineTest
 	{
 		GameObject globals = EngineHost.Asset(() =>
 		{
-			GameObject voice = new GameObject("voice");
-			voice.AddComponent<AudioSource>();
-			voice.AddComponent<AudioLowPassFilter>();
-			voice.AddComponent<AudioHighPassFilter>();
-			voice.AddComponent<TatChildController>();
-			GameObject tat = new GameObject("TatManager");
-			tat.AddComponent<TatManager>().config = ScriptableObject.CreateInstance<TatConfig>();
-			tat.AddComponent<TatPoolHostController>().AudioChildPrefab = voice;
+			GameObject tat = TatManagerPrefab();
 			GameObject go = new GameObject("Globals");
 			Globals g = go.AddComponent<Globals>();
 			g._tatManagerPrefab = tat;
