@@ -22,6 +22,14 @@ public abstract class EngineTest : IDisposable
 		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 	}
 
+	// Adds a component and wires its fields, as a scene file holds them.
+	protected static T Add<T>(GameObject go, Action<T> set = null) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		set?.Invoke(c);
+		return c;
+	}
+
 	// The audio manager prefab as the game keeps it: TatManager with its config, the voice pool (voices are
 	// AudioSources with filters) and the bus fader.
 	protected static GameObject TatManagerPrefab(TatConfig config = null)

@@ -36,13 +36,6 @@ public class SplittingTests : EngineTest
 		AreaManager.Instance.areas.Clear(); AreaManager.Instance.waterAreas.Clear();
 	}
 
-	static T Add<T>(GameObject go, Action<T> set = null) where T : Component
-	{
-		T c = go.AddComponent<T>();
-		set?.Invoke(c);
-		return c;
-	}
-
 	static GameObject Off(string name, Transform parent = null)
 	{
 		GameObject go = new GameObject(name);

@@ -36,13 +36,6 @@ public class ToolTests : EngineTest
 		return g;
 	}
 
-	static T Add<T>(GameObject g, Action<T> set = null) where T : Component
-	{
-		T c = g.AddComponent<T>();
-		set?.Invoke(c);
-		return c;
-	}
-
 	static GameObject Child(string name, Transform parent)
 	{
 		GameObject g = new GameObject(name);

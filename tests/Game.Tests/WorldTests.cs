@@ -142,13 +142,6 @@ public class WorldTests : EngineTest
 		return dude;
 	}
 
-	static T Add<T>(GameObject go, Action<T> wire = null) where T : Component
-	{
-		T c = go.AddComponent<T>();
-		wire?.Invoke(c);
-		return c;
-	}
-
 	[Fact]
 	public void P12_FloorSwitchPowersGeneratorWireAndDoor()
 	{
