@@ -689,9 +689,7 @@ public class TatCoreLogic
     private float AccumVolume()
     {
         float vol = 1;
-        // The bound is currentLevel - 1, so the level directly above the current one is left out
-        // of the product.
-        for (int i = 0; i < currentLevel - 1; i++)
+        for (int i = 0; i < currentLevel; i++)
         {
             vol *= soundHierarchy[i].objectState._playBackVolume;
         }

@@ -184,23 +184,25 @@ public class TatManager : MonoBehaviour
         TatPoolHostController.Instance.PoolCleanup();
 
 
+        bool listed = false;
         for (int i = 0; i < config.scenes.Count; i++)
         {
             // Current and previous scene names were carried over the Reset above.
             if (Instance._state.CurrentScene.name == config.scenes[i].sceneName)
             {
                 config.scenes[i].Trigger();
+                listed = true;
             }
 
             if (Instance._state.PreviousScene.name == config.scenes[i].sceneName && Instance._state.PreviousScene.name != Instance._state.CurrentScene.name)
             {
                 config.scenes[i].Stop(config.fadeoutTime);
             }
-            else if (i == config.scenes.Count - 1 && config.fallbackScene.sceneName != string.Empty)
-            {
-                config.fallbackScene.Trigger();
-                if (config.debugMode) { Debug.LogWarning("TAT - fallback ambience triggered."); }
-            }
+        }
+        if (!listed && config.fallbackScene.sceneName != string.Empty)
+        {
+            config.fallbackScene.Trigger();
+            if (config.debugMode) { Debug.LogWarning("TAT - fallback ambience triggered."); }
         }
     }
     //---------------------
@@ -368,7 +370,7 @@ public class TatManager : MonoBehaviour
 
     public static void Stop(TatSoundObject target, StopMode mode, float fadeOutTime = -1f)
     {
-        List<TatInstance> plays = TatPoolHostController.Instance.activeInstances.FindAll(p => p.sound == target);
+        List<TatInstance> plays = TatPoolHostController.Instance.activeInstances.FindAll(p => target != null && p.sound == target);
         if (mode == StopMode.oldest)
         {
             TatInstance toStop = null;

@@ -37,7 +37,8 @@ public class TatRtpcDict : Dictionary<string, float>
 	}
 
 	/// <summary>
-	/// New names are added; existing entries are written only when the value differs.
+	/// New names are added; existing entries are written only when the value differs. Either
+	/// change refreshes the playing subscribers.
 	/// </summary>
 	public static void SetValue(string valueName, float value)
 	{
@@ -48,6 +49,14 @@ public class TatRtpcDict : Dictionary<string, float>
 			else if (Instance[valueName] != value)
 			{
 				Instance[valueName] = value;
+			}
+			else
+				return;
+
+			if (Instance.CheckSubscribers(valueName))
+			{
+				for (int j = 0; j < Subscribers.Count; j++)
+					Subscribers[j].CheckParameters();
 			}
         }
 	}

@@ -227,11 +227,13 @@ public class AudioTests : EngineTest
 		Assert.Equal(new List<float> { 2f, 3f }, xs());
 
 		Obj<TatSound>("neverPlayed").Stop(TatManager.StopMode.all);
+		TatInstance menuMusic = TatManager.PlayClip(Clip("menu", 2f), Vector3.zero, 1f, true);
+		Obj<TatStop>("emptyStop").Play(TatManager.Instance.transform);
 		TatStop stop = Obj<TatStop>("alarmStop");
 		stop.soundObject = alarm;
 		Assert.Null(stop.Play(TatManager.Instance.transform));
-		EngineHost.RunFrames(3);
-		Assert.Empty(xs());
+		EngineHost.RunSeconds(2.5f);
+		Assert.Same(menuMusic.instanceChildren[0], Assert.Single(Playing(pool)));
 	}
 
 	[Fact]
@@ -253,7 +255,9 @@ public class AudioTests : EngineTest
 		gust.rtpcProp.rtpcItems.Add(new TatRtpcItem { rtpcName = "wind", inputParameter = TatManager.gameParameters.rtpc });
 		TatInstance inst = gust.Play(Vector3.zero);
 		Assert.Equal(0.3f, inst.instanceChildren[0].source.volume, 4);
-		Assert.Contains(inst, TatRtpcDict.Subscribers);
+		TatRtpcDict.SetValue("wind", 0.8f);
+		EngineHost.Frame();
+		Assert.Equal(0.8f, inst.instanceChildren[0].source.volume, 4);
 	}
 
 	[Fact]
@@ -354,6 +358,7 @@ public class AudioTests : EngineTest
 		TatSound wind = Sound("wind", Clip("wind", 30f));
 		wind.audioProp = new TatAudioProp { Looping = true };
 		config.scenes.Add(new OnSceneChangeEvent { sceneName = "Forest", roomSize = 3f, sound = wind });
+		config.fallbackScene = new OnSceneChangeEvent { sceneName = "Elsewhere", roomSize = 7f };
 		TatPoolHostController pool = Boot();
 		TatSound chirp = Sound("chirp", Clip("chirp", 30f));
 		EngineHost.RegisterScene("Forest", () => Make<TatNoiseOnStart>().AudioEvent = chirp);
@@ -369,6 +374,7 @@ public class AudioTests : EngineTest
 		EngineHost.RunSeconds(1.5f);
 		Assert.Equal("Forest", TatManager.Instance._state.PreviousScene.name);
 		Assert.Empty(Playing(pool));
+		Assert.Equal(7f, TatManager.Instance._state.roomSize);
 	}
 
 	[Fact]
@@ -413,19 +419,20 @@ public class AudioTests : EngineTest
 	public void BlendContainerPlaysEachItemWithItsOwnSettings_TriggerContainerPicksOne()
 	{
 		TatPoolHostController pool = Boot();
+		TatSoundContainer blend = Obj<TatSoundContainer>("blend");
 		TatSound low = Sound("low", Clip("low")), high = Sound("high", Clip("high1"), Clip("high2"));
 		low.MainVolume = 0.5f;
 		high.MainVolume = 0.8f;
+		blend.MainVolume = 0.5f;
 		high.audioProp = new TatAudioProp { MainPitch = 12f };
 		high.playbackProp = new TatPlaybackProp();
-		TatSoundContainer blend = Obj<TatSoundContainer>("blend");
 		blend.containerItems.Add(new TatSoundContainer.Item { sound = low });
 		blend.containerItems.Add(new TatSoundContainer.Item { sound = high });
 		TatInstance inst = blend.Play(Vector3.zero);
 		Assert.Equal(2, inst.instanceChildren.Count);
 		AudioSource l = inst.instanceChildren[0].source, h = inst.instanceChildren[1].source;
-		Assert.Equal((0.5f, 1f), (l.volume, l.pitch));
-		Assert.Equal((0.8f, 2f), (h.volume, h.pitch));
+		Assert.Equal((0.25f, 1f), (l.volume, l.pitch));
+		Assert.Equal((0.4f, 2f), (h.volume, h.pitch));
 
 		TatSoundContainer pick = Obj<TatSoundContainer>("pick");
 		pick._playMode = TatSoundContainer.EventMode.trigger;
