@@ -6,11 +6,13 @@ using UnityEngine;
 public class AssertCrittersGetStuck : MonoBehaviour {
 
 	private void Check() {
-		// Checked from Update, LateUpdate and FixedUpdate so a short stuck state is not missed,
-		// but this can call Pass more than once before the next scene loads.
+		// Checked from Update, LateUpdate and FixedUpdate so a short stuck state is not missed;
+		// the first stuck critter passes the scene once and turns the check off.
 		foreach(var critter in ObjectRegistry.allCritters) {
 			if (critter.isStuck || critter.currentState == critter.stuckState) {
 				AutoTestRunner.Pass();
+				enabled = false;
+				return;
 			}
 		}
 	}

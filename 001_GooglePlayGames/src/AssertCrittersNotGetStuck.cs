@@ -9,7 +9,9 @@ public class AssertCrittersNotGetStuck : MonoBehaviour {
 		foreach(var critter in ObjectRegistry.allCritters) {
 			if (critter.isStuck || critter.currentState == critter.stuckState) {
 				AutoTestRunner.Fail("Critter got stuck (" + critter.name + ")");
-				// Stops at the first stuck critter so one check reports a single failure.
+				// Stops at the first stuck critter and turns the check off, so the scene reports a
+				// single failure.
+				enabled = false;
 				return;
 			}
 		}

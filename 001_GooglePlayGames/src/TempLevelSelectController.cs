@@ -17,6 +17,15 @@ public class TempLevelSelectController : MonoBehaviour {
 		// 0.33*3/3 = 4 (three steps of 4 span 12 from 10? no: spacing becomes 3.33, 3 steps = 10).
 		// A width below one spacing floors to zero and divides by zero.
 		spacing.x += (widthRatio - Mathf.Floor(widthRatio)) * spacing.x / Mathf.Floor(widthRatio);
+		// One button per level, left to right, starting a new row below once past the right edge.
+		Vector3 pos = startingPoint.position;
+		foreach (LevelData level in Globals.instance.levelData) {
+			if (pos.x > rightEdgePoint.position.x + 0.01f) {
+				pos = new Vector3(startingPoint.position.x, pos.y - spacing.y, pos.z);
+			}
+			MakeButton(level.index, level.sceneName, pos);
+			pos.x += spacing.x;
+		}
 		// The prefab stays in the scene as a template, so it is hidden and only clones are shown.
 		buttonPrefab.SetActive(false);
 	}

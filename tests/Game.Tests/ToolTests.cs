@@ -372,18 +372,18 @@ public class ToolTests : EngineTest
 		Assert.Equal("T1", SceneManager.GetActiveScene().name);
 		Assert.Equal(3f, Time.timeScale);
 
-		// A critter boxed in by walls goes to its stuck state: one scene passes on it, the other fails.
-		runner.scenes = new List<string> { "Stuck" };
+		// A critter boxed in by walls goes to its stuck state: one scene fails on it, the other passes,
+		// each once, and every listed scene runs once, in order.
+		List<string> walked = new List<string>();
+		SceneManager.sceneLoaded += (scene, mode) => walked.Add(scene.name);
+		runner.scenes = new List<string> { "T1", "NotStuck", "Stuck", "T2" };
+		int passed = runner.testsPassed, loops = runner.numLoops;
 		runner.StartTests();
-		int passed = runner.testsPassed;
-		Until(() => runner.testsPassed > passed);
-		WalkyDude dude = ObjectRegistry.allCritters[0];
-		Assert.Same(dude.stuckState, dude.currentState);
-		Assert.Single(runner.failedTests);
-		runner.scenes = new List<string> { "NotStuck" };
-		runner.StartTests();
-		Until(() => runner.failedTests.Count > 1);
-		Assert.Equal("NotStuck", runner.failedTests[1]);
+		Until(() => runner.numLoops > loops, 2000);
+		EngineHost.Frame();
+		Assert.Equal(new[] { "T1", "NotStuck", "Stuck", "T2", "T1" }, walked);
+		Assert.Equal(passed + 2, runner.testsPassed);
+		Assert.Equal(new[] { "T2", "NotStuck", "T2" }, runner.failedTests);
 	}
 
 
@@ -548,14 +548,15 @@ public class ToolTests : EngineTest
 	}
 
 	[Fact]
-	public void D5_TempLevelSelectSpacesButtonsAndLoadsTheChosenScene()
+	public void D5_TempLevelSelectMakesAButtonPerLevelInRowsAndLoadsTheChosenScene()
 	{
-		EngineHost.RegisterScene("Level_3", () => new GameObject("level3"));
+		MakeGlobals(new LevelData { sceneName = "Level_1", index = 0 }, new LevelData { sceneName = "Level_2", index = 1 }, new LevelData { sceneName = "Level_3", index = 2 });
+		EngineHost.RegisterScene("Level_2", () => new GameObject("level2"));
 		TempLevelSelectController select = Make<TempLevelSelectController>();
 		select.startingPoint = new GameObject("start").transform;
 		select.rightEdgePoint = new GameObject("edge").transform;
-		select.rightEdgePoint.position = new Vector3(10f, 0f, 0f);
-		select.spacing = new Vector2(3f, 1f);
+		select.rightEdgePoint.position = new Vector3(3f, 0f, 0f);
+		select.spacing = new Vector2(2f, 1.5f);
 		GameObject prefab = new GameObject("button");
 		LevelSelectButton button = prefab.AddComponent<LevelSelectButton>();
 		button.label = new GameObject("label").AddComponent<tk2dTextMesh>();
@@ -569,20 +570,18 @@ public class ToolTests : EngineTest
 		item.SendMessageOnClickMethodName = "OnClick";
 		select.buttonPrefab = prefab;
 		EngineHost.Frame();
-		Assert.Equal(10f / 3f, select.spacing.x, 4);
+		Assert.Equal(3f, select.spacing.x, 4);
 		Assert.False(prefab.activeSelf);
 
-		typeof(TempLevelSelectController).GetMethod("MakeButton", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(select, new object[] { 3, "Level_3", new Vector3(2f, 1f, 0f) });
-		LevelSelectButton made = Array.Find(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "button(Clone)").GetComponent<LevelSelectButton>();
-		Assert.Same(select, made.controller);
-		Assert.Equal(3, made.levelIndex);
-		Assert.Equal("3", made.label.text);
-		Assert.Equal(new Vector2(4f, 56f), made.labelBackground.dimensions);
-		made.gameObject.SetActive(true);
-		made.GetComponent<tk2dUIItem>().SimulateClick();
+		LevelSelectButton[] made = UnityEngine.Object.FindObjectsOfType<LevelSelectButton>();
+		Assert.Equal(new[] { "1", "2", "3" }, Array.ConvertAll(made, m => m.label.text));
+		Assert.Equal(new[] { Vector3.zero, new Vector3(3f, 0f, 0f), new Vector3(0f, -1.5f, 0f) }, Array.ConvertAll(made, m => m.transform.position));
+		Assert.All(made, m => Assert.Same(select, m.controller));
+		Assert.Equal(1, made[1].levelIndex);
+		Assert.Equal(new Vector2(4f, 56f), made[1].labelBackground.dimensions);
+		made[1].GetComponent<tk2dUIItem>().SimulateClick();
 		EngineHost.Frame();
-		Assert.Equal("Level_3", SceneManager.GetActiveScene().name);
+		Assert.Equal("Level_2", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
