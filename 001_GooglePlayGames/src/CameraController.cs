@@ -18,7 +18,6 @@ public class CameraController : MonoBehaviour
 	[Tooltip("FoV change per pixel of pinch; negative so spreading the fingers zooms in.")]
 	public float zoomScaler = -0.05f;
 	public float minimumZoomDist = 20f;
-	public float wheelZoomSpeed = 5f;
 	public SmoothDampSettings fovSmoothing = new SmoothDampSettings(0.3f);
 	public SimpleTweenSettings zoomStartTween = new SimpleTweenSettings();
 	public SimpleTweenSettings zoomEndTween = new SimpleTweenSettings();
@@ -114,10 +113,6 @@ public class CameraController : MonoBehaviour
 		if (this.isScrolling)
 		{
 			AddPanShift(-keys * this.scrollSpeed * this.Scaler * Time.unscaledDeltaTime);
-		}
-		if (this.inputEnabled && this.allowZoom && Input.mouseScrollDelta.y != 0f)
-		{
-			ZoomToTarget(-Input.mouseScrollDelta.y * this.wheelZoomSpeed, Input.mousePosition);
 		}
 
 		// Throw motion is per frame at 60 fps and fades while no pan holds the camera.

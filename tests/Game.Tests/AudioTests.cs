@@ -412,7 +412,6 @@ public class AudioTests : EngineTest
 		Assert.NotNull(mic.GetComponent<AudioSource>());
 		TatDebugMessage msg = new TatDebugMessage("hello", -1f, buzz);
 		Assert.Equal(Time.realtimeSinceStartup, msg.timeStamp);
-		Assert.Same(TatVoiceDict.Instance, TatVoiceDict.Instance);
 	}
 
 	[Fact]

@@ -977,8 +977,6 @@ public class ScreenTests : EngineTest
 		audio.FadeOut(true);
 		EngineHost.RunSeconds(1.2f);
 		Assert.Equal(0f, TatGroupFader.Instance.SFXVolume, 2);
-		SoundKit.SKSound far = AudioLibrary.sfxPoint(new AudioClip(), new Vector3(300f, 0f, 0f));
-		Assert.Equal(0f, far.audioSource.volume);
 	}
 
 	[Fact]

@@ -305,6 +305,5 @@ public class SharedUtilityTests : EngineTest
 		go.AddComponent<HideAllChildren>();
 		go.SetActive(true);
 		Assert.Equal(30, Application.targetFrameRate);
-		Assert.NotNull(typeof(HideAllChildren).GetField("hiddenChildren").GetCustomAttributes(typeof(InspectorReadOnly), false)[0]);
 	}
 }

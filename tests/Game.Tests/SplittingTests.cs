@@ -582,6 +582,16 @@ public class SplittingTests : EngineTest
 		EngineHost.Frame();
 		Assert.Null(L.input.CurrentState);
 		Assert.Equal(0, L.sm.NumSplits);
+
+		// The right arrow key scrolls the camera right while it is held.
+		float x0 = L.cam.transform.position.x;
+		EngineHost.KeyDown(KeyCode.RightArrow);
+		EngineHost.RunFrames(3);
+		float x1 = L.cam.transform.position.x;
+		Assert.True(x1 > x0 + 0.1f && L.camCtl.isScrolling);
+		EngineHost.KeyUp(KeyCode.RightArrow);
+		EngineHost.RunFrames(3);
+		Assert.Equal(x1, L.cam.transform.position.x);
 	}
 
 	// One finger held then dragged by dx screen pixels over 8 frames, then lifted.

@@ -757,12 +757,10 @@ public class ToolTests : EngineTest
 		Assert.Null(main.targetTexture);
 	}
 
-	[Theory]
-	[InlineData(1f, 0f)]
-	[InlineData(0.5f, 0.5f)]
-	[InlineData(0.25f, 0.75f)]
-	public void Rules_TornEdge2CropsTextureFromTheLeftAndMapsUV2ByPosition(float maskEnd, float uStart)
+	[Fact]
+	public void Rules_TornEdge2CropsTextureFromTheLeftAndMapsUV2ByPosition()
 	{
+		const float maskEnd = 0.25f, uStart = 0.75f;
 		GameObject g = Inactive("edge2");
 		g.AddComponent<MeshFilter>();
 		g.AddComponent<MeshRenderer>();

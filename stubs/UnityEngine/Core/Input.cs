@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None = 0, Escape = 27, Alpha1 = 49, BackQuote = 96, E = 101, O = 111, Q = 113, LeftShift = 304 }
+	public enum KeyCode { None = 0, Escape = 27, Alpha1 = 49, BackQuote = 96, E = 101, O = 111, Q = 113, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304 }
 
 	public struct Touch {
 		public int fingerId, tapCount;
@@ -30,7 +30,6 @@ namespace UnityEngine {
 		// As on a device: the first touch also moves the mouse and holds its left button.
 		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static Vector3 mousePosition { get; private set; }
-		public static Vector2 mouseScrollDelta => Vector2.zero;
 		public static bool GetMouseButton(int button) { return (buttons >> button & 1) != 0; }
 		public static bool GetMouseButtonDown(int button) { return ((buttons & ~prevButtons) >> button & 1) != 0; }
 		public static bool GetMouseButtonUp(int button) { return ((prevButtons & ~buttons) >> button & 1) != 0; }
@@ -39,7 +38,12 @@ namespace UnityEngine {
 		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && prevKeys.Contains(key); }
 		public static bool anyKey => keys.Count > 0 || buttons != 0;
 		public static bool anyKeyDown => !keys.IsSubsetOf(prevKeys) || (buttons & ~prevButtons) != 0;
-		public static float GetAxis(string axisName) { return 0f; }
+		// The default axes, from the arrow keys alone: -1, 0 or 1.
+		public static float GetAxis(string axisName) {
+			if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+			if (axisName == "Vertical") return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
+			return 0f;
+		}
 
 		// Touches set by the host hold for the next frame; a touch left alone stays down as Stationary until it ends.
 		internal static void Advance() {
