@@ -13,7 +13,8 @@ public static class LevelScene
 		GameObject world = Make.Obj("World");
 		Make.Ground("LowLedge", world.transform, Make.Box(-12f, -6f, -GAP, LOW));
 		Make.Ground("HighLedge", world.transform, Make.Box(GAP, -6f, 12f, HIGH));
-		Make.Obj("SceneAudio").Add<SceneAudio>(s => s.settings = Make.Asset<AudioFaderSettings>("AudioFader"));
+		world.Add<WorldBGM>(w => w.track = MusicSoundBank.TrackList.Moon);
+		Make.Music();
 		Critter(-7f, LOW);
 		Ship(6f, HIGH);
 		Make.Wake();
@@ -78,6 +79,16 @@ public static class LevelScene
 			s.hoverOffset = new Vector3(0f, 4f, 0f);
 			s.landingTweenSettings.duration = 1.5f;
 			s.critterSlotWidth = 0.5f;
+			s.sparkPrefab = Make.Prefab(Spark);
 		});
+	}
+
+	// The spark that a split ship gives off: a blank particle burst that destroys itself.
+	static GameObject Spark()
+	{
+		GameObject g = Make.Obj("Spark");
+		g.Add<ParticleSystem>();
+		g.Add<DestroyAfterTime>();
+		return g;
 	}
 }

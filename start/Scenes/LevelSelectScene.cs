@@ -18,6 +18,7 @@ public static class LevelSelectScene
 			c.shaker = camObj.Add<Shaker>(s => { s._transform = camObj.transform; s.relative = true; });
 		});
 		Make.Obj("Audio").Add<LevelSelectAudioLibrary>(a => Make.Sounds(a));
+		Make.Music(MusicSoundBank.TrackList.LevelSelect);
 
 		LevelSelectPlanetConfig config = Make.Obj("PlanetConfig").Add<LevelSelectPlanetConfig>();
 		GameObject planetObj = Make.Obj("Moon", null, 0f, 0f, 0f);
@@ -59,8 +60,8 @@ public static class LevelSelectScene
 			l.inputSystem = Make.Obj("Input", root.transform).Add<LevelSelectInputSystem>(i => { i.worldCamera = cam; i.cameraController = camera; });
 			l.planetLinkContainer = Make.Obj("PlanetLinks", root.transform).transform;
 			l._testPlanet = Make.Obj("TestPlanet", root.transform);
-			l.shareVideoButton = Make.Sprite<tk2dSprite>("ShareVideo", root.transform).gameObject;
-			l.settingsButton = Make.Sprite<tk2dSprite>("Settings", root.transform).gameObject;
+			l.shareVideoButton = Button("ShareVideo", root.transform);
+			l.settingsButton = Button("Settings", root.transform);
 			l.levelLinkPrefab = Make.Prefab(() => Link(false));
 			l.planetaryLinkPrefab = Make.Prefab(() => Link(true));
 			l.firstLevel = list[0];
@@ -90,11 +91,19 @@ public static class LevelSelectScene
 				v.marker = m;
 				v.settings = settings;
 				v._collider = g.Add<BoxCollider>();
-				v.uiItem = g.Add<tk2dUIItem>();
+				v.uiItem = Make.Item(g, "OnClick", "OnPress", "OnRelease");
 				v.label = Make.Text("Label", g.transform, level.displayName, 0f, -1f);
 				v.innerSprite = Make.Sprite<tk2dSprite>("Inner", g.transform);
 			});
 		});
+	}
+
+	// A corner button of blank art, with the 2D collider that the controller turns off while settings are open.
+	static GameObject Button(string name, Transform parent)
+	{
+		GameObject g = Make.Sprite<tk2dSprite>(name, parent).gameObject;
+		g.Add<BoxCollider2D>();
+		return g;
 	}
 
 	static GameObject Link(bool planetary)

@@ -115,12 +115,35 @@ public static class Make
 		return g.Add<tk2dTextMesh>(t => t.text = text);
 	}
 
+	// A tk2d UI item that sends its click, press and release to the handlers on its own object.
+	public static tk2dUIItem Item(GameObject g, string click, string down = "", string release = "")
+	{
+		return g.Add<tk2dUIItem>(b =>
+		{
+			b.sendMessageTarget = g;
+			b.SendMessageOnClickMethodName = click;
+			b.SendMessageOnDownMethodName = down;
+			b.SendMessageOnReleaseMethodName = release;
+		});
+	}
+
 	// A Spine skeleton with no art: every animation the scripts ask for exists by name.
 	public static SkeletonAnimation Skel(string name, Transform parent, float x = 0f, float y = 0f)
 	{
 		GameObject g = Obj(name, parent, x, y);
 		Render(g, Poly(Box(-0.5f, 0f, 0.5f, 1f)));
 		return g.Add<SkeletonAnimation>();
+	}
+
+	// The scene's SceneAudio: it fades the buses and has TatMusic play the forced track, else the WorldBGM's.
+	public static SceneAudio Music(MusicSoundBank.TrackList track = MusicSoundBank.TrackList.None)
+	{
+		return Obj("SceneAudio").Add<SceneAudio>(s =>
+		{
+			s.settings = Asset<AudioFaderSettings>("AudioFader");
+			s.forceTrack = track != MusicSoundBank.TrackList.None;
+			s.track = track;
+		});
 	}
 
 	public static AudioClip Clip(string name, float seconds = 0.5f)

@@ -50,7 +50,8 @@ public static class Prefabs
 		return g;
 	}
 
-	// The audio manager as the game keeps it: TatManager with its config and mixer, the voice pool and the bus fader.
+	// The audio manager as the game keeps it: TatManager with its config and mixer, the voice pool, the bus fader
+	// and the music player with its music and ambience banks, kept across scenes with the manager.
 	static GameObject TatManager()
 	{
 		GameObject voice = Make.Obj("TatAudioChild");
@@ -72,6 +73,12 @@ public static class Prefabs
 		}));
 		g.Add<TatPoolHostController>(p => p.AudioChildPrefab = voice);
 		g.Add<TatGroupFader>();
+		g.Add<TatMusic>(m =>
+		{
+			m.musicBank = Make.Sounds(Make.Asset<MusicSoundBank>("Music"));
+			m.ambienceBank = Make.Sounds(Make.Asset<MusicSoundBank>("Ambience"));
+			m.loop = true;
+		});
 		return g;
 	}
 

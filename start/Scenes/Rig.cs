@@ -1,5 +1,6 @@
 // The gameplay objects that the title and every level scene share: game controller, camera, split
-// manager with its splitter, cutter, pools, previewer, animator and shift input, and the touch input.
+// manager with its splitter, cutter, pools, previewer, animator and shift input, the touch input, and the
+// UI camera with the undo, hint and camera buttons and the time speedup indicator.
 using UnityEngine;
 
 public static class Rig
@@ -39,8 +40,12 @@ public static class Rig
 				c.physicsMeshPool = Pool("PhysicsMeshPool", split.transform, Prefabs.physicsSplitMesh);
 			});
 		});
-		GameObject undo = Make.Obj("UndoButton", root.transform, 12f, -6f);
+		// The UI camera and its buttons, away from the world so that no world query or body meets them.
+		GameObject ui = Make.Obj("UI", null, 0f, 100f);
+		Camera uiCam = Make.Obj("UICamera", ui.transform, 0f, 0f, -10f).Add<Camera>(c => c.orthographic = true);
+		GameObject undo = Make.Obj("UndoButton", ui.transform, 7f, -4f);
 		tk2dSprite undoSprite = undo.Add<tk2dSprite>();
+		Make.Item(undo, "OnClickUndoButton", "OnPressUndoButton", "OnReleaseUndoButton");
 		manager.splitter = splitter;
 		manager.dynamicSplitter = split.Add<DynamicSplitter>(d => d.splitter = splitter);
 		manager.animator = split.Add<SplitAnimator>(a => a.splitManager = manager);
@@ -78,6 +83,8 @@ public static class Rig
 			i.cameraController = camera;
 			i.touchOneVisuals = Touch("TouchOne", i.transform);
 			i.touchTwoVisuals = Touch("TouchTwo", i.transform);
+			i.uiCamera = uiCam;
+			i.speedupVisuals = Speedup(ui.transform);
 		});
 
 		return root.Add<GameController>(g =>
@@ -89,13 +96,37 @@ public static class Rig
 			g.inputSystem = input;
 			g.splitManager = manager;
 			g.colliderQuerySystem = root.Add<ColliderQuerySystem>();
-			g.hintButton = Make.Sprite<tk2dSprite>("HintButton", root.transform, -12f, 6f).gameObject.Add<tk2dUIItem>();
+			g.uiCamera = uiCam;
+			g.hintButton = Make.Item(Make.Sprite<tk2dSprite>("HintButton", ui.transform, -7f, 4f).gameObject, "", "OnPress", "OnRelease");
+			g.hintButton.gameObject.Add<CommonButton>();
+			g.cameraButton = CameraButton(ui.transform);
 		});
 	}
 
 	static ObjectPool Pool(string name, Transform parent, GameObject prefab)
 	{
 		return Make.Obj(name, parent).Add<ObjectPool>(p => { p.prefab = prefab; p.initialPoolSize = 4; });
+	}
+
+	// The button that hands the camera back to the critter tracker, hidden until the tracker shows it.
+	static CameraButton CameraButton(Transform parent)
+	{
+		GameObject g = Make.Sprite<tk2dSprite>("CameraButton", parent, 7f, 4f).gameObject;
+		g.transform.localScale = Vector3.zero;
+		Make.Item(g, "OnClick");
+		return g.Add<CameraButton>();
+	}
+
+	// The time speedup indicator, spinning faster as time speeds up; a hold over its area speeds time up.
+	static TimeSpeedupVisuals Speedup(Transform parent)
+	{
+		GameObject g = Make.Obj("SpeedupVisuals", parent);
+		Make.Sprite<tk2dSprite>("Sprite", g.transform);
+		return g.Add<TimeSpeedupVisuals>(t =>
+		{
+			t.autoRotater = g.Add<AutoRotate>();
+			t.hitCollider = Make.Obj("SpeedupArea", parent).Add<BoxCollider2D>(b => b.size = new Vector2(20f, 10f));
+		});
 	}
 
 	static TouchVisuals Touch(string name, Transform parent)

@@ -10,6 +10,7 @@ public static class TitleScene
 		GameObject world = Make.Obj("World");
 		Make.Ground("Ground", world.transform, Make.Box(-16f, -9f, 16f, -3f));
 		Make.Ground("Hill", world.transform, new Vector2(-8f, -3f), new Vector2(-5f, 0f), new Vector2(-2f, -3f));
+		Make.Music(MusicSoundBank.TrackList.Menu);
 		GameObject title = Make.Obj("Title");
 		Transform[] cuts = new Transform[6];
 		Vector2[] ends = { new Vector2(-4f, 9f), new Vector2(-3f, -10f), new Vector2(3f, -10f), new Vector2(5f, 9f), new Vector2(0f, 9f), new Vector2(0f, -10f) };
