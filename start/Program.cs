@@ -1,9 +1,10 @@
 // The host's part of the game, which the engine would play: it sets the data folder, registers the
 // project's assets and a builder for each scene the run loads, loads the title and plays the run
-// with scripted input, printing one line per step.
-// Usage: start [data folder]. With a folder named, one run: from the title into the first level
-// (or, with the first level saved as completed, to the level select). With none, a new temp folder
-// and two runs: the first plays the level and saves, the second starts from that saved progress.
+// with scripted input, printing one line per step and the music playing in each scene.
+// Usage: start [data folder]. With a folder named, one run: from the title through the first level
+// (skipped when saved progress has it completed) to the level select, whose first marker then plays
+// the level again. With none, a new temp folder and two runs: the first plays the level and
+// saves, the second starts from that saved progress.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -44,7 +45,8 @@ static class Program
 		EngineHost.RegisterScene(Scenes.LEVEL_SELECT, LevelSelectScene.Build);
 
 		SceneManager.LoadScene(Scenes.TITLE);
-		if (!Until("title loaded", () => GameController.instance != null && GameController.instance.HasLevelStarted))
+		if (!Until("title loaded", () => GameController.instance != null && GameController.instance.HasLevelStarted)
+			|| !Music("title"))
 			return 1;
 		bool returning = GameModel.instance.HasCompletedLevel(Prefabs.FIRST);
 		Step(returning ? "saved progress: level 1-1 completed" : "no saved progress");
@@ -61,20 +63,30 @@ static class Program
 			return 1;
 
 		if (!Until("level select opened", () => LevelSelectController.instance != null && LevelSelectController.instance.HasStarted)
-			|| !Until("level select ready for input", () => LevelSelectController.instance.inputSystem.InputEnabled))
+			|| !Until("level select ready for input", () => LevelSelectController.instance.inputSystem.InputEnabled)
+			|| !Music("level select"))
 			return 1;
 		LevelMarker first = LevelSelectController.instance.firstLevel;
 		foreach (LevelMarker marker in first.planet.levelMarkers)
 			Step("level " + marker.displayName + " shown " + marker.status);
-		Step(first.status == LevelMarker.Status.Completed ? "first level shown completed" : "first level NOT shown completed");
+		bool done = first.status == LevelMarker.Status.Completed;
+		Step(done ? "first level shown completed" : "first level NOT shown completed");
+		if (done)
+		{
+			// Touch the first level's marker: the level select plays that level.
+			first.visuals.uiItem.SimulateClick();
+			done = Until("first level loaded again from the level select", () => SceneManager.GetActiveScene().name == Scenes.LEVELSIMPLEINTRO
+				&& GameController.instance != null && GameController.instance.HasLevelStarted) && Music("the level");
+		}
 		Step("done after " + frames + " frames, " + EngineHost.exceptions.Count + " script exceptions");
-		return first.status == LevelMarker.Status.Completed ? 0 : 1;
+		return done ? 0 : 1;
 	}
 
 	static bool PlayFirstLevel()
 	{
 		if (!Until("first level loaded", () => SceneManager.GetActiveScene().name == Scenes.LEVELSIMPLEINTRO && GameController.instance != null)
-			|| !Until("level started, input on", () => GameController.instance.HasLevelStarted && GameController.instance.inputSystem.inputEnabled))
+			|| !Until("level started, input on", () => GameController.instance.HasLevelStarted && GameController.instance.inputSystem.inputEnabled)
+			|| !Music("the level"))
 			return false;
 		GameController game = GameController.instance;
 		Drag(new Vector2(0f, 7f), new Vector2(0f, -5f), 20);
@@ -122,7 +134,21 @@ static class Program
 			EngineHost.Frame();
 	}
 
-	static bool Until(string step, Func<bool> done)
+	// Waits until the game's TatMusic plays: the track it has set, and the clips of its voices on the music bus.
+	static bool Music(string scene)
+	{
+		string clips = "";
+		return Until("music in " + scene, () =>
+		{
+			clips = "";
+			foreach (TatChildController voice in UnityEngine.Object.FindObjectsOfType<TatChildController>())
+				if (voice.source.isPlaying && voice.source.outputAudioMixerGroup == TatManager.Instance.config.music)
+					clips += " " + voice.source.clip.name;
+			return clips != "";
+		}, () => ": " + TatMusic.Instance.currentLevel + ", playing" + clips);
+	}
+
+	static bool Until(string step, Func<bool> done, Func<string> more = null)
 	{
 		while (!done())
 		{
@@ -133,7 +159,7 @@ static class Program
 			}
 			Frames(1);
 		}
-		Step(step);
+		Step(more == null ? step : step + more());
 		return true;
 	}
 
