@@ -110,6 +110,9 @@ public class AudioLibrary : MonoBehaviour
 
     public static void sfxPointDelayed ( TatSoundObject sound, Transform xform, float delay )
     {
+        if ( sound == null )
+            return;
+
         // The sound object itself is used only as a dummy tween target so the delay can come from
         // GoKit; the play happens on completion and no instance is returned.
         Go.to ( sound, delay, new GoTweenConfig ().onComplete ( x => sound.Play (xform) ) );
