@@ -237,6 +237,7 @@ public class BeamTurret : MonoBehaviour
             if (beamInst.crossedSplit)
             {
                 var lpos = xform.InverseTransformPoint(beamInst.splitExitPoint);
+                lineDrawer.StartNewLine(lpos);
 
                 // A split crossing restarts the beam at the exit point with the same direction,
                 // and no corner cap is drawn.
