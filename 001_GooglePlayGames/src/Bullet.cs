@@ -59,8 +59,8 @@ public class Bullet : MonoBehaviour
 		int numResults = Physics2D.LinecastNonAlloc(lastPos - travel, lastPos, results, raycastLayerMask.value);
 		if (numResults > 0)
 		{
-			// Every hit in the cast is processed, so one step can damage or explode on several
-			// colliders.
+			// Hits are processed in order until the first one that damages or explodes, so one
+			// step affects at most one collider.
 			for (int index = 0; index < numResults; index++)
 			{
 				RaycastHit2D result = results[index];
@@ -81,6 +81,7 @@ public class Bullet : MonoBehaviour
 
 						target.HitByBullet(this);
 						Explode(result.point, Color.red);
+						break;
 					}
 				}
 
@@ -88,6 +89,7 @@ public class Bullet : MonoBehaviour
 				else if (result.collider.gameObject.layer == 0)
 				{
 					Explode(result.point, Color.white);
+					break;
 				}
 			}
 		}

@@ -914,6 +914,13 @@ public class WorldTests : EngineTest
 		EngineHost.RunSeconds(0.5f);
 		Assert.False(target.gameObject.activeSelf);
 		Assert.Equal(2, game.bulletPool.currentPoolSize);
+
+		// Two targets that one step's cast crosses together: only one is hit.
+		BulletTarget upper = Target(new Vector3(5, 10.2f), 2);
+		BulletTarget lower = Target(new Vector3(5, 10), 2);
+		Fire(new Vector3(0, 10), Vector2.right);
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal(3f, upper.health + lower.health);
 	}
 
 	[Fact]
