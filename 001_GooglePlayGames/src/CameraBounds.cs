@@ -14,7 +14,7 @@ public class CameraBounds : MonoBehaviour
     void Start()
     {
         ForceZ();
-        DisableMeshRenderer();
+        if (Application.isPlaying) DisableMeshRenderer();
     }
 
     private void ForceZ()
