@@ -188,7 +188,7 @@ public class CircleGeometryGenerator : MonoBehaviour {
 			meshBuilder.EnsureVertexCapacity(meshBuilder.currentVertex + (numPoints*2));
 			meshBuilder.EnsureTriangleCapacity(meshBuilder.currentTriangle + ((numPoints+1)*2));
 
-			int triangleIndexStart = meshBuilder.currentTriangle;
+			int triangleIndexStart = meshBuilder.currentVertex;
 			
 			// For a 360 sweep the extra pair repeats the start angle, closing the strip with
 			// duplicate vertices instead of wrapping indices.
@@ -230,7 +230,7 @@ public class CircleGeometryGenerator : MonoBehaviour {
 			meshBuilder.EnsureVertexCapacity(meshBuilder.currentVertex + (numPoints*2));
 			meshBuilder.EnsureTriangleCapacity(meshBuilder.currentTriangle + ((numPoints+1)*2));
 
-			int triangleIndexStart = meshBuilder.currentTriangle;
+			int triangleIndexStart = meshBuilder.currentVertex;
 
 			for(int i = 0; i < numPoints+2; i++) {
 				Vector3 innerVert1 = new Vector3(Mathf.Cos(angle) * innerRadius, Mathf.Sin(angle) * innerRadius, 0f);
@@ -300,9 +300,9 @@ public class CircleGeometryGenerator : MonoBehaviour {
 	}
 
 	private Vector2 GetBoxProjectedUVCoord(Vector3 position, UVRect texRect) {
-		// Same normalisation on both axes, scaled by xMax and yMax: radius 2, x 1 gives u =
-		// texRect.x + 0.75 * texRect.xMax.
-		return new Vector2(texRect.x+((position.x+radius)/(radius*2f))*texRect.xMax, texRect.y+((position.y+radius)/(radius*2f))*texRect.yMax);
+		// Same normalisation on both axes, scaled by the rect's width and height: radius 2, x 1
+		// gives u = texRect.x + 0.75 * texRect.width.
+		return new Vector2(texRect.x+((position.x+radius)/(radius*2f))*texRect.width, texRect.y+((position.y+radius)/(radius*2f))*texRect.height);
 	}
 
 	private Vector2 GetUV2(Vector3 pos) {
