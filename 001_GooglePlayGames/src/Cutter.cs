@@ -122,6 +122,11 @@ public class Cutter : MonoBehaviour
 
     public void Cut(List<SplittableMesh> meshList, SplitData splitData, bool discardLeft = false, bool discardRight = false, Output output = null)
     {
+        if (output == null)
+        {
+            output = new Output();
+        }
+
         for (int i = 0; i < meshList.Count; i++)
         {
             var mesh = meshList[i];
@@ -140,6 +145,11 @@ public class Cutter : MonoBehaviour
 
     public void CutPhysicsOnly(List<SplittableMesh> meshList, SplitData splitData, bool discardLeft = false, bool discardRight = false, Output output = null)
     {
+        if (output == null)
+        {
+            output = new Output();
+        }
+
         for (int i = 0; i < meshList.Count; i++)
         {
             var mesh = meshList[i];
@@ -166,8 +176,8 @@ public class Cutter : MonoBehaviour
 
         // Physics-only pieces share the blank builder, which marks them ignoreVisuals and is never
         // updated or returned to the pool.
-        var leftSplitMesh = CreateGameObjectForMesh(blankMeshBuilder, null, mesh, true, results.left);
-        var rightSplitMesh = CreateGameObjectForMesh(blankMeshBuilder, null, mesh, false, results.right);
+        var leftSplitMesh = results.left.Count > 0 ? CreateGameObjectForMesh(blankMeshBuilder, null, mesh, true, results.left) : null;
+        var rightSplitMesh = results.right.Count > 0 ? CreateGameObjectForMesh(blankMeshBuilder, null, mesh, false, results.right) : null;
 
         if (leftSplitMesh != null)
         {
@@ -280,31 +290,31 @@ public class Cutter : MonoBehaviour
                 }
             } //end if generateNewMeshes
 
-            //this is only valid if the object made a successful split
-            if (madeSplit)
-            {
-                output.splitParentObjects.Add(mesh);
-            }
-            else
-            {
-                if (vertices.Count > 0)
-                {
-                    //the object didn't make a split, put it in the correct list
-                    if (GetSide(vertices[0]) == true)
-                    {
-                        output.right.Add(mesh);
-                    }
-                    else
-                    {
-                        output.left.Add(mesh);
-                    }
-
-                }
-            }
-
             numMeshesCut++;
 
         } //end for each submesh
+
+        //this is only valid if the object made a successful split
+        if (madeSplit)
+        {
+            output.splitParentObjects.Add(mesh);
+        }
+        else
+        {
+            if (vertices.Count > 0)
+            {
+                //the object didn't make a split, put it in the correct list
+                if (GetSide(vertices[0]) == true)
+                {
+                    output.right.Add(mesh);
+                }
+                else
+                {
+                    output.left.Add(mesh);
+                }
+
+            }
+        }
 
 
     }
