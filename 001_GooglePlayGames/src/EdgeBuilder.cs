@@ -181,8 +181,8 @@ public class EdgeBuilder{
 		Vector2 uvTL = new Vector2(0.25f, 1f);
 		Vector2 uvBL = new Vector2(0.25f, 0f);
 
-		meshBuilder.AddTriangleOffset(0,1,2);
-		meshBuilder.AddTriangleOffset(0,2,3);
+		meshBuilder.AddTriangleOffset(0, useRightSide ? 2 : 1, useRightSide ? 1 : 2);
+		meshBuilder.AddTriangleOffset(0, useRightSide ? 3 : 2, useRightSide ? 2 : 3);
 
 		meshBuilder.AddVertex(newPointTL, newUVTL, GetColorForPoint(true,true,segment.tangent, segment.start));
 		meshBuilder.AddVertex(pointL, uvTL, GetColorForPoint(true,false,segment.tangent, segment.start));
@@ -317,8 +317,9 @@ public class EdgeBuilder{
 			for (int i = 0; i < numSteps; i++) {
 				float angle = startAngle + startAngleCorrection + stepSize * i * dir;
 
-				meshBuilder.AddVertex(corner.pointB + (new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * radius),
-				                      new Vector2(0.5f,corner.flipped?0f:1f),
+				Vector2 cornerPoint = corner.pointB + (new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * radius);
+				meshBuilder.AddVertex(cornerPoint,
+				                      GetUVForPoint(new Vector2(0.5f,corner.flipped?0f:1f), cornerPoint),
 				                      GetColorForPoint(true,false,Vector2.zero,corner.prevSegment.end));
 
 				// OK, this is ugly, but what it does is let the triangle coming in know to connect to the first point
@@ -340,8 +341,8 @@ public class EdgeBuilder{
 			}
 
 			// These two vertices follow the fan and become the next quad's start points.
-			meshBuilder.AddVertex(corner.TR, new Vector2(0.5f,1f), GetColorForPoint(true,false,Vector2.zero,corner.nextSegment.start));
-			meshBuilder.AddVertex(corner.BR, new Vector2(0.5f,0f), GetColorForPoint(false,false,Vector2.zero,corner.nextSegment.start));
+			meshBuilder.AddVertex(corner.TR, GetUVForPoint(new Vector2(0.5f,1f), corner.TR), GetColorForPoint(true,false,Vector2.zero,corner.nextSegment.start));
+			meshBuilder.AddVertex(corner.BR, GetUVForPoint(new Vector2(0.5f,0f), corner.BR), GetColorForPoint(false,false,Vector2.zero,corner.nextSegment.start));
 		}
 	}
 }
