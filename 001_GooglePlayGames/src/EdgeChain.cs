@@ -147,9 +147,13 @@ public class EdgeChain{
 			Vector2 intersectionTop = Vector2.zero;
 			Vector2 intersectionBottom = Vector2.zero;
 			
-			// Return values are ignored; parallel edges leave the intersection at zero.
-			Util.DoLinesIntersect(prevSegment.pointTL,prevSegment.pointTR, nextSegment.pointTL, nextSegment.pointTR, ref intersectionTop);
-			Util.DoLinesIntersect(prevSegment.pointBL,prevSegment.pointBR, nextSegment.pointBL, nextSegment.pointBR, ref intersectionBottom);
+			// Parallel edges do not intersect; the shared end points are used instead.
+			if(!Util.DoLinesIntersect(prevSegment.pointTL,prevSegment.pointTR, nextSegment.pointTL, nextSegment.pointTR, ref intersectionTop)){
+				intersectionTop = (prevSegment.pointTR + nextSegment.pointTL) * 0.5f;
+			}
+			if(!Util.DoLinesIntersect(prevSegment.pointBL,prevSegment.pointBR, nextSegment.pointBL, nextSegment.pointBR, ref intersectionBottom)){
+				intersectionBottom = (prevSegment.pointBR + nextSegment.pointBL) * 0.5f;
+			}
 
 			// Corner point is the middle of where the top and bottom edges meet.
 			pointB = (intersectionTop + intersectionBottom) * 0.5f;
