@@ -476,8 +476,11 @@ public class GameController : MonoBehaviour
 	void LevelEndDisableUI()
 	{
 		inputSystem.SetEnabled(false, true); //disable player touch input
-		hintButton.gameObject.FadeOutSprites(0.5f, GoEaseType.ExpoOut);
-		hintButton.enabled = false;
+		if (hintButton != null)
+		{
+			hintButton.gameObject.FadeOutSprites(0.5f, GoEaseType.ExpoOut);
+			hintButton.enabled = false;
+		}
 		cameraController.isPanning = true; //disable player camera influence
 		splitManager.input.OnWinLoseLevel(); //turn off the unsplit button with a fade
 
