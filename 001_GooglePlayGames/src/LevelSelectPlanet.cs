@@ -185,14 +185,15 @@ public class LevelSelectPlanet : MonoBehaviour
 			return;
 		}
 		
-		// At full opacity the solid material is swapped in; after that the faded material is no
-		// longer on the renderer.
+		// At full opacity the solid material is swapped in; below that the faded material is put
+		// back on the renderer.
 		if (val >= 1 && config.planetCoverSolidMaterial != null && messWithMaterial)
 		{
 			planetRenderer.sharedMaterial = config.planetCoverSolidMaterial;
 		}
 		else
 		{
+			planetRenderer.sharedMaterial = planetCoverMaterial;
 			Color startingColor = new Color(1,1,1,val);
 			planetCoverMaterial.SetColor(SHADERPROP_Color, startingColor);
 		}
