@@ -480,7 +480,7 @@ public class MovingPlatform : MonoBehaviour
 		float distance = 1 - Mathf.Clamp01((Vector2.Distance(GameController.instance.cameraController.xform.position, xform.position) - 5) / 40);
 
 		GameController.instance.cameraController.shaker.Shake(distance, 0.5f);
-		if (audioConfig.impactSFX != null)
+		if (audioConfig != null && audioConfig.impactSFX != null)
 		{
 			this.SFXTrigger(audioConfig.impactSFX);
 		}
