@@ -79,6 +79,7 @@ public class PanInputState : BaseInputSystem.InputState {
         initialCamPos = cameraController.xform.position;
         
         lastFrameAngle = initialAngle;
+        pastZoomThreshold = false;
         
 
         cameraController.OnStartPan();
