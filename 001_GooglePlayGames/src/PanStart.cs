@@ -18,10 +18,10 @@ public class PanStart : MonoBehaviour
 		GameController.instance.panStart = this;
 	}
 
-	public float GetDuration(Vector3 toPos)
+	public float GetDuration(Vector3 fromPos, Vector3 toPos)
 	{
 		// Only the XY distance counts; 40 units at 20 per second takes 2 s.
-		return ((Vector2)(toPos - transform.position)).magnitude / distancePerSecond;
+		return ((Vector2)(toPos - fromPos)).magnitude / distancePerSecond;
 	}
 
 	public IEnumerator PanTween(Vector3 targetPos, Camera cam)
@@ -30,15 +30,15 @@ public class PanStart : MonoBehaviour
 		{
 			Transform node = extraNodes[i];
 
-			// Durations are measured from this object, not from the camera's current position.
+			// Durations are measured from the camera's current position.
 			Vector3 targPos = node.position;
-			float duration = GetDuration(targPos);
+			float duration = GetDuration(cam.transform.position, targPos);
 
 			cam.transform.TweenPosition(targPos, duration, easeType);
 			yield return new WaitForSeconds(duration);
 		}
 
-		float panDuration = GetDuration(targetPos);
+		float panDuration = GetDuration(cam.transform.position, targetPos);
 		cam.transform.TweenPosition(targetPos, panDuration, easeType);
 
 		yield return new WaitForSeconds(panDuration);
