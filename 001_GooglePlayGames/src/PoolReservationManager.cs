@@ -110,7 +110,14 @@ public class PoolReservationManager
         {
             if (_reservedPoolObjects.ContainsKey(mesh))
             {
-                // Drops the key without returning its meshes or its list to the spare lists.
+                // Returns the key's meshes to the cutter and its list to the spare lists.
+                var reservedMeshList = _reservedPoolObjects[mesh];
+                for (int j = 0; j < reservedMeshList.Count; j++)
+                {
+                    cutter.ReturnSplitMesh(reservedMeshList[j]);
+                }
+                reservedMeshList.Clear();
+                _reservationListPool.Add(reservedMeshList);
                 _reservedPoolObjects.Remove(mesh);
                 _reservedPoolKeys.Remove(mesh);
             }
