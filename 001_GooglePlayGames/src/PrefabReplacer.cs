@@ -16,6 +16,6 @@ public class PrefabReplacer : MonoBehaviour
         }
 
         // The copy goes under the same parent; this object is not destroyed.
-        Instantiate(prefab, xform.localPosition, xform.localRotation, xform.parent);
+        Instantiate(prefab, xform.position, xform.rotation, xform.parent);
     }
 }

@@ -669,7 +669,7 @@ public class ToolTests : EngineTest
 		Assert.Equal(Vector3.zero, holder.transform.position);
 		GameObject crate = GameObject.Find("crate(Clone)");
 		Assert.Same(parent, crate.transform.parent);
-		Assert.Equal(new Vector3(-5f, 0f, 0f), crate.transform.position);
+		Assert.Equal(Vector3.zero, crate.transform.position);
 	}
 
 	[Fact]
