@@ -46,11 +46,11 @@ public class ShiftInputState : BaseInputSystem.InputState {
             // If the currently dragged line isn't part of something we're actively splitting, and the otherTouch is still
             // being pressed, it becomes the primary for splitting.
             if(primaryTouch.otherTouch.IsTouching && Globals.instance.twoTouchSplitting) {
-                // The anchor moves to where the released touch lifted and touch one becomes
+                // The anchor moves to where the released touch lifted and the other touch becomes
                 // primary.
                 anchorPos = primaryTouch.currentWorldPosition;
-                primaryTouch = system.touchOne;
-                system.touchTwo.visuals.UpdatePosition(anchorPos);
+                primaryTouch = primaryTouch.otherTouch;
+                primaryTouch.otherTouch.visuals.UpdatePosition(anchorPos);
             }else{
                 Deactivate();
 
