@@ -460,6 +460,7 @@ public class SplitLineAdvancedVisuals : MonoBehaviour {
         }
         // After sorting, each collider's crossings alternate, so even indexes count as entries and
         // odd ones as exits.
+        sortOrigin = localStart;
         localIntersections.Sort(IntersectionDistanceSorter);
         // if we found a odd number of points, something is off, spit out an error 
         // because we may have messed up the sorting.
@@ -473,6 +474,7 @@ public class SplitLineAdvancedVisuals : MonoBehaviour {
         }
       }
       // Merges all colliders' events into one list ordered along the line.
+      sortOrigin = start;
       intersections.Sort(IntersectionEventSorter);
       // scan through and count entries, convert to lines starting at 0 or n entries
       // and ending at 0
