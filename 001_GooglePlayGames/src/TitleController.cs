@@ -133,14 +133,15 @@ public class TitleController : MonoBehaviour {
 		
 		yield return new WaitForSeconds(postSplitWait);
 		
+		float fadeStart = Time.realtimeSinceStartup;
 		if (circleFader != null) {
 			circleFader.FadeOut(true);
 		}
 		
 		float fadeDuration = 1f;
-		// realtimeSinceStartup is the time since launch, not a delta. The wait only fills out the
-		// first second after launch. At 0.4s the wait is 0.6s, and at 1s or later there is none.
-		float deltaTime = Time.realtimeSinceStartup;
+		// deltaTime is the time since the fade-out started. The wait fills out the rest of the
+		// fade duration, so the fade completes before the next scene loads.
+		float deltaTime = Time.realtimeSinceStartup - fadeStart;
 		if (deltaTime < fadeDuration) {
 			yield return new WaitForSeconds(fadeDuration - deltaTime);
 		}

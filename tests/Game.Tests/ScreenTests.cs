@@ -617,7 +617,7 @@ public class ScreenTests : EngineTest
 		Assert.False(title.gameController.inputSystem.enabled);
 		Click(title.playButton.gameObject);
 		Assert.False(title.playButton.GetComponent<tk2dUIItem>().enabled);
-		EngineHost.RunSeconds(1.5f);
+		EngineHost.RunSeconds(2.5f);
 		Assert.Equal("a", loaded);
 		Assert.Equal(1, PlayerPrefs.GetInt("seenTitle"));
 
