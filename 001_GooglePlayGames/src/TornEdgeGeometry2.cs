@@ -151,6 +151,7 @@ public class TornEdgeGeometry2 : MonoBehaviour {
 	public void Reset() {
 		transform.localPosition = origLocalPos;
 		dimensions = origDimensions;
+		_dirty = true;
 	}
 
 	public void Regenerate() {
@@ -192,8 +193,8 @@ public class TornEdgeGeometry2 : MonoBehaviour {
 		Vector2 startPos = new Vector2(maskStart.x * dimensions.x, maskStart.y * dimensions.y);
 		Vector2 endPos = new Vector2(dimensions.x * maskEnd.x, dimensions.y * maskEnd.y);
 		
-		float startNormV = startPos.y/texSize.y + uvRect.y + uvStartOffset.y;
-		float endNormV = endPos.y/texSize.y * uvRect.height + uvStartOffset.y;
+		float startNormV = startPos.y/texSize.y * uvRect.height + uvRect.y + uvStartOffset.y;
+		float endNormV = endPos.y/texSize.y * uvRect.height + uvRect.y + uvStartOffset.y;
 		// U is anchored to the right edge of uvRect and extends left by the masked width in
 		// texels. Narrowing the mask crops from the left of the texture instead of squashing it.
 		// With width 0.5, texSize.x 1, uvRect x 0 and width 1, U runs from 0.5 to 1.
@@ -228,7 +229,7 @@ public class TornEdgeGeometry2 : MonoBehaviour {
 		if (hasAlphaTop) {
 			Vector2 extendedEnd = endPos;
 			extendedEnd.y += alphaTopExtend;
-			float extendedEndNormV = extendedEnd.y/texSize.y + uvStartOffset.y;
+			float extendedEndNormV = extendedEnd.y/texSize.y * uvRect.height + uvRect.y + uvStartOffset.y;
 			float uvEndNormV2 = extendedEnd.y/texSize.y + uv2StartOffset.y;
 			Color32 clearColor = topC;
 			clearColor.a = 0;
@@ -252,7 +253,7 @@ public class TornEdgeGeometry2 : MonoBehaviour {
 		if (hasAlphaBottom) {
 			Vector2 extendedStart = startPos;
 			extendedStart.y -= alphaBottomExtend;
-			float extendedStartNormV = extendedStart.y/texSize.y + uvStartOffset.y;
+			float extendedStartNormV = extendedStart.y/texSize.y * uvRect.height + uvRect.y + uvStartOffset.y;
 			float uvStartNormV2 = extendedStart.y/texSize.y + uv2StartOffset.y;
 			Color32 clearColor = bottomC;
 			clearColor.a = 0;
