@@ -50,11 +50,15 @@ public class TouchVisuals : MonoBehaviour
 		sprite.gameObject.SetActive (true);
 		UpdatePosition (position);
 		Go.killAllTweensWithTarget (sprite);
-		// Without tween the marker stays at zero scale, hidden until scaled elsewhere.
+		// Without tween the marker is shown at its original scale straight away.
 		sprite.scale = Vector3.zero;
 		if (tween)
 		{
 			sprite.TweenScale (originalScale, activateTween.duration, activateTween.easeType);
+		}
+		else
+		{
+			sprite.scale = originalScale;
 		}
 	}
 
