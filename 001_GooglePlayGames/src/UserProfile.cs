@@ -77,7 +77,7 @@ public class UserProfile{
             else
             {
                 Dictionary<string, object> d = MiniJSON.Json.Deserialize( contents ) as Dictionary<string, object>;
-                data = new JsonObject( d );                
+                data = new JsonObject( d ?? new Dictionary<string,object>() );                
             }
         }
         catch(Exception e)

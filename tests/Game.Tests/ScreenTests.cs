@@ -905,6 +905,11 @@ public class ScreenTests : EngineTest
 		Assert.False(GameModel.instance.HasCompletedLevel("b"));
 		Assert.True(GameModel.instance.MuteMusic);
 		Assert.Equal("b", GameModel.instance.FarthestUnlockedLevel());
+
+		// A save that is JSON but not an object loads as empty progress.
+		File.WriteAllBytes(SaveFile, UserProfileWrapper.Wrap("[1]"));
+		Restart();
+		Assert.False(GameModel.instance.HasCompletedFirstLevel);
 	}
 
 	[Fact]
