@@ -895,6 +895,7 @@ public class ScreenTests : EngineTest
 		MakeGlobals();
 		GameModel.instance.CompleteLevel("a", true);
 		GameModel.instance.MuteMusic = true;
+		GameModel.instance.TwitchChannel = "café";
 		GameModel.instance.ForceSave();
 		byte[] bytes = File.ReadAllBytes(SaveFile);
 		Assert.Equal(0x89, bytes[0]);
@@ -904,6 +905,7 @@ public class ScreenTests : EngineTest
 		Assert.True(GameModel.instance.HasCompletedFirstLevel);
 		Assert.False(GameModel.instance.HasCompletedLevel("b"));
 		Assert.True(GameModel.instance.MuteMusic);
+		Assert.Equal("café", GameModel.instance.TwitchChannel);
 		Assert.Equal("b", GameModel.instance.FarthestUnlockedLevel());
 
 		// A save that is JSON but not an object loads as empty progress.
