@@ -241,6 +241,11 @@ public class WalkyDude : MonoBehaviour
 			ObjectRegistry.friendlyCritters.Add(this);
 		}
 		ObjectRegistry.allCritters.Add(this);
+
+		if (isInWater && this.swimAudioLoop == null)
+		{
+			OnEnterWater();
+		}
 	}
 
 	void OnDisable()
@@ -973,11 +978,10 @@ public class WalkyDude : MonoBehaviour
 				}	
 			}
 			
-			// Both queues must be nearly full, so a critter that never rides a platform only
-			// reaches this check if the platform queue was filled earlier. When there is no
-			// platform, its delta counts as zero.
+			// The unsplit queue must be nearly full, and the platform queue too while riding a
+			// platform. When there is no platform, its delta counts as zero.
 			if (lastUnsplitPositionQueue.Count >= lastUnsplitPositionQueue.Capacity - 1
-				&& lastPlatformPositionQueue.Count >= lastPlatformPositionQueue.Capacity - 1)
+				&& (movingPlatform == null || lastPlatformPositionQueue.Count >= lastPlatformPositionQueue.Capacity - 1))
 			{
 				float averageSplitDelta = this.GetAveragePosDeltaSquared(this.lastUnsplitPositionQueue);
 				float averagePlatformDelta = movingPlatform != null ? this.GetAveragePosDeltaSquared(this.lastPlatformPositionQueue) : 0;

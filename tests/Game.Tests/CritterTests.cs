@@ -332,6 +332,12 @@ public class CritterTests : EngineTest
 			Assert.Equal(config.waterLinearDrag, dude.body.drag);
 			Assert.Equal("swim", dude.brent.AnimationName);
 			Assert.InRange(dude.xform.position.x, 1f, 9.5f);
+
+			// Switched off and on while swimming, as a missed chomp does, it swims on.
+			dude.enabled = false;
+			dude.enabled = true;
+			EngineHost.Frame();
+			Assert.Empty(EngineHost.exceptions);
 		}
 	}
 
