@@ -17,12 +17,12 @@ public class WalkyDudeConfig : MonoBehaviour
 	/// Kept at or above radius so the ground query reaches past the circle check; a smaller value
 	/// reads a grounded critter as airborne.
 	/// </summary>
-	public float groundDistance = 2f; // should always be at least radius; determines whether the critter has left the ground
+	public float groundDistance = 5f; // should always be at least radius; determines whether the critter has left the ground
 
 	/// <summary>
 	/// At least twice radius, so a wall is seen before the body circle is already touching it.
 	/// </summary>
-	public float wallDistance = 5f; // how far the critter can see walls; should always be at least 2x radius
+	public float wallDistance = 10f; // how far the critter can see walls; should always be at least 2x radius
 	public float extraWallDistance = 1f;
 	[Tooltip("how far away the 'long check' distance is. they won't turn around if they sense a long wall, but they know about it.")]
 	public float wallLongDistance = 5f;
