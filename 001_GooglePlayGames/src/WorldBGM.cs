@@ -16,8 +16,9 @@ public class WorldBGM : MonoBehaviour
 
     void OnDestroy()
     {
-        // Its OnDestroy still runs, which is why instance is set again after the Destroy call.
-        instance = null;
+        // The old component's OnDestroy runs later and leaves the new instance in place.
+        if (instance == this)
+            instance = null;
     }
 
     #endregion
