@@ -89,13 +89,14 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
 
   public void AddRange(FastList<T> list)
   {
+    int count = list.length;
     int length = this.length;
-    this.length += list.length;
+    this.length += count;
     if (this.length >= this.Capacity)
       this.Capacity = this.length;
-    // list.length is read after this.length was raised, so adding a list to itself copies only its
+    // list.length is read before this.length is raised, so adding a list to itself copies only its
     // original items.
-    Array.Copy((Array) list.array, 0, (Array) this.array, length, list.length);
+    Array.Copy((Array) list.array, 0, (Array) this.array, length, count);
   }
 
   public void Insert(int index, T item)
