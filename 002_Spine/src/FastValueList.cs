@@ -93,9 +93,8 @@ public sealed class FastValueList<T> : IList<T>, IEnumerable<T>, IEnumerator<T>,
 	{
 		// make sure our array is big enough
 		if (length >= array.Length) {
-			// Doubling from a capacity of 0 stays 0, so Add on a list built with capacity 0 has no
-			// room to write into.
-			Capacity = array.Length * 2;
+			// Doubling from a capacity of 0 would stay 0, so grow to at least one slot.
+			Capacity = Math.Max (1, array.Length * 2);
 		}
 		
 		// add the item
@@ -140,19 +139,20 @@ public sealed class FastValueList<T> : IList<T>, IEnumerable<T>, IEnumerator<T>,
 
 	public void AddRange (FastValueList<T> list)
 	{
+		int count = list.length;
 		int oldlength = length;
-		length += list.length;
+		length += count;
 		if (length >= Capacity) {
 			Capacity = length;
 		}
-		Array.Copy(list.array, 0, array, oldlength, list.length);
+		Array.Copy(list.array, 0, array, oldlength, count);
 	}
 
 	public void Insert (int index, T item)
 	{
 		// make sure our array is big enough
 		if (length >= array.Length) {
-			Capacity = array.Length * 2;
+			Capacity = Math.Max (1, array.Length * 2);
 		}
 		
 		// shift all elements forward
