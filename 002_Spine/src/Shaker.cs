@@ -29,12 +29,13 @@ public class Shaker : MonoBehaviour {
 	public void Shake( float magnitude, float falloffValue )
 	{		
 		shakeMagnitude = new Vector2( magnitude, magnitude );	
+		bool wasShaking = this.falloffValue > 0.0f;
 		this.falloffValue = falloffValue;
 		
 		// if relative store base pos
-		if ( relative )
+		if ( relative && !wasShaking )
 		{
-			basePos = transform.localPosition;
+			basePos = _transform.localPosition;
 		}
 	}
 	
