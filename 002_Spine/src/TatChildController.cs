@@ -479,6 +479,7 @@ public class TatChildController : MonoBehaviour
             {
                 _audioPosition = _audioParent.position;
                 _audioParent = null;
+                needsTransform = false;
             }
 
             ChildTransform.position = _audioPosition;

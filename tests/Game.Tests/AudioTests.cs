@@ -126,6 +126,14 @@ public class AudioTests : EngineTest
 		Assert.Contains(Playing(pool), v => v.transform.position == new Vector3(0f, -7f, 0f));
 		EngineHost.RunSeconds(1.3f);
 		Assert.Empty(pool.activeVoices);
+
+		// Forced to a point, a sound played on the emitter plays on where the emitter was.
+		sound.spacialProp = new TatSpacialProp { _forceToPoint = true };
+		TatInstance pinned = sound.Play(emitter);
+		emitter.position = new Vector3(9f, 0f, 0f);
+		EngineHost.Frame();
+		Assert.True(pinned.instanceChildren[0].source.isPlaying);
+		Assert.Equal(new Vector3(5f, 0f, 0f), pinned.instanceChildren[0].transform.position);
 	}
 
 	[Fact]
