@@ -113,6 +113,7 @@ public class TornEdgeGeometry : MonoBehaviour {
 	public void Reset() {
 		transform.localPosition = origLocalPos;
 		dimensions = origDimensions;
+		_dirty = true;
 	}
 	
 	public void Regenerate() {
@@ -168,8 +169,8 @@ public class TornEdgeGeometry : MonoBehaviour {
 		
 		// V comes from world height over texture height, so the texture tiles vertically rather
 		// than stretching. Height 3 with texSize.y 1 repeats it three times.
-		float startNormV = startPos.y/texSize.y + uvRect.y;
-		float endNormV = endPos.y/texSize.y * uvRect.height;
+		float startNormV = startPos.y/texSize.y * uvRect.height + uvRect.y;
+		float endNormV = endPos.y/texSize.y * uvRect.height + uvRect.y;
 		
 		// Offset triangles are relative to the first vertex added after them. Indices 0 to 3 are
 		// bottom-left, bottom-right, top-left and top-right, in the AddVertex order below.
@@ -200,7 +201,7 @@ public class TornEdgeGeometry : MonoBehaviour {
 		if (hasAlphaTop) {
 			Vector2 extendedEnd = endPos;
 			extendedEnd.y += alphaTopExtend;
-			float extendedEndNormV = extendedEnd.y/texSize.y;
+			float extendedEndNormV = extendedEnd.y/texSize.y * uvRect.height + uvRect.y;
 			Color32 clearColor = topC;
 			clearColor.a = 0;
 			// Absolute indices 2 and 3 are the base quad's top corners. That keeps the fade strip
@@ -214,7 +215,7 @@ public class TornEdgeGeometry : MonoBehaviour {
 		if (hasAlphaBottom) {
 			Vector2 extendedStart = startPos;
 			extendedStart.y -= alphaBottomExtend;
-			float extendedStartNormV = extendedStart.y/texSize.y;
+			float extendedStartNormV = extendedStart.y/texSize.y * uvRect.height + uvRect.y;
 			Color32 clearColor = bottomC;
 			clearColor.a = 0;
 			// Indices 0 and 1 are the base quad's bottom corners. CurrentVertex is read before the
