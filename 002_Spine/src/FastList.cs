@@ -21,7 +21,7 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
   {
     this.length = existingArray.Length;
     this.array = new T[existingArray.Length];
-    Array.Copy((Array) existingArray, (Array) this.array, this.array.Length);
+    Array.Copy(existingArray, this.array, this.array.Length);
   }
 
   /// <summary>
@@ -49,9 +49,9 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
       // can still hold references.
       if (value == this.array.Length)
         return;
-      T[] objArray1 = this.array;
+      T[] oldArray = this.array;
       this.array = new T[value];
-      Array.Copy((Array) objArray1, (Array) this.array, Math.Min(value, objArray1.Length));
+      Array.Copy(oldArray, this.array, Math.Min(value, oldArray.Length));
       this.length = Math.Min(value, this.length);
     }
   }
@@ -77,26 +77,26 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
   public void AddRange(List<T> list)
   {
     int count = list.Count;
-    int length = this.length;
+    int oldLength = this.length;
     // Grows to the exact new length rather than doubling, so repeated AddRange calls reallocate
     // each time.
     this.length += count;
     if (this.length >= this.Capacity)
       this.Capacity = this.length;
     for (int index = 0; index < count; ++index)
-      this.array[length + index] = list[index];
+      this.array[oldLength + index] = list[index];
   }
 
   public void AddRange(FastList<T> list)
   {
     int count = list.length;
-    int length = this.length;
+    int oldLength = this.length;
     this.length += count;
     if (this.length >= this.Capacity)
       this.Capacity = this.length;
     // list.length is read before this.length is raised, so adding a list to itself copies only its
     // original items.
-    Array.Copy((Array) list.array, 0, (Array) this.array, length, count);
+    Array.Copy(list.array, 0, this.array, oldLength, count);
   }
 
   public void Insert(int index, T item)
@@ -105,8 +105,8 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
       this.Capacity = Math.Max(this.array.Length * 2, 4);
     // Items shift right from the end so none is overwritten before it moves. index must lie within
     // 0..length.
-    for (int index1 = this.length; index1 > index; --index1)
-      this.array[index1] = this.array[index1 - 1];
+    for (int i = this.length; i > index; --i)
+      this.array[i] = this.array[i - 1];
     this.array[index] = item;
     ++this.length;
   }
@@ -117,11 +117,11 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
     {
       // Matches by reference, not Equals. index is not stepped back after a shift, so with two
       // neighbouring matches the second is skipped.
-      if ((object) this.array[index] == (object) item)
+      if (this.array[index] == item)
       {
         --this.length;
-        for (int index1 = index; index1 < this.length; ++index1)
-          this.array[index1] = this.array[index1 + 1];
+        for (int i = index; i < this.length; ++i)
+          this.array[i] = this.array[i + 1];
       }
     }
   }
@@ -130,8 +130,8 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
   {
     // No range check. An index at or past length still lowers length by one.
     --this.length;
-    for (int index1 = index; index1 < this.length; ++index1)
-      this.array[index1] = this.array[index1 + 1];
+    for (int i = index; i < this.length; ++i)
+      this.array[i] = this.array[i + 1];
   }
 
   /// <summary>
@@ -145,7 +145,7 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
   {
     for (int index = 0; index < this.length; ++index)
     {
-      if ((object) this.array[index] == (object) item)
+      if (this.array[index] == item)
         return index;
     }
     return -1;
@@ -158,26 +158,26 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
   public void ClearNulls()
   {
     // Compacts in place, keeping order: [a, null, b] becomes [a, b] with length 2.
-    int length = this.length;
-    int index1 = 0;
-    for (int index2 = 0; index2 < length; ++index2)
+    int oldLength = this.length;
+    int writeIndex = 0;
+    for (int readIndex = 0; readIndex < oldLength; ++readIndex)
     {
-      T obj = this.array[index2];
-      if ((object) obj != null)
+      T item = this.array[readIndex];
+      if (item != null)
       {
-        this.array[index1] = obj;
-        ++index1;
+        this.array[writeIndex] = item;
+        ++writeIndex;
       }
     }
-    this.length -= length - index1;
+    this.length -= oldLength - writeIndex;
   }
 
   public List<T> ToList()
   {
-    List<T> objList = new List<T>(this.length);
+    List<T> list = new List<T>(this.length);
     for (int index = 0; index < this.length; ++index)
-      objList.Add(this.array[index]);
-    return objList;
+      list.Add(this.array[index]);
+    return list;
   }
 
   public IEnumerator<T> GetEnumerator()
@@ -185,10 +185,10 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
     // Only the generic GetEnumerator resets the position. The non-generic one and Reset leave it
     // where the last loop stopped.
     this.iterPos = -1;
-    return (IEnumerator<T>) this;
+    return this;
   }
 
-  IEnumerator IEnumerable.GetEnumerator() => (IEnumerator) this;
+  IEnumerator IEnumerable.GetEnumerator() => this;
 
   public bool MoveNext() => ++this.iterPos < this.length;
 
@@ -198,7 +198,7 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
 
   public T Current => this.array[this.iterPos];
 
-  object IEnumerator.Current => (object) this.array[this.iterPos];
+  object IEnumerator.Current => this.array[this.iterPos];
 
   public void Dispose()
   {
@@ -208,7 +208,7 @@ public sealed class FastList<T> : IEnumerable<T>, IEnumerator<T>, IEnumerable, I
   {
     // Copies no more than fits after arrayIndex, so a short target array gets a truncated copy
     // instead of an exception.
-    Array.Copy((Array) this.array, 0, (Array) array, arrayIndex, Math.Min(this.length, array.Length - arrayIndex));
+    Array.Copy(this.array, 0, array, arrayIndex, Math.Min(this.length, array.Length - arrayIndex));
   }
 
   public bool IsReadOnly => false;

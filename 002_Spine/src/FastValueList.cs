@@ -66,10 +66,10 @@ public sealed class FastValueList<T> : IList<T>, IEnumerable<T>, IEnumerator<T>,
 			if (value == array.Length) {
 				return;
 			}
-			T[] newArray = array;
+			T[] oldArray = array;
 			array = new T[value];
 			// make sure we don't copy too much, or we'll overflow the array!
-			Array.Copy(newArray, array, Math.Min (value, newArray.Length));
+			Array.Copy(oldArray, array, Math.Min (value, oldArray.Length));
 			length = Math.Min (value, length);
 		}
 	}
@@ -114,15 +114,15 @@ public sealed class FastValueList<T> : IList<T>, IEnumerable<T>, IEnumerator<T>,
 
 	public void AddRange (List<T> list)
 	{
-		int newlength = list.Count;
+		int count = list.Count;
 		int oldlength = length;
-		length += newlength;
+		length += count;
 		// Grows to exactly the new length, so repeated AddRange calls reallocate on every call
 		// instead of doubling.
 		if (length >= Capacity) {
 			Capacity = length;
 		}
-		for (int i = 0; i < newlength; i++) {
+		for (int i = 0; i < count; i++) {
 			array [oldlength + i] = list [i];
 		}
 	}
