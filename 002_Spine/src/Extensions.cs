@@ -6,7 +6,6 @@ using tk2dRuntime;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 public static class Extensions
 {
@@ -20,7 +19,7 @@ public static class Extensions
   {
     MeshRenderer component = go.GetComponent<MeshRenderer>();
     // Goes through UnityEngine.Object equality so a destroyed component also counts as null.
-    if ((Object) component == (Object) null)
+    if (component == null)
       return;
     component.OptimizeRenderer();
   }
@@ -40,7 +39,7 @@ public static class Extensions
     Vector3 viewportPoint = cam.WorldToViewportPoint(worldPos);
     // Bounds are exclusive, so a point exactly on a viewport edge counts as offscreen. Depth is
     // not checked, so a point behind the camera can pass.
-    return (double) viewportPoint.x > 0.0 && (double) viewportPoint.x < 1.0 && (double) viewportPoint.y > 0.0 && (double) viewportPoint.y < 1.0;
+    return viewportPoint.x > 0f && viewportPoint.x < 1f && viewportPoint.y > 0f && viewportPoint.y < 1f;
   }
 
   public static void SetLayerRecursively(this GameObject obj, int layer)
@@ -64,9 +63,9 @@ public static class Extensions
 
   public static float AngleTo(this Vector2 thisVec, Vector2 toVector)
   {
-    Vector2 vector2 = toVector - thisVec;
+    Vector2 delta = toVector - thisVec;
     // Radians, in the -pi..pi range returned by Atan2.
-    return Mathf.Atan2(vector2.y, vector2.x);
+    return Mathf.Atan2(delta.y, delta.x);
   }
 
   public static Vector2 GetNormal(this Vector2 thisVec)
@@ -82,8 +81,8 @@ public static class Extensions
 
   public static float VectorToDeg(this Vector2 thisVec)
   {
-    // 57.29578 is 180/pi, so (0,1) gives 90.
-    return Mathf.Atan2(thisVec.y, thisVec.x) * 57.29578f;
+    // (0,1) gives 90.
+    return Mathf.Atan2(thisVec.y, thisVec.x) * Mathf.Rad2Deg;
   }
 
   public static Vector2 RadToVector(this float thisFloat)
@@ -93,33 +92,33 @@ public static class Extensions
 
   public static Vector2 DegToVector(this float thisFloat)
   {
-    return new Vector2(Mathf.Cos(thisFloat * ((float) Math.PI / 180f)), Mathf.Sin(thisFloat * ((float) Math.PI / 180f)));
+    return new Vector2(Mathf.Cos(thisFloat * Mathf.Deg2Rad), Mathf.Sin(thisFloat * Mathf.Deg2Rad));
   }
 
   public static Quaternion DirectionToQuaternion(this Vector2 thisVec, float degreesOffset = 0.0f)
   {
     // Rotates about Z so the transform's +X axis points along the vector. degreesOffset suits art
     // drawn facing another axis.
-    return Quaternion.AngleAxis(Mathf.Atan2(thisVec.y, thisVec.x) * 57.29578f + degreesOffset, Vector3.forward);
+    return Quaternion.AngleAxis(Mathf.Atan2(thisVec.y, thisVec.x) * Mathf.Rad2Deg + degreesOffset, Vector3.forward);
   }
 
   public static Quaternion QuaternionTo(this Vector2 thisVec, Vector2 toVector)
   {
-    Vector2 vector2 = toVector - thisVec;
-    return Quaternion.AngleAxis(Mathf.Atan2(vector2.y, vector2.x) * 57.29578f, Vector3.forward);
+    Vector2 delta = toVector - thisVec;
+    return Quaternion.AngleAxis(Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg, Vector3.forward);
   }
 
   public static Color InvertIfNotGreyscale(this Color color)
   {
-    Color color1 = color;
+    Color inverted = color;
     // Pure greys, black and white included, are returned unchanged. Only tinted colours are
     // inverted, and alpha is kept.
-    if ((double) color1.r == (double) color1.g && (double) color1.g == (double) color1.b)
+    if (inverted.r == inverted.g && inverted.g == inverted.b)
       return color;
-    color1.r = 1f - color1.r;
-    color1.g = 1f - color1.g;
-    color1.b = 1f - color1.b;
-    return color1;
+    inverted.r = 1f - inverted.r;
+    inverted.g = 1f - inverted.g;
+    inverted.b = 1f - inverted.b;
+    return inverted;
   }
 
   public static string ColorToHexRGB(this Color32 color)
@@ -135,7 +134,7 @@ public static class Extensions
     byte g = byte.Parse(hex.Substring(2, 2), NumberStyles.HexNumber);
     byte b = byte.Parse(hex.Substring(4, 2), NumberStyles.HexNumber);
     byte a = byte.Parse(hex.Substring(6, 2), NumberStyles.HexNumber);
-    return (Color) new Color32(r, g, b, a);
+    return new Color32(r, g, b, a);
   }
 
   public static Color HexRGBToColor(this string hex)
@@ -145,7 +144,7 @@ public static class Extensions
     byte r = byte.Parse(hex.Substring(0, 2), NumberStyles.HexNumber);
     byte g = byte.Parse(hex.Substring(2, 2), NumberStyles.HexNumber);
     byte b = byte.Parse(hex.Substring(4, 2), NumberStyles.HexNumber);
-    return (Color) new Color32(r, g, b, byte.MaxValue);
+    return new Color32(r, g, b, byte.MaxValue);
   }
 
   public static void CopyFrom(this Transform xform, Transform otherXForm)
@@ -340,12 +339,12 @@ public static class Extensions
     Action onComplete = null)
   {
     // onComplete is optional. The wrapper makes a null callback a no-op when the tween ends.
-    return Go.to(transform, duration, new GoTweenConfig().localPosition(newLocalPosition).setEaseType(easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().localPosition(newLocalPosition).setEaseType(easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenLocalPosition(
@@ -354,12 +353,12 @@ public static class Extensions
     TweenSettings settings,
     Action onComplete = null)
   {
-    return Go.to(transform, settings.duration, new GoTweenConfig().localPosition(newLocalPosition).setDelay(settings.delay).setEaseType(settings.easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, settings.duration, new GoTweenConfig().localPosition(newLocalPosition).setDelay(settings.delay).setEaseType(settings.easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenLocalXPosition(
@@ -371,12 +370,12 @@ public static class Extensions
     GoUpdateType updateTime = GoUpdateType.Update)
   {
     // Tweens only the X of localPosition, so Y and Z stay free for other tweens or code.
-    return Go.to(transform, duration, new GoTweenConfig().vector3XProp("localPosition", newLocalXPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().vector3XProp("localPosition", newLocalXPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenLocalYPosition(
@@ -387,12 +386,12 @@ public static class Extensions
     Action onComplete = null,
     GoUpdateType updateTime = GoUpdateType.Update)
   {
-    return Go.to(transform, duration, new GoTweenConfig().vector3YProp("localPosition", newLocalYPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().vector3YProp("localPosition", newLocalYPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenLocalZPosition(
@@ -402,12 +401,12 @@ public static class Extensions
     GoEaseType easeType = GoEaseType.ExpoOut,
     Action onComplete = null)
   {
-    return Go.to(transform, duration, new GoTweenConfig().vector3ZProp("localPosition", newLocalZPosition).setEaseType(easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().vector3ZProp("localPosition", newLocalZPosition).setEaseType(easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenXPosition(
@@ -419,12 +418,12 @@ public static class Extensions
     GoUpdateType updateTime = GoUpdateType.Update)
   {
     // Works in world space through position, unlike the Local variants.
-    return Go.to(transform, duration, new GoTweenConfig().vector3XProp("position", newXPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().vector3XProp("position", newXPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenYPosition(
@@ -435,12 +434,12 @@ public static class Extensions
     Action onComplete = null,
     GoUpdateType updateTime = GoUpdateType.Update)
   {
-    return Go.to(transform, duration, new GoTweenConfig().vector3YProp("position", newYPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().vector3YProp("position", newYPosition).setEaseType(easeType).setUpdateType(updateTime).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenZPosition(
@@ -450,12 +449,12 @@ public static class Extensions
     GoEaseType easeType = GoEaseType.ExpoOut,
     Action onComplete = null)
   {
-    return Go.to(transform, duration, new GoTweenConfig().vector3ZProp("position", newZPosition).setEaseType(easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().vector3ZProp("position", newZPosition).setEaseType(easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenPosition(
@@ -466,12 +465,12 @@ public static class Extensions
     Action onComplete = null,
     GoUpdateType updateType = GoUpdateType.Update)
   {
-    return Go.to(transform, duration, new GoTweenConfig().position(newPosition).setEaseType(easeType).setUpdateType(updateType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().position(newPosition).setEaseType(easeType).setUpdateType(updateType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenPosition(
@@ -480,12 +479,12 @@ public static class Extensions
     TweenSettings settings,
     Action onComplete = null)
   {
-    return Go.to(transform, settings.duration, new GoTweenConfig().position(newPosition).setDelay(settings.delay).setEaseType(settings.easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, settings.duration, new GoTweenConfig().position(newPosition).setDelay(settings.delay).setEaseType(settings.easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenLocalRotation(
@@ -495,12 +494,12 @@ public static class Extensions
     GoEaseType easeType = GoEaseType.ExpoOut,
     Action onComplete = null)
   {
-    return Go.to(transform, duration, new GoTweenConfig().localRotation(newRotation).setEaseType(easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().localRotation(newRotation).setEaseType(easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenRotation(
@@ -510,12 +509,12 @@ public static class Extensions
     GoEaseType easeType = GoEaseType.ExpoOut,
     Action onComplete = null)
   {
-    return Go.to(transform, duration, new GoTweenConfig().rotation(newRotation).setEaseType(easeType).onComplete((Action<AbstractGoTween>) (x =>
+    return Go.to(transform, duration, new GoTweenConfig().rotation(newRotation).setEaseType(easeType).onComplete(x =>
     {
       if (onComplete == null)
         return;
       onComplete();
-    })));
+    }));
   }
 
   public static GoTween TweenX(
@@ -615,9 +614,9 @@ public static class Extensions
     bool timeScaled = true,
     bool shouldDeactivate = true)
   {
-    Action<GameObject> onComplete = (Action<GameObject>) null;
+    Action<GameObject> onComplete = null;
     if (shouldDeactivate)
-      onComplete = (Action<GameObject>) (x => Extensions.OnDoneFadeOutDeactivate(gameObject));
+      onComplete = x => OnDoneFadeOutDeactivate(gameObject);
     gameObject.FadeSprites(0.0f, duration, easeType, includeInactive, timeScaled, onComplete);
   }
 
@@ -653,12 +652,12 @@ public static class Extensions
     {
       // Tweens already on each renderable are killed so a new fade can interrupt an old one in
       // either direction.
-      Go.killAllTweensWithTarget((object) t);
-      if ((double) duration > 0.0)
+      Go.killAllTweensWithTarget(t);
+      if (duration > 0f)
       {
         GoTweenConfig goTweenConfig = new GoTweenConfig().floatProp("Alpha", targetValue).setEaseType(easeType).setUpdateType(timeScaled ? GoUpdateType.Update : GoUpdateType.TimeScaleIndependentUpdate);
         if (onComplete != null)
-          goTweenConfig.onComplete((Action<AbstractGoTween>) (x => onComplete(gameObject)));
+          goTweenConfig.onComplete(x => onComplete(gameObject));
         Go.to(t, duration, goTweenConfig);
       }
       else
@@ -677,9 +676,9 @@ public static class Extensions
     bool includeInactive = true)
   {
     List<IRenderable> renderableList = new List<IRenderable>();
-    renderableList.AddRange((IEnumerable<IRenderable>) gameObject.GetComponentsInChildren<tk2dTextMesh>(includeInactive));
+    renderableList.AddRange(gameObject.GetComponentsInChildren<tk2dTextMesh>(includeInactive));
     // Text meshes come before sprites. GetComponentsInChildren also includes the root object.
-    renderableList.AddRange((IEnumerable<IRenderable>) gameObject.GetComponentsInChildren<tk2dBaseSprite>(includeInactive));
+    renderableList.AddRange(gameObject.GetComponentsInChildren<tk2dBaseSprite>(includeInactive));
     return renderableList;
   }
 
