@@ -64,7 +64,7 @@ public class AdvancedRopeRenderer : RopeRenderer
 		if (this.rope.isDestroying)
 		{
 			// Alpha falls linearly as the rope fades: 255 at full lifetime, about 128 at half.
-			color.a = (byte)Mathf.RoundToInt((float)color.a * (this.rope.lifetime / this.rope.maxLifetime));
+			color.a = (byte)Mathf.RoundToInt(color.a * (this.rope.lifetime / this.rope.maxLifetime));
 		}
 		return color;
 	}
@@ -73,12 +73,12 @@ public class AdvancedRopeRenderer : RopeRenderer
 	{
 		// Halved because the line drawer appears to take a half-width; the optional curve scales
 		// it further.
-		float num = Mathf.Lerp(this.startWidth, this.endWidth, prog) * 0.5f;
+		float width = Mathf.Lerp(this.startWidth, this.endWidth, prog) * 0.5f;
 		if (this.hasWidthCurve)
 		{
-			num *= this.widthCurve.widthCurve.Evaluate(prog);
+			width *= this.widthCurve.widthCurve.Evaluate(prog);
 		}
-		return num;
+		return width;
 	}
 
 	private void LateUpdate()
@@ -93,7 +93,6 @@ public class AdvancedRopeRenderer : RopeRenderer
 			this.lineDrawer = new LineDrawer(base.transform);
 			base.GetComponent<MeshFilter>().sharedMesh = this.lineDrawer.Mesh;
 		}
-		Transform transform = base.transform;
 		this.lineDrawer.uvStart = this.uvStart + this.randomStart;
 		this.lineDrawer.uvScaler = 0f;
 		this.lineDrawer.width = this.GetWidth(0f);
@@ -106,11 +105,11 @@ public class AdvancedRopeRenderer : RopeRenderer
 			Rope.RopeSegment ropeSegment = this.rope.segments[i];
 			// Runs from 1/(n-1) up to 1 at the last point; with 10 segments the second point is at
 			// about 0.111.
-			float prog = (float)i / (float)(this.rope.segments.Count - 1);
+			float prog = (float)i / (this.rope.segments.Count - 1);
 			this.lineDrawer.width = this.GetWidth(prog);
 			// Texture advances in proportion to the actual spring length, so stretched or
 			// shortened links keep the texture scale.
-			this.lineDrawer.uvDeltaPerSegment = this.uvPerSegment * (this.rope.segments[i - 1].springLength / base.rope.SpringLength);
+			this.lineDrawer.uvDeltaPerSegment = this.uvPerSegment * (this.rope.segments[i - 1].springLength / this.rope.SpringLength);
 			this.lineDrawer.color = this.ScaleColorAlpha(Color32.Lerp(this.startColor, this.endColor, prog));
 			this.lineDrawer.AddPoint(transform.InverseTransformPoint(ropeSegment.Position), true);
 		}

@@ -74,24 +74,24 @@ public class PowerWire : MonoBehaviour, IPowerSource
 
 	private void Update()
 	{
-		bool flag = this.isPowered;
+		bool wasPowered = this.isPowered;
 		this.isPowered = this.SourceHasPower();
 		// The loop sound starts only on the rising edge, so one instance plays per power-on.
-		if (this.isPowered && !flag)
+		if (this.isPowered && !wasPowered)
 		{
 			if (this.rope != null)
 			{
 				this.audioLoop = AudioLibrary.sfxPoint(AudioLibrary.instance.buttonEngageLoop, this.rope.xform, -1f);
 			}
 		}
-		else if (!this.isPowered && flag && this.audioLoop != null)
+		else if (!this.isPowered && wasPowered && this.audioLoop != null)
 		{
 			this.audioLoop.Stop(Globals.instance.rtpcFadeoutDefault, false);
 			this.audioLoop = null;
 		}
 		// On power-on the pulse restarts from 0, so the receiver waits about 1 / transmissionSpeed
 		// seconds (0.1 s at 10) before it gets power.
-		if (this.isPowered != flag && this.isPowered)
+		if (this.isPowered != wasPowered && this.isPowered)
 		{
 			this.powerEnd = 0f;
 			this.powerStart = 0f;

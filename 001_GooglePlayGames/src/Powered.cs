@@ -22,9 +22,9 @@ public class Powered : MonoBehaviour, IPowerReceiver
 		}
 		set
 		{
-			bool flag = this.isPowered;
+			bool wasPowered = this.isPowered;
 			this.isPowered = value;
-			if (flag != this.isPowered)
+			if (wasPowered != this.isPowered)
 			{
 				if (this.isPowered && this.OnPowerOn != null)
 				{
@@ -48,9 +48,8 @@ public class Powered : MonoBehaviour, IPowerReceiver
 	/// </summary>
 	public static bool HasPower(MonoBehaviour component)
 	{
-		Powered component2 = component.GetComponent<Powered>();
-		bool result = (component2 != null) ? component2.IsPowered : true;
-		return result;
+		Powered powered = component.GetComponent<Powered>();
+		return (powered != null) ? powered.IsPowered : true;
 	}
 
 	/// <summary>
@@ -58,11 +57,11 @@ public class Powered : MonoBehaviour, IPowerReceiver
 	/// </summary>
 	public static void Initialize(MonoBehaviour component, Action onHandler, Action offHandler)
 	{
-		Powered component2 = component.GetComponent<Powered>();
-		if (component2 != null)
+		Powered powered = component.GetComponent<Powered>();
+		if (powered != null)
 		{
-			component2.OnPowerOn += onHandler;
-			component2.OnPowerOff += offHandler;
+			powered.OnPowerOn += onHandler;
+			powered.OnPowerOff += offHandler;
 		}
 	}
 }

@@ -30,9 +30,9 @@ public class Rope : MonoBehaviour
 	[NonSerialized]
 	public RopeRenderer ropeRenderer;
 
-	private Rope.RopeSegment anchorSegmentOne;
+	private RopeSegment anchorSegmentOne;
 
-	private Rope.RopeSegment anchorSegmentTwo;
+	private RopeSegment anchorSegmentTwo;
 
 	private float airFrictionModifier;
 
@@ -56,7 +56,7 @@ public class Rope : MonoBehaviour
 	public int numSegments = 10;
 
 	[NonSerialized]
-	public List<Rope.RopeSegment> segments = new List<Rope.RopeSegment>();
+	public List<RopeSegment> segments = new List<RopeSegment>();
 
 	public bool needsWarmup = true;
 
@@ -122,7 +122,7 @@ public class Rope : MonoBehaviour
 		{
 			// With no opposite anchor the rope starts hanging straight down at its full rest
 			// length, nudged sideways slightly so it does not stay perfectly vertical.
-			this.BuildRope(base.transform.position, base.transform.position + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), -this.SpringLength * (float)this.numSegments, 0f));
+			this.BuildRope(base.transform.position, base.transform.position + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), -this.SpringLength * this.numSegments, 0f));
 		}
 		this.SetAnchor(this.anchor);
 		this.SetOppositeAnchor(this.oppositeAnchor);
@@ -146,7 +146,7 @@ public class Rope : MonoBehaviour
 		if (this.anchorSegmentOne != null)
 		{
 			this.anchorSegmentOne.anchored = true;
-			this.anchorSegmentOne.position = (Vector2)anchor.position;
+			this.anchorSegmentOne.position = anchor.position;
 			this.anchorSegmentOne.z = anchor.position.z;
 		}
 	}
@@ -168,12 +168,12 @@ public class Rope : MonoBehaviour
 		if (this.anchorSegmentTwo != null)
 		{
 			this.anchorSegmentTwo.anchored = true;
-			this.anchorSegmentTwo.position = (Vector2)anchor.position;
+			this.anchorSegmentTwo.position = anchor.position;
 			this.anchorSegmentTwo.z = anchor.position.z;
 		}
 	}
 
-	public void RuntimeInit(List<Rope.RopeSegment> segments)
+	public void RuntimeInit(List<RopeSegment> segments)
 	{
 		this.segments.Clear();
 		this.segments.AddRange(segments);
@@ -182,21 +182,21 @@ public class Rope : MonoBehaviour
 
 	private void BuildRope(Vector3 start, Vector3 end)
 	{
-		this.segments = new List<Rope.RopeSegment>();
+		this.segments = new List<RopeSegment>();
 		for (int i = 0; i < this.numSegments; i++)
 		{
-			Rope.RopeSegment ropeSegment = new Rope.RopeSegment();
+			RopeSegment ropeSegment = new RopeSegment();
 			// Needs numSegments of at least 2; with 1 the division is 0/0.
-			Vector3 vector = Vector3.Lerp(start, end, (float)i / (float)(this.numSegments - 1));
-			ropeSegment.position = vector;
-			ropeSegment.z = vector.z;
+			Vector3 position = Vector3.Lerp(start, end, (float)i / (this.numSegments - 1));
+			ropeSegment.position = position;
+			ropeSegment.z = position.z;
 			ropeSegment.springLength = this.SpringLength;
 			ropeSegment.mass = this.settings.segmentMass + UnityEngine.Random.value * this.settings.randomSegmentMass;
 			this.segments.Add(ropeSegment);
 		}
 	}
 
-	private Rope.RopeSegment MakeAnchor(Rope.RopeSegment segment)
+	private RopeSegment MakeAnchor(RopeSegment segment)
 	{
 		segment.anchored = true;
 		return segment;
@@ -204,8 +204,7 @@ public class Rope : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		float dt = Time.fixedDeltaTime;
-		this.Simulate(dt);
+		this.Simulate(Time.fixedDeltaTime);
 	}
 
 	private void Update()
@@ -265,8 +264,8 @@ public class Rope : MonoBehaviour
 		}
 		for (int j = 0; j < this.segments.Count - 1; j++)
 		{
-			Rope.RopeSegment segOne = this.segments[j];
-			Rope.RopeSegment segTwo = this.segments[j + 1];
+			RopeSegment segOne = this.segments[j];
+			RopeSegment segTwo = this.segments[j + 1];
 			this.ApplySpringForce(segOne, segTwo);
 			// Wind is applied to every segment but the last and then cleared, so ApplyWind must be
 			// called again before each step.
@@ -280,42 +279,42 @@ public class Rope : MonoBehaviour
 		}
 	}
 
-	private void ApplySpringForce(Rope.RopeSegment segOne, Rope.RopeSegment segTwo)
+	private void ApplySpringForce(RopeSegment segOne, RopeSegment segTwo)
 	{
-		Vector2 a = segOne.position - segTwo.position;
-		float num = a.magnitude;
+		Vector2 offset = segOne.position - segTwo.position;
+		float distance = offset.magnitude;
 		// Hard length limit: segTwo is snapped back to maxDist, with 0 turning the limit off.
-		if (this.settings.maxDist > 0f && num > this.settings.maxDist)
+		if (this.settings.maxDist > 0f && distance > this.settings.maxDist)
 		{
-			a = a.normalized * this.settings.maxDist;
+			offset = offset.normalized * this.settings.maxDist;
 			if (!segTwo.anchored)
 			{
-				segTwo.position = segOne.position - a;
+				segTwo.position = segOne.position - offset;
 			}
-			num = this.settings.maxDist;
+			distance = this.settings.maxDist;
 		}
-		Vector2 a2 = Vector2.zero;
+		Vector2 springForce = Vector2.zero;
 		// Skipped for coincident points to avoid dividing by zero.
-		if (num > 0f)
+		if (distance > 0f)
 		{
-			a2 += a / num * (num - segOne.springLength) * -(this.settings.springConstant + this.springConstantModifier);
+			springForce += offset / distance * (distance - segOne.springLength) * -(this.settings.springConstant + this.springConstantModifier);
 		}
 		// Damping uses relative velocity, so it brakes stretching but not the motion of the pair
 		// as a whole.
-		a2 += -(segOne.velocity - segTwo.velocity) * (this.settings.frictionConstant + this.frictionConstantModifier);
-		segOne.force += a2;
-		segTwo.force -= a2;
+		springForce += -(segOne.velocity - segTwo.velocity) * (this.settings.frictionConstant + this.frictionConstantModifier);
+		segOne.force += springForce;
+		segTwo.force -= springForce;
 	}
 
-	private void ApplyOtherForces(Rope.RopeSegment segment)
+	private void ApplyOtherForces(RopeSegment segment)
 	{
-		Vector2 a = (!this.isCutSegment) ? this.settings.gravity : this.settings.cutGravity;
-		a *= segment.mass;
-		segment.force += a;
+		Vector2 gravityForce = (!this.isCutSegment) ? this.settings.gravity : this.settings.cutGravity;
+		gravityForce *= segment.mass;
+		segment.force += gravityForce;
 		segment.force += -segment.velocity * (this.settings.airFriction + this.airFrictionModifier);
 	}
 
-	private void ResolveForces(Rope.RopeSegment segment, float dt)
+	private void ResolveForces(RopeSegment segment, float dt)
 	{
 		// Anchored segments still build up force but never move.
 		if (segment.anchored)
@@ -334,28 +333,27 @@ public class Rope : MonoBehaviour
 
 	public Vector3 GetClosestPoint(Vector3 worldPos, out int segmentIndex)
 	{
-		Vector3 a = worldPos;
-		Rope.RopeSegment ropeSegment = this.segments[0];
-		float num = float.MaxValue;
-		int num2 = -1;
-		Vector3 result = worldPos;
+		RopeSegment prevSegment = this.segments[0];
+		float closestDistance = float.MaxValue;
+		int closestIndex = -1;
+		Vector3 closestPoint = worldPos;
 		// Uses numSegments instead of segments.Count, so the two must agree; returns index -1 and
 		// the input point when fewer than 2 segments exist.
 		for (int i = 1; i < this.numSegments; i++)
 		{
-			Rope.RopeSegment ropeSegment2 = this.segments[i];
-			Vector2 closestPointOnLine = MathUtil.GetClosestPointOnLine(ropeSegment.position, ropeSegment2.position, a, true);
-			float num3 = Vector2.Distance(closestPointOnLine, a);
-			if (num3 < num)
+			RopeSegment segment = this.segments[i];
+			Vector2 closestPointOnLine = MathUtil.GetClosestPointOnLine(prevSegment.position, segment.position, worldPos, true);
+			float distance = Vector2.Distance(closestPointOnLine, worldPos);
+			if (distance < closestDistance)
 			{
-				num = num3;
-				result = closestPointOnLine;
-				num2 = i - 1;
+				closestDistance = distance;
+				closestPoint = closestPointOnLine;
+				closestIndex = i - 1;
 			}
-			ropeSegment = ropeSegment2;
+			prevSegment = segment;
 		}
-		segmentIndex = num2;
-		return result;
+		segmentIndex = closestIndex;
+		return closestPoint;
 	}
 
 	public void GetTapped(int segmentIndex, Vector3 position)
