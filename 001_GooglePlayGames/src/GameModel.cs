@@ -125,15 +125,15 @@ public class GameModel
 
 	public int NumLevelsCompleted(int planetID)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (string levelID in Globals.instance.GetPlanetByID(planetID).levelIDs)
 		{
 			if (HasCompletedLevel(levelID))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -141,20 +141,20 @@ public class GameModel
 	/// </summary>
 	public int NumCrittersCollected()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (LevelData level in Globals.instance.levelData)
 		{
 			if (HasCompletedLevel(level.levelID))
 			{
-				num += level.numCritters;
+				count += level.numCritters;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public int NumCrittersCollectedOfType(WalkyDude.Type type)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (LevelData level in Globals.instance.levelData)
 		{
 			if (!HasCompletedLevel(level.levelID))
@@ -163,18 +163,18 @@ public class GameModel
 			}
 			if (type == WalkyDude.Type.Blue)
 			{
-				num += level.numBlueCritters;
+				count += level.numBlueCritters;
 			}
 			else if (type == WalkyDude.Type.Orange)
 			{
-				num += level.numOrangeCritters;
+				count += level.numOrangeCritters;
 			}
 			else if (type == WalkyDude.Type.Red)
 			{
-				num += level.numRedCritters;
+				count += level.numRedCritters;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public bool HasUnlockedBonusLevels

@@ -75,19 +75,19 @@ public class PhysicsCutter {
     }
 
     public static ConcavePolygonOutput CutPhysics(SplittableMesh parent, Vector2 cutPointOne, Vector2 cutPointTwo, Cutter.Output output) {
-        bool a = parent.solidPhysics;
+        bool solidPhysics = parent.solidPhysics;
         _concavePolygonCutOutput.Clear();
-        bool b = parent.rootSplittableMesh.canPhysicsSnap && ENABLE_SNAP_POINTS;
+        bool generateSnapPoints = parent.rootSplittableMesh.canPhysicsSnap && ENABLE_SNAP_POINTS;
 
-        for (int c = 0; c < parent.NumActivePhysics; c++)
+        for (int physicsIndex = 0; physicsIndex < parent.NumActivePhysics; physicsIndex++)
         {
-            if (a)
+            if (solidPhysics)
             {
-                CutConcavePolygon(parent.GetPhysics(c), cutPointOne, cutPointTwo, a, _concavePolygonCutOutput, output, parent.transform, b);
+                CutConcavePolygon(parent.GetPhysics(physicsIndex), cutPointOne, cutPointTwo, solidPhysics, _concavePolygonCutOutput, output, parent.transform, generateSnapPoints);
             }
             else
             {
-                CutNONSOLIDConcavePolygon(parent.GetPhysics(c), cutPointOne, cutPointTwo, a, _concavePolygonCutOutput, output, parent.transform);
+                CutNONSOLIDConcavePolygon(parent.GetPhysics(physicsIndex), cutPointOne, cutPointTwo, solidPhysics, _concavePolygonCutOutput, output, parent.transform);
             }
         }
 
@@ -429,7 +429,7 @@ public class PhysicsCutter {
         for (int i = 0; i < intersections.length; i++) {
             if (point == intersections[i]) 
             {
-                intersectionIndex = Mathf.FloorToInt((float)(i / 2));
+                intersectionIndex = i / 2;
                 return i % 2 == 0 ? intersections[i + 1] : intersections[i - 1];
             }
         }

@@ -282,10 +282,10 @@ public class ShipBridgeController : MonoBehaviour
 		{
 			int planetID = p + 1;
 			var planet = Globals.instance.GetPlanetByID(planetID);
-			int num = planet.levelIDs.Length;
+			int numLevels = planet.levelIDs.Length;
 			int numCompleted = GameModel.instance.NumLevelsCompleted(planetID);
 			
-			if (numCompleted >= num)
+			if (numCompleted >= numLevels)
 			{
 				foreach (var slotIndex in planetCircleMap[p])
 				{
@@ -294,10 +294,10 @@ public class ShipBridgeController : MonoBehaviour
 			}
 			else if (numCompleted > 0)
 			{
-				float ratio = (float)numCompleted / (float)num;
+				float ratio = (float)numCompleted / numLevels;
 				// Partial completion fills a proportional number of circles, rounded down; 2 of 5
 				// levels on a three-circle planet fills floor(1.2) = 1.
-				int fillNum = Mathf.FloorToInt(ratio * (float)planetCircleMap[p].Count);
+				int fillNum = Mathf.FloorToInt(ratio * planetCircleMap[p].Count);
 				
 				// Planets with several circles show at least one once any level is done; a
 				// single-circle planet lights only when complete.
@@ -600,11 +600,11 @@ public class ShipBridgeController : MonoBehaviour
 		critter.xform.parent = null;
 	}
 	
-	static Action tg;
+	static Action onShipDudeReachedDoor;
 	
 	IEnumerator ShipDudeWalkOver()
 	{
-		CritterGoto( mainShipDude, lowerRightDoor.transform.position, shipDudeSpeed, tg );
+		CritterGoto( mainShipDude, lowerRightDoor.transform.position, shipDudeSpeed, onShipDudeReachedDoor );
 		yield return new WaitForSeconds(shipDudeDepthDelay);
 		mainShipDude.meshRenderer.sortingOrder = shipDudeNewDepth;
 		
