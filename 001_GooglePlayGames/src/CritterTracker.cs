@@ -524,12 +524,12 @@ public class CritterTracker : MonoBehaviour {
         intermediatePos = cameraController.ConstrainPoint(intermediatePos, screenRect);
         // This is how far the tracker's bounds and the camera's own constraints would move the new
         // position. The scaler also fades this correction out during input.
-        Vector2 refactorOffset = (Vector2)(pos - intermediatePos);
+        Vector2 constraintOffset = (Vector2)(pos - intermediatePos);
 
-        refactorOffset *= scaler;
+        constraintOffset *= scaler;
         
         // If the above repositioning exceeds our bounds, then pull back in.
-        pos -= (Vector3)refactorOffset;
+        pos -= (Vector3)constraintOffset;
 
         cameraController.xform.position = pos;
     }

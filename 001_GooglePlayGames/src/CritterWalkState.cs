@@ -57,14 +57,14 @@ public class CritterWalkState : CritterAIState {
             return;
         }
 
-        bool scaleBasedTurnaround = dude.steepSlopeSensorCount >= config.steepSlopeSensorFrameThreshold;
+        bool slopeBasedTurnaround = dude.steepSlopeSensorCount >= config.steepSlopeSensorFrameThreshold;
         // A gap that can be hopped is not treated as a steep slope, so the critter goes on to the
         // dropoff check instead of turning.
-        if (scaleBasedTurnaround && dude.canHopGaps && dude.CanHopGap()) {
-            scaleBasedTurnaround = false;
+        if (slopeBasedTurnaround && dude.canHopGaps && dude.CanHopGap()) {
+            slopeBasedTurnaround = false;
         }
 
-        if (dude.bumpSensor || scaleBasedTurnaround) {
+        if (dude.bumpSensor || slopeBasedTurnaround) {
             dude.ClearSensors();
             dude.FlipDirection();
             dude.CheckSensors(dude.DirectionScaler);

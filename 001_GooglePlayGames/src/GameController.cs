@@ -110,7 +110,7 @@ public class GameController : MonoBehaviour
 	public float shiftTutorialThreshold = 0.1f;
 
 	bool wasInputEnabledOnPause;
-	bool wasUndoButtonEnabledOnPause;
+	bool wasUndoButtonDisabledOnPause;
 
 
 	[System.NonSerialized]
@@ -858,7 +858,7 @@ public class GameController : MonoBehaviour
 			this.wasInputEnabledOnPause = this.inputSystem.inputEnabled;
 			// Saved and restored as is, so unpausing returns the undo button to whatever it was
 			// before.
-			this.wasUndoButtonEnabledOnPause = this.splitManager.input.undoButton.Disabled;
+			this.wasUndoButtonDisabledOnPause = this.splitManager.input.undoButton.Disabled;
 
 			this.inputSystem.SetEnabled(false, true);
 			this.splitManager.input.undoButton.Disabled = true;
@@ -866,7 +866,7 @@ public class GameController : MonoBehaviour
 		else
 		{
 			this.inputSystem.SetEnabled(this.wasInputEnabledOnPause, true);
-			this.splitManager.input.undoButton.Disabled = this.wasUndoButtonEnabledOnPause;
+			this.splitManager.input.undoButton.Disabled = this.wasUndoButtonDisabledOnPause;
 		}
 	}
 

@@ -10,7 +10,7 @@ public class PanAltInputState : BaseInputSystem.InputState {
 
     float delay;
 
-    Vector3 lastWorldPos;
+    Vector3 lastScreenPos;
 
     bool isPanning = false;
 
@@ -75,9 +75,8 @@ public class PanAltInputState : BaseInputSystem.InputState {
     void StartPan() {
         if(isPanning) return;
         isPanning = true;
-        // Holds a screen position despite the name; UpdatePan turns both ends to world points each
-        // frame.
-        lastWorldPos = touchOne.ScreenPosition;
+        // UpdatePan turns both ends to world points each frame.
+        lastScreenPos = touchOne.ScreenPosition;
 
         // zoom 'in' (contextually)
         Go.killAllTweensWithTarget(cameraController);
@@ -99,7 +98,7 @@ public class PanAltInputState : BaseInputSystem.InputState {
 
         // Both points are mapped with this frame's camera, so the change stays the finger's own
         // motion after the last shift.
-        Vector3 from = system.GetWorldPoint(t1) - system.GetWorldPoint(lastWorldPos);
+        Vector3 from = system.GetWorldPoint(t1) - system.GetWorldPoint(lastScreenPos);
         from.z = 0f;
 
         from.x *= cameraController.panScaler;
@@ -109,7 +108,7 @@ public class PanAltInputState : BaseInputSystem.InputState {
         if(cameraController.allowRotation) {
         }
 
-        lastWorldPos = touchOne.ScreenPosition;
+        lastScreenPos = touchOne.ScreenPosition;
     }
     
     void EndPan() {

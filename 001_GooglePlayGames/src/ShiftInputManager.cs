@@ -609,17 +609,17 @@ public class ShiftInputManager : MonoBehaviour
 
 		var cameraController = GameController.instance.cameraController;
 
-		var camPos = GameController.instance.cameraController.xform.position.z;
+		var camZ = GameController.instance.cameraController.xform.position.z;
 		var camFarPlane = cameraController.cam.farClipPlane;
 
 		var parallaxCenterZ = 15;
-		var marqueeFooScale = parallaxCenterZ / camFarPlane;
+		var parallaxCenterScale = parallaxCenterZ / camFarPlane;
 
 		foreach (SplittableMesh mesh in list)
 		{
 			// Parallax: a mesh's movement scales with its depth from the camera, and a mesh 15
 			// units in front of the camera moves by exactly the delta.
-			float scaler = ((mesh.xform.position.z - camPos) / camFarPlane) / marqueeFooScale;
+			float scaler = ((mesh.xform.position.z - camZ) / camFarPlane) / parallaxCenterScale;
 
 			var pos = mesh.xform.position;
 

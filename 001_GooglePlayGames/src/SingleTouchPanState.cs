@@ -8,7 +8,7 @@ public class SingleTouchPanState : BaseInputSystem.InputState {
     public CameraController cameraController = null;
     public BaseInputSystem.InputState doubleTouchState = null;
     
-    Vector3 lastWorldPos;
+    Vector3 lastScreenPos;
 
     bool isPanning = false;
 
@@ -56,7 +56,7 @@ public class SingleTouchPanState : BaseInputSystem.InputState {
     void StartPan() {
         if(isPanning) return;
         isPanning = true;
-        lastWorldPos = touchOne.ScreenPosition;
+        lastScreenPos = touchOne.ScreenPosition;
 
         cameraController.OnStartPan();
     }
@@ -67,7 +67,7 @@ public class SingleTouchPanState : BaseInputSystem.InputState {
 
         var t1 = touchOne.ScreenPosition;
 
-        Vector3 from = system.GetWorldPoint(t1) - system.GetWorldPoint(lastWorldPos);
+        Vector3 from = system.GetWorldPoint(t1) - system.GetWorldPoint(lastScreenPos);
         from.z = 0f;
 
         from.x *= cameraController.panScaler;
@@ -76,7 +76,7 @@ public class SingleTouchPanState : BaseInputSystem.InputState {
 
         cameraController.AddPanShift(from);
 
-        lastWorldPos = touchOne.ScreenPosition;
+        lastScreenPos = touchOne.ScreenPosition;
     }
     
     void EndPan(bool throwVelocity = true) {

@@ -64,7 +64,7 @@ public class Spaceship : MonoBehaviour
     TatInstance disableAudioLoop;
     IEnumerator disableSequence;
 
-    IEnumerator testCoroutine;
+    IEnumerator transitionCoroutine;
 
     public RandomSettings sparkRandomTime;
     public RandomSettings sparkRandomX;
@@ -214,9 +214,9 @@ public class Spaceship : MonoBehaviour
     {
         // Stops any earlier transition and spark loop so that repeated toggles don't run two
         // transitions against each other.
-        if (testCoroutine != null)
+        if (transitionCoroutine != null)
         {
-            StopCoroutine(testCoroutine);
+            StopCoroutine(transitionCoroutine);
         }
 
         if (disableSequence != null)
@@ -226,18 +226,18 @@ public class Spaceship : MonoBehaviour
 
         _isEnabled = val;
 
-        // Dudes can't enter while the transition plays. _Test turns entry back on once the track
-        // ends.
+        // Dudes can't enter while the transition plays. _TransitionSequence turns entry back on once
+        // the track ends.
         exitArea.canDudesEnter = false;
-        // The mesh is marked dynamic for the transition. _Test clears this only if the ship ends
-        // up enabled.
+        // The mesh is marked dynamic for the transition. _TransitionSequence clears this only if the
+        // ship ends up enabled.
         splittableMesh.MarkDynamic(true);
 
         string currentAnimName     = spineAnim.AnimationName;
         TrackEntry trackEntry      = spineAnim.state.GetCurrent(0);
         // Saves how much of the current track is left as a fraction of its duration, so the
         // reverse animation can start from the mirrored point instead of from its beginning.
-        float      startTrackSlerp = trackEntry != null ? (trackEntry.EndTime - trackEntry.Time) / trackEntry.Animation.Duration : 0f;
+        float      remainingTrackFraction = trackEntry != null ? (trackEntry.EndTime - trackEntry.Time) / trackEntry.Animation.Duration : 0f;
 
         if (!val)
         {
@@ -248,7 +248,7 @@ public class Spaceship : MonoBehaviour
             if (currentAnimName == unsplitAnimName)
             {
                 trackEntry      = spineAnim.state.GetCurrent(0);
-                trackEntry.Time = startTrackSlerp * trackEntry.Animation.Duration;
+                trackEntry.Time = remainingTrackFraction * trackEntry.Animation.Duration;
             }
 
             wobbler.enabled = false;
@@ -270,7 +270,7 @@ public class Spaceship : MonoBehaviour
             if (currentAnimName == splitAnimName)
             {
                 trackEntry      = spineAnim.state.GetCurrent(0);
-                trackEntry.Time = startTrackSlerp * trackEntry.Animation.Duration;
+                trackEntry.Time = remainingTrackFraction * trackEntry.Animation.Duration;
             }
 
             wobbler.enabled = true;
@@ -291,11 +291,10 @@ public class Spaceship : MonoBehaviour
             }
         }
 
-        // The coroutine's parameters are swapped relative to their names: the first argument is
-        // always true, and this value arrives as hideDudes.
-        var doResplit = !val;
-        testCoroutine = _Test(true, doResplit);
-        StartCoroutine(testCoroutine);
+        // Dudes are hidden during the transition only when the ship is being disabled.
+        var hideDudes = !val;
+        transitionCoroutine = _TransitionSequence(true, hideDudes);
+        StartCoroutine(transitionCoroutine);
     }
 
     /// <summary>
@@ -307,7 +306,7 @@ public class Spaceship : MonoBehaviour
         {
             // Picks a random point around the unsplit ship, then maps it into the split view so
             // each spark appears where the ship is actually drawn.
-            Vector3 randomPtOnShip = splittableMesh.UnsplitPosition + new Vector3(sparkRandomX.GetValue(), sparkRandomY.GetValue(), 0f - 0.5f);
+            Vector3 randomPtOnShip = splittableMesh.UnsplitPosition + new Vector3(sparkRandomX.GetValue(), sparkRandomY.GetValue(), -0.5f);
             DebugUtil.DebugDrawCircle(randomPtOnShip, 1f, Color.red, 0.3f);
 
             randomPtOnShip = GameController.instance.splitManager.GetSplitPosition(randomPtOnShip);
@@ -327,7 +326,7 @@ public class Spaceship : MonoBehaviour
     /// disableHideTime. Afterwards the enabled state decides between the static mesh and the split
     /// loop.
     /// </summary>
-    IEnumerator _Test(bool doResplit, bool hideDudes)
+    IEnumerator _TransitionSequence(bool doResplit, bool hideDudes)
     {
         bool hasDisabled = false;
 
@@ -359,7 +358,7 @@ public class Spaceship : MonoBehaviour
 
         exitArea.canDudesEnter = true;
 
-        testCoroutine = null;
+        transitionCoroutine = null;
     }
 
     [NonSerialized]
@@ -598,7 +597,7 @@ public class Spaceship : MonoBehaviour
         spineAnim.SFXTrigger(AudioLibrary.instance.saucerLand);
     }
 
-    [UnityEngine.TooltipAttribute("How high off the ground the ship will be on final approach.")]
+    [Tooltip("How high off the ground the ship will be on final approach.")]
     public Vector3 hoverOffset = new Vector3(0f, -1f,0f);
     public float landingGearDelay = 1f;
 

@@ -122,11 +122,11 @@ public class SplitPreviewer : MonoBehaviour
         currentDeltaAngle = Mathf.SmoothDampAngle(currentDeltaAngle, deltaDegrees, ref deltaAngleVelo, angleSmoothing);
 
         // Update the sound param
-        var wwwParam = Mathf.Clamp01(Mathf.Abs(currentDeltaAngle) * rotateSoundScaler);
+        var rotateSoundParam = Mathf.Clamp01(Mathf.Abs(currentDeltaAngle) * rotateSoundScaler);
 
         if (rotationSound != null)
         {
-            rotationSound.InputParameter01 = wwwParam;
+            rotationSound.InputParameter01 = rotateSoundParam;
         }
     }
 

@@ -441,9 +441,9 @@ public class TatChildController : MonoBehaviour
         {
             //moving along a parent is wanted, parent could change, but we still want to move with it,
             //so the parent isn't forwarded
-            TatInstance execuse = TatManager.PlaySound(_followAction, _audioParent, -1f, -1f);
+            TatInstance followInstance = TatManager.PlaySound(_followAction, _audioParent, -1f, -1f);
             // The follow-action joins this instance, so stopping the instance also stops it.
-            Instance.MergeInstance(execuse);
+            Instance.MergeInstance(followInstance);
         }
     }
 
