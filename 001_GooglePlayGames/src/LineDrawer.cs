@@ -108,17 +108,17 @@ public class LineDrawer
 		colorTo.a = (byte)Mathf.FloorToInt(alphaScaler * colorTo.a);
 
         // Search for the angle between the previous line and the next, negate it and rotate from the corner through that angle by 90 degrees
-		var minus = -Mathf.Atan2(-delta.y, delta.x) + HALFPI;
+		var normalAngle = -Mathf.Atan2(-delta.y, delta.x) + HALFPI;
         // The direction is turned a quarter turn to get the side normal. A segment along +x gives
         // cos 0 and sin 1, so its edges sit at plus and minus y.
-        float cos = Mathf.Cos(minus);
-        float sin = Mathf.Sin(minus);
+        float cos = Mathf.Cos(normalAngle);
+        float sin = Mathf.Sin(normalAngle);
 
 		// Building corner
 		if(fixCorner) {
 			// The sign follows the turn direction and picks the outer side of the joint for the
 			// wedge.
-			float sign = Mathf.DeltaAngle(previousAngle*Mathf.Rad2Deg, minus*Mathf.Rad2Deg) > 0 ? -1 : 1;
+			float sign = Mathf.DeltaAngle(previousAngle*Mathf.Rad2Deg, normalAngle*Mathf.Rad2Deg) > 0 ? -1 : 1;
 			var temp = fillUVrect.x;
 			fillUVrect.x = (fillUVrect.x + fillUVrect.xMax) * 0.5f;
 			meshBuilder.AddVertex(previousPoint, new Vector2(fillUVrect.x, uvAccumulator), prevColor);
@@ -161,7 +161,7 @@ public class LineDrawer
 		meshBuilder.AddVertex(new Vector3(position.x - cos * offset, position.y - sin * offset, position.z), new Vector2(fillUVrect.x, finalUVCoordinate), colorTo);
         meshBuilder.AddVertex(new Vector3(position.x + cos * offset, position.y + sin * offset, position.z), new Vector2(fillUVrect.xMax, finalUVCoordinate), colorTo);
 
-        previousAngle = minus;
+        previousAngle = normalAngle;
         previousPoint = position;
         prevColor = colorTo;
         prevWidth = offset;

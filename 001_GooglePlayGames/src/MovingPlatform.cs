@@ -282,15 +282,15 @@ public class MovingPlatform : MonoBehaviour
 	void UpdateRotation()
 	{
 		Quaternion rot = xform.rotation;
-		float localRot = rot.eulerAngles.z * Mathf.Deg2Rad;
+		float rotationZ = rot.eulerAngles.z * Mathf.Deg2Rad;
 
 		if (applyRotation)
 		{
 			target.xform.rotation = rot;
 		}
 
-		deltaRotation = localRot - lastRotation;
-		lastRotation = localRot;
+		deltaRotation = rotationZ - lastRotation;
+		lastRotation = rotationZ;
 	}
 	
 	void FixedUpdate()
@@ -477,9 +477,9 @@ public class MovingPlatform : MonoBehaviour
 	{
 		// Shake strength is full within 5 units of the camera and fades to zero at 45; at 25 units
 		// it is 0.5.
-		float distance = 1 - Mathf.Clamp01((Vector2.Distance(GameController.instance.cameraController.xform.position, xform.position) - 5) / 40);
+		float shakeStrength = 1 - Mathf.Clamp01((Vector2.Distance(GameController.instance.cameraController.xform.position, xform.position) - 5) / 40);
 
-		GameController.instance.cameraController.shaker.Shake(distance, 0.5f);
+		GameController.instance.cameraController.shaker.Shake(shakeStrength, 0.5f);
 		if (audioConfig != null && audioConfig.impactSFX != null)
 		{
 			this.SFXTrigger(audioConfig.impactSFX);

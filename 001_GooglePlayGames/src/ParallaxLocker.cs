@@ -59,15 +59,15 @@ public class ParallaxLocker : MonoBehaviour
 
 	private void ShiftLockedMeshes(FastList<SplittableMesh> meshList)
 	{
-		int numMovingPlatforms = meshList.length;
-		SplittableMesh[] platforms = meshList.array;
+		int numMeshes = meshList.length;
+		SplittableMesh[] meshes = meshList.array;
 
-		for (int index = 0; index < numMovingPlatforms; index++)
+		for (int index = 0; index < numMeshes; index++)
 		{
-			SplittableMesh platSplit = platforms[index];
+			SplittableMesh mesh = meshes[index];
 
-			if (platSplit.rootSplittableMesh.lockParallaxOnSplit)
-				ShiftLockedMesh(platSplit);
+			if (mesh.rootSplittableMesh.lockParallaxOnSplit)
+				ShiftLockedMesh(mesh);
 		}
 	}
 

@@ -49,18 +49,18 @@ public class PoolReservationManager
                 if (reserved.Count > 0)
                 {
                     var index = 0;
-                    var mesh2 = reserved[index];
+                    var reservedMesh = reserved[index];
                     // Takes from the front, so meshes come out in the order they were reserved.
                     reserved.RemoveAt(index);
 
                     // A reserved mesh may have been disabled while parked; it is re-enabled before
                     // being handed out.
-                    if (!mesh2.splittableMesh.enabled)
+                    if (!reservedMesh.splittableMesh.enabled)
                     {
-                        mesh2.splittableMesh.enabled = true;
+                        reservedMesh.splittableMesh.enabled = true;
                     }
 
-                    return mesh2;
+                    return reservedMesh;
                 }
             }
             

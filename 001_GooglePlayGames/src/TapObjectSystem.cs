@@ -14,7 +14,7 @@ public class TapObjectSystem
             if (Nearby(wobbler.splittableMesh, unsplitTapPos))
                 wobbler.GetTapped();
         }
-        // Null-checked here although line 11 already dereferenced the instance.
+        // Null-checked here although the instance was already dereferenced above.
         var spaceship = GameController.instance != null ? GameController.instance.spaceship : null;
         if (spaceship != null && spaceship.gameObject.activeInHierarchy && Nearby(spaceship.splittableMesh, unsplitTapPos))
             spaceship.wobbler.GetTapped();
@@ -44,8 +44,8 @@ public class TapObjectSystem
             var sqrMag = Vector2.SqrMagnitude(critter.xform.position - tapWorldPos);
             // Compares squared distance to 2.5 times the squared radius, so the reach is about
             // 1.58 radii; for radius 0.4 the limit is 0.4, a distance of about 0.63.
-            var radius = critter.radius * critter.radius * 2.5f; // uses square of radius because this calculation is cheaper
-            if (sqrMag > radius) continue;
+            var maxSqrDistance = critter.radius * critter.radius * 2.5f; // uses square of radius because this calculation is cheaper
+            if (sqrMag > maxSqrDistance) continue;
             // The tappable check comes after the distance test, so only critters in range are
             // asked.
             if (!critter.CanBeTapped) continue;

@@ -55,13 +55,13 @@ public class TeeterTotterPlatform : MonoBehaviour
             targetRotation += mag;
         }
 
-        float totalTransform = targetRotation;
+        float leanSum = targetRotation;
         if(platform.dudes.length > 0)
             targetRotation = targetRotation / platform.dudes.length;
 
         // Uses the sum, not the average: two walkers at the right edge give 2 and percent 1.5, so
         // Lerp clamps to leftConstraint. With no walkers percent is 0.5, the midpoint.
-        float percent = (totalTransform + 1) / 2;
+        float percent = (leanSum + 1) / 2;
         float specificTarget = Mathf.Lerp(rightConstraint, leftConstraint, percent);
 
         rotation = rotationSmoothing.GetValue(rotation, specificTarget);

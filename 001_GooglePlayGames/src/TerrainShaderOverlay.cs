@@ -37,7 +37,7 @@ public class TerrainShaderOverlay : MonoBehaviour
 	/// </summary>
 	public void Regenerate(float innerWidth, float innerHeight, float outerWidth, float outerHeight, Texture2D texture)
 	{
-		Color useColor = this.useColor ? color : Color.white;
+		Color vertexColor = this.useColor ? color : Color.white;
 		MeshBuilder builder = new MeshBuilder(16, 18);
 		float[] xCoords = new float[4] { -outerWidth, -innerWidth, innerWidth, outerWidth };
 		float[] yCoords = new float[4] { -outerHeight, -innerHeight, innerHeight, outerHeight };
@@ -46,7 +46,7 @@ public class TerrainShaderOverlay : MonoBehaviour
 		{
 			for (int x = 0; x < 4; x++)
 			{
-				builder.AddVertex(new Vector3(xCoords[x], yCoords[y], 0), new Vector2(x < 2 ? 0 : 1f, y < 2 ? 0 : 1), useColor);
+				builder.AddVertex(new Vector3(xCoords[x], yCoords[y], 0), new Vector2(x < 2 ? 0 : 1f, y < 2 ? 0 : 1), vertexColor);
 			}
 		}
 

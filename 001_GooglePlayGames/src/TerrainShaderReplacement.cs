@@ -30,8 +30,8 @@ public class TerrainShaderReplacement : MonoBehaviour
 		foreach (GameObject obj in shadedObjects)
 			SetupObject(obj);
 
-		GameObject[] shadedObjectsTwo = GameObject.FindGameObjectsWithTag("ShadedTerrainDecal");
-		foreach (GameObject obj in shadedObjectsTwo)
+		GameObject[] shadedDecals = GameObject.FindGameObjectsWithTag("ShadedTerrainDecal");
+		foreach (GameObject obj in shadedDecals)
 			SetupObject(obj);
 
 		overlay.meshRenderer.enabled = false;

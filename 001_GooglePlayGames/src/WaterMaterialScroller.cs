@@ -26,7 +26,7 @@ public class WaterMaterialScroller : MonoBehaviour
 		}
 	}
 
-	private Vector2 ClampV2(Vector2 vec)
+	private Vector2 WrapV2(Vector2 vec)
 	{
 		// Keeps offsets within one texture repeat so they stay small as time grows; the sign is
 		// kept.
@@ -37,9 +37,9 @@ public class WaterMaterialScroller : MonoBehaviour
 
 	void Update()
 	{
-		fillMaterial.mainTextureOffset = ClampV2(Time.time * fillOffsetScaler);
+		fillMaterial.mainTextureOffset = WrapV2(Time.time * fillOffsetScaler);
 		fillMaterial.mainTextureScale = new Vector2(fillScaleSineWaveX.GetValue(), fillScaleSineWaveY.GetValue());
-		edgeMaterial.mainTextureOffset = ClampV2(Time.time * edgeOffsetScaler);
+		edgeMaterial.mainTextureOffset = WrapV2(Time.time * edgeOffsetScaler);
 	}
 
 	/// <summary>

@@ -69,7 +69,7 @@ public class WindManager : MonoBehaviour {
 		// after.
 		direction.y = directionYWave.GetValue();
 		// randScaler is sampled anew each frame.
-		var normal = direction.normalized * value * force * randScaler.GetValue();
+		var wind = direction.normalized * value * force * randScaler.GetValue();
 
 		List<Rope> ropes = ObjectRegistry.ropes;
 		for (int i = 0; i < ropes.Count; i++) {
@@ -77,14 +77,14 @@ public class WindManager : MonoBehaviour {
 			// Phase follows world x, so the wind sweeps across the scene instead of moving
 			// everything in step.
 			var wave = sineWaveOne.GetValue(rope.xform.position.x * xScaler + timeOffset);
-			rope.ApplyWind(normal*wave);
+			rope.ApplyWind(wind*wave);
 		}
 
 		List<Wobbler> wobblers = ObjectRegistry.wobblers;
 		for (int i = 0; i < wobblers.Count; i++) {
 			Wobbler wobbler = wobblers[i];
 			var wave = sineWaveOne.GetValue(wobbler.xform.position.x * xScaler + timeOffset);
-			wobbler.ApplyWind(normal*wave);
+			wobbler.ApplyWind(wind*wave);
 		}
 	}
 }

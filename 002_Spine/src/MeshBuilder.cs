@@ -28,15 +28,15 @@ public class MeshBuilder
 
     private int lastUpdateVertexCount = -1;
 
-    public MeshBuilder(int numVertices, int numIndices)
+    public MeshBuilder(int numVertices, int numTriangles)
     {
         mesh = CreateMesh();
         vertices = new FastValueList<Vector3>(numVertices);
         uvs = new FastValueList<Vector2>(numVertices);
         uv2 = new FastValueList<Vector2>(numVertices);
         colors = new FastValueList<Color32>(numVertices);
-        // numIndices counts triangles; three ints are reserved per triangle.
-        indices = new FastValueList<int>(numIndices * 3);
+        // Three ints are reserved per triangle.
+        indices = new FastValueList<int>(numTriangles * 3);
     }
 
     private static Vector2 V2zero = new Vector2(0, 0);
