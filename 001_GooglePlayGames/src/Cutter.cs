@@ -212,7 +212,6 @@ public class Cutter : MonoBehaviour
         for (int s = 0; s < unityMesh.subMeshCount; s++)
         {
             var triangles = mesh.GetCachedTriangles(s);
-            var triCount = triangles.Count;
 
 
             // The two shared static builders are reset per submesh, so each submesh produces its
@@ -723,10 +722,10 @@ public class Cutter : MonoBehaviour
     /// </summary>
     public static bool GetSide(Vector2 localPointOne, Vector2 localPointTwo, Vector2 testPos)
     {
-        float _lineDeltaX = localPointTwo.x - localPointOne.x;
-        float _lineDeltaY = localPointTwo.y - localPointOne.y;
+        float lineDeltaX = localPointTwo.x - localPointOne.x;
+        float lineDeltaY = localPointTwo.y - localPointOne.y;
 
-        return (_lineDeltaX * (testPos.y - localPointOne.y)) - (_lineDeltaY * (testPos.x - localPointOne.x)) > 0;
+        return (lineDeltaX * (testPos.y - localPointOne.y)) - (lineDeltaY * (testPos.x - localPointOne.x)) > 0;
     }
 
 

@@ -114,8 +114,8 @@ public class LevelMarker : MonoBehaviour
     void OnDrawGizmosSelected()
     {
         Gizmos.color = Color.yellow;
-        foreach (var btn in links) {
-            Gizmos.DrawLine(transform.position, btn.transform.position);
+        foreach (var link in links) {
+            Gizmos.DrawLine(transform.position, link.transform.position);
         }
     }
 }

@@ -436,10 +436,10 @@ public class LevelSelectController : MonoBehaviour
 		// interplanetary list. Links on the same planet are parented to that planet.
 		bool isPlanetLink = markerOne.planet != markerTwo.planet;
 
-		var gameObject = Instantiate(isPlanetLink ? this.planetaryLinkPrefab : this.levelLinkPrefab) as GameObject;
-		gameObject.SetActive(true);
+		var linkObject = Instantiate(isPlanetLink ? this.planetaryLinkPrefab : this.levelLinkPrefab) as GameObject;
+		linkObject.SetActive(true);
 		
-		var connector = gameObject.GetComponent<LevelMarkerConnector>();
+		var connector = linkObject.GetComponent<LevelMarkerConnector>();
 
 		//parent the planetary links to their container, since they aren't in any particular planet
 		if(!isPlanetLink)

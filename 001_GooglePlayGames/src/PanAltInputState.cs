@@ -98,12 +98,12 @@ public class PanAltInputState : BaseInputSystem.InputState {
 
         // Both points are mapped with this frame's camera, so the change stays the finger's own
         // motion after the last shift.
-        Vector3 from = system.GetWorldPoint(t1) - system.GetWorldPoint(lastScreenPos);
-        from.z = 0f;
+        Vector3 panDelta = system.GetWorldPoint(t1) - system.GetWorldPoint(lastScreenPos);
+        panDelta.z = 0f;
 
-        from.x *= cameraController.panScaler;
-        from.y *= cameraController.panScaler;
-        cameraController.AddPanShift(from);
+        panDelta.x *= cameraController.panScaler;
+        panDelta.y *= cameraController.panScaler;
+        cameraController.AddPanShift(panDelta);
 
         if(cameraController.allowRotation) {
         }

@@ -130,13 +130,13 @@ public class PanInputState : BaseInputSystem.InputState {
 
         Vector3 lastWorldCenter = (lastWorldPosOne + lastWorldPosTwo) * 0.5f;
         
-        Vector3 from = worldCenter - lastWorldCenter;
-        from.z = 0f;
+        Vector3 panDelta = worldCenter - lastWorldCenter;
+        panDelta.z = 0f;
 
-        from.x *= cameraController.panScaler;
-        from.y *= cameraController.panScaler;
-        veloTracker.AddValue(from);
-        cameraController.AddPanShift(from);
+        panDelta.x *= cameraController.panScaler;
+        panDelta.y *= cameraController.panScaler;
+        veloTracker.AddValue(panDelta);
+        cameraController.AddPanShift(panDelta);
 
         if(cameraController.allowRotation) {
             float angle = ((Vector2)(posOne - posTwo)).VectorToRad();

@@ -122,16 +122,16 @@ public class ShapeGenerator {
 	} // BuildMeshPhysics
 
 	public static Mesh CreateEdgeAntialiasing(List<Vector2> points, float antialiasAmount, ShapeSettings settings, Color32[] meshColors = null) {
-		var settings2 = new EdgeBuilderSettings();
-		settings2.lineSize = antialiasAmount; // size of antialiasing in units
-		settings2.offset = 1f; // mesh is "backed off" from line by half of this amount. Set to zero for the mesh edge to begin at the beginning of the antialising size.
-		settings2.cornerType = EdgeBuilder.CornerType.Rounded;
-		settings2.innerCornerType = EdgeBuilder.CornerType.Miter;
-		settings2.hasInnerCorners = true;
-		settings2.newRenderer = true;
+		var edgeSettings = new EdgeBuilderSettings();
+		edgeSettings.lineSize = antialiasAmount; // size of antialiasing in units
+		edgeSettings.offset = 1f; // mesh is "backed off" from line by half of this amount. Set to zero for the mesh edge to begin at the beginning of the antialising size.
+		edgeSettings.cornerType = EdgeBuilder.CornerType.Rounded;
+		edgeSettings.innerCornerType = EdgeBuilder.CornerType.Miter;
+		edgeSettings.hasInnerCorners = true;
+		edgeSettings.newRenderer = true;
 
-		settings2.defaultColor = settings.defaultColor;
-		settings2.ColorFunction = (bool top, bool left, Vector2 tangent, Vector2 position) => { // create a vertex color from the position
+		edgeSettings.defaultColor = settings.defaultColor;
+		edgeSettings.ColorFunction = (bool top, bool left, Vector2 tangent, Vector2 position) => { // create a vertex color from the position
 			Color32 col = GetColorForVertex(position, settings);
 			// The outer row of the strip gets zero alpha so the border fades out, while the inner
 			// row keeps the fill color.
@@ -141,12 +141,12 @@ public class ShapeGenerator {
 
 		// UVFunction is skipped here; this uses uvMapSize alone, so a custom UV function can make
 		// the strip's mapping differ from the fill's.
-		settings2.UVFunction = (Vector2 pos) => { // create a UV coordinate from the position
+		edgeSettings.UVFunction = (Vector2 pos) => { // create a UV coordinate from the position
 			return new Vector2(pos.x * settings.uvMapSize.x, pos.y * settings.uvMapSize.y);
 		};
 
 		EdgeChain chain = EdgeBuilder.GenerateEdgeChain(points, true);
-		MeshBuilder builder = EdgeBuilder.GenerateMesh(chain, settings2, null);
+		MeshBuilder builder = EdgeBuilder.GenerateMesh(chain, edgeSettings, null);
 		builder.UpdateMesh();
 		return builder.mesh;
 	}

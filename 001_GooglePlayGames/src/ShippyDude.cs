@@ -61,8 +61,8 @@ public class ShippyDude : MonoBehaviour {
 
 		var dist = slotPosition - xPos;
 		// speed keeps its size and only its sign changes, so it points toward the slot.
-		var cross = dist > 0;
-		if (cross) {
+		var slotIsRight = dist > 0;
+		if (slotIsRight) {
 			// Move Right
 			spineAnim.skeleton.FlipX = false;
 			if (speed < 0)

@@ -67,14 +67,14 @@ public class SingleTouchPanState : BaseInputSystem.InputState {
 
         var t1 = touchOne.ScreenPosition;
 
-        Vector3 from = system.GetWorldPoint(t1) - system.GetWorldPoint(lastScreenPos);
-        from.z = 0f;
+        Vector3 panDelta = system.GetWorldPoint(t1) - system.GetWorldPoint(lastScreenPos);
+        panDelta.z = 0f;
 
-        from.x *= cameraController.panScaler;
-        from.y *= cameraController.panScaler;
-        veloTracker.AddValue(from);
+        panDelta.x *= cameraController.panScaler;
+        panDelta.y *= cameraController.panScaler;
+        veloTracker.AddValue(panDelta);
 
-        cameraController.AddPanShift(from);
+        cameraController.AddPanShift(panDelta);
 
         lastScreenPos = touchOne.ScreenPosition;
     }

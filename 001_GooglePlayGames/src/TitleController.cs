@@ -139,11 +139,11 @@ public class TitleController : MonoBehaviour {
 		}
 		
 		float fadeDuration = 1f;
-		// deltaTime is the time since the fade-out started. The wait fills out the rest of the
-		// fade duration, so the fade completes before the next scene loads.
-		float deltaTime = Time.realtimeSinceStartup - fadeStart;
-		if (deltaTime < fadeDuration) {
-			yield return new WaitForSeconds(fadeDuration - deltaTime);
+		// The wait fills out the rest of the fade duration, so the fade completes before the next
+		// scene loads.
+		float elapsed = Time.realtimeSinceStartup - fadeStart;
+		if (elapsed < fadeDuration) {
+			yield return new WaitForSeconds(fadeDuration - elapsed);
 		}
 		
 		PlayerPrefs.SetInt("seenTitle", 1);

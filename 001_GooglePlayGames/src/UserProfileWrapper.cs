@@ -143,13 +143,13 @@ public class UserProfileWrapper {
 		if( WRAPPING_ENABLED )
 		{
 			// The buffer is sized by the UTF-8 byte count, which the copy below also uses.
-			byte[] datab = Encoding.UTF8.GetBytes( data );
-			byte[] buffer = new byte[WRAPPER.Length + datab.Length];
+			byte[] dataBytes = Encoding.UTF8.GetBytes( data );
+			byte[] buffer = new byte[WRAPPER.Length + dataBytes.Length];
 			System.Buffer.BlockCopy(WRAPPER, 0, buffer, 0, WRAPPER.Length);
 
 			// For ASCII-only JSON, the byte count equals data.Length. For example, "{}" is 2
 			// bytes, so the buffer is exactly WRAPPER.Length + 2.
-			System.Buffer.BlockCopy(datab, 0, buffer, WRAPPER.Length, datab.Length);
+			System.Buffer.BlockCopy(dataBytes, 0, buffer, WRAPPER.Length, dataBytes.Length);
 
 			return buffer;
 		}

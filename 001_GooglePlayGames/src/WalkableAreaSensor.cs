@@ -17,7 +17,7 @@ public class WalkableAreaSensor {
 			var mesh = hit.collider.GetComponent<SplittableMesh>();
 			// The physics outlines are in the mesh's local space, so the hit point is moved into
 			// that space before comparing.
-			var pointsInSplittableLocal = mesh.xform.InverseTransformPoint(hit.point);
+			var hitPointLocal = mesh.xform.InverseTransformPoint(hit.point);
 
 			List<Vector2> our_mesh_points = null;
 			// Only the first NumActivePhysics colliders are searched; the hit collider must be one
@@ -35,21 +35,17 @@ public class WalkableAreaSensor {
 			}			
 
 			// A result of -1 means no segment was found, for example on an empty outline.
-			int seg_index = MathUtil.GetClosestSegmentInPolygon2D(our_mesh_points, pointsInSplittableLocal);
+			int seg_index = MathUtil.GetClosestSegmentInPolygon2D(our_mesh_points, hitPointLocal);
 			if (seg_index == -1) {
 				Debug.LogError("oh no");
 				return false;
 			}
 
-			Vector2 a = our_mesh_points[seg_index];
-			// The modulo wraps the last segment back to point 0, closing the polygon.
-			Vector2 b = our_mesh_points[(seg_index+1)%our_mesh_points.Count];
-
 			// walk each direction from found segment, looking for unwalkability (non-down-facing normals).
-			var good_left = WalkPoly(our_mesh_points, seg_index, pointsInSplittableLocal, -1, areaSize, mesh.xform);
+			var good_left = WalkPoly(our_mesh_points, seg_index, hitPointLocal, -1, areaSize, mesh.xform);
 			// Walking right starts toward the segment's end point (seg_index+1); walking left
 			// starts toward its start point (seg_index).
-			var good_right = WalkPoly(our_mesh_points, seg_index+1, pointsInSplittableLocal, 1, areaSize, mesh.xform);
+			var good_right = WalkPoly(our_mesh_points, seg_index+1, hitPointLocal, 1, areaSize, mesh.xform);
 			if (DRAW_SENSORS) {
 				DebugUtil.DebugDrawCircle(hit.point, .1f, good_left && good_right ? Color.green : Color.red);
 			}
@@ -111,12 +107,10 @@ public class WalkableAreaSensor {
 	/// the full ray.
 	/// </summary>
 	static bool CheckRay(Vector3 start, Vector3 dir, float length, int layerMask, out RaycastHit2D hit) {
-		RaycastHit2D raycastHit2D = Physics2D.Raycast(start, dir, length, layerMask);
-
-		hit = raycastHit2D;
-		if (raycastHit2D.collider != null) {
+		hit = Physics2D.Raycast(start, dir, length, layerMask);
+		if (hit.collider != null) {
 			if (DRAW_SENSORS) {
-				Debug.DrawLine(start, new Vector3(raycastHit2D.point.x, raycastHit2D.point.y, start.z), Color.green);
+				Debug.DrawLine(start, new Vector3(hit.point.x, hit.point.y, start.z), Color.green);
 			}
 			return true;
 		}

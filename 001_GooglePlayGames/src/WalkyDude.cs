@@ -515,11 +515,9 @@ public class WalkyDude : MonoBehaviour
 	private void OrientToGroundAngle()
 	{
 		float targetAngle = 0;
-		bool isTooSloped = false;
+		bool isWalkableSlope = floorNormal.y >= config.floorAngleYThreshold;
 		
-		isTooSloped = floorNormal.y >= config.floorAngleYThreshold;
-		
-		if (isOnGround && (!isSquished) && isTooSloped)
+		if (isOnGround && (!isSquished) && isWalkableSlope)
 		{
 			targetAngle = Extensions.VectorToRad(floorNormal) * Mathf.Rad2Deg - 90;
 			if (!dropoffSensor && dropoffSensorNormal.y >= config.floorAngleYThreshold)
@@ -751,12 +749,12 @@ public class WalkyDude : MonoBehaviour
 
 	private void CheckHopRay(Vector3 basePos, Vector3 endPos)
 	{
-		RaycastHit2D hit2;
-		if (CheckRay(basePos, (endPos - basePos).normalized, (endPos - basePos).magnitude + 0.03f, out hit2))
+		RaycastHit2D hit;
+		if (CheckRay(basePos, (endPos - basePos).normalized, (endPos - basePos).magnitude + 0.03f, out hit))
 		{
 			// A normal with y of at least 0.6 is walkable ground, about 53 degrees or less from
 			// flat. Only a steeper face counts as a hop.
-			bool willBump = hit2.normal.y >= 0.6f;
+			bool willBump = hit.normal.y >= 0.6f;
 			
 			if (!willBump)
 			{
@@ -954,7 +952,7 @@ public class WalkyDude : MonoBehaviour
 		{
 			if (step % 4 == 0)
 			{
-				Vector3 localPos = this.xform.position;
+				Vector3 worldPos = this.xform.position;
 				if (GameController.instance != null && GameController.instance.splitManager != null)
 				{
 					if (this.lastUnsplitPositionQueue.Count >= this.lastUnsplitPositionQueue.Capacity)
@@ -962,7 +960,7 @@ public class WalkyDude : MonoBehaviour
 						this.lastUnsplitPositionQueue.RemoveAt(0);
 					}
 					
-					Vector3 unsplitPos = GameController.instance.splitManager.GetUnsplitPosition(localPos);
+					Vector3 unsplitPos = GameController.instance.splitManager.GetUnsplitPosition(worldPos);
 					lastUnsplitPositionQueue.Add(unsplitPos);
 				}
 				
@@ -973,7 +971,7 @@ public class WalkyDude : MonoBehaviour
 						this.lastPlatformPositionQueue.RemoveAt(0);
 					}
 
-					Vector3 platformPos = this.movingPlatform.xform.InverseTransformPoint(localPos);
+					Vector3 platformPos = this.movingPlatform.xform.InverseTransformPoint(worldPos);
 					lastPlatformPositionQueue.Add(platformPos);
 				}	
 			}
@@ -1186,11 +1184,11 @@ public class WalkyDude : MonoBehaviour
 		{
 			// The count is at least 1, so the last-critter check is well defined even with zero
 			// critters.
-			int s = Mathf.Max(1, GameController.instance.numCritters);
+			int critterCount = Mathf.Max(1, GameController.instance.numCritters);
 			TatSoundObject sfx = null;	
 
 			sfx = AudioLibrary.instance.critterEnterSaucer;
-			if (GameController.instance.numCrittersHome == s - 1)
+			if (GameController.instance.numCrittersHome == critterCount - 1)
 			{
 				sfx = AudioLibrary.instance.critterEnterSaucerFinal;
 			}
@@ -1354,16 +1352,15 @@ public class WalkyDude : MonoBehaviour
 		this.oldChompParent = target.xform.parent;
 		target.xform.parent = xform;
 
-		Vector3 localPos = target.xform.InverseTransformPoint(this.xform.position.AddX(this.DirectionScaler*1f).SetZ(-this.config.deathPosZ));
-		localPos = new Vector3(this.DirectionScaler*1f, 0, -this.config.deathPosZ);
+		Vector3 localPos = new Vector3(this.DirectionScaler*1f, 0, -this.config.deathPosZ);
 		target.xform.TweenLocalPosition(localPos, 0.3f, easeType:GoEaseType.BackEaseIn);
 		target.xform.TweenLocalScaleVec(new Vector3(1f, 0.8f, 1f), 0.3f);
 		yield return new WaitForSeconds(0.3f);
 
 		if (!target.isDead)
 		{
-			float bOffset = Vector2.Distance(xform.position, target.xform.position);
-			if (!this.isDead && bOffset <= this.config.enemyChompRadius + target.radius)
+			float targetDistance = Vector2.Distance(xform.position, target.xform.position);
+			if (!this.isDead && targetDistance <= this.config.enemyChompRadius + target.radius)
 			{
 				this.brent.SFXTrigger(this.soundConfig.chompHit);
 				target.Die(DeathType.Enemy, -1f);
