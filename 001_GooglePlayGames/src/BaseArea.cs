@@ -172,8 +172,7 @@ public class BaseArea : MonoBehaviour
             SubArea subArea = subAreas[i];
             if (!subArea.enabled)
                 continue;
-            bool val = IsPointInsideSubArea(testPos - subArea.offset, subArea);
-            if (val)
+            if (IsPointInsideSubArea(testPos - subArea.offset, subArea))
                 return true;
         }
         return false;

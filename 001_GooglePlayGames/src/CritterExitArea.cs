@@ -31,8 +31,7 @@ public class CritterExitArea : BaseArea
             WalkyDude dude = ObjectRegistry.friendlyCritters[i];
             if (!dude.enabled)
                 continue;
-            bool val = IsPointInside(dude.xform.position);
-            if (val)
+            if (IsPointInside(dude.xform.position))
             {
                 dude.ReachExit(this);
             }

@@ -15,8 +15,7 @@ public class DeathArea : BaseArea
             WalkyDude dude = ObjectRegistry.allCritters[i];
             if (!dude.enabled)
                 continue;
-            bool val = IsCircleTouching(dude.xform.position, dude.radius + dude.deathAreaRadiusModifier + extraKillRadius);
-            if (val)
+            if (IsCircleTouching(dude.xform.position, dude.radius + dude.deathAreaRadiusModifier + extraKillRadius))
             {
                 dude.Die(deathType, 1f);
             }

@@ -42,10 +42,6 @@ public class InputSystem : BaseInputSystem {
 
     public bool logEnabledChanges = false;
 
-    /// <summary>
-    /// Compared to Globals.instance.controlType through an int cast and by name, so these values
-    /// must keep matching that enum.
-    /// </summary>
     public enum ControlType {
         DoubleTouchPan = 0,
         SingleTouchPanDelayed = 1,
@@ -183,7 +179,7 @@ public class InputSystem : BaseInputSystem {
             }
         }
 
-        if((int)Globals.instance.controlType == (int)ControlType.DoubleTouchPan) {
+        if(Globals.instance.controlType == ControlType.DoubleTouchPan) {
             if(touchOne.Pressed) {
                 // Each new touch re-arms speedup, which ResetSpeedup disarms when the last gesture
                 // ended.

@@ -73,7 +73,6 @@ public class LevelMarkerConnector : MonoBehaviour
         if (delta.z != 0)
         {
             var strafeDir = Vector3.Cross(Vector3.forward, new Vector3(delta.x, delta.y).normalized);
-            var strafeDir2 = delta.normalized;
             var angle2 = Mathf.Atan2(new Vector2(delta.x, delta.y).magnitude, delta.z) * Mathf.Rad2Deg - 90; // strafe
 
             xform.localRotation = Quaternion.identity;

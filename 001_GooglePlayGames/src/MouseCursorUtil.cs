@@ -39,7 +39,7 @@ public class MouseCursorUtil : MonoBehaviour
 		{
 			instance = this;
 			DontDestroyOnLoad(gameObject);
-			if((PlatformDetector.IsDesktop()))
+			if(PlatformDetector.IsDesktop())
 			{
 				SetState(false);
 			}

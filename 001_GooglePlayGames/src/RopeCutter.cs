@@ -31,7 +31,7 @@ public class RopeCutter : MonoBehaviour
                 
                 // Sign of the 2D cross product of the line direction with the vector from the line
                 // start to the segment; true means the left side when looking along the line.
-                bool currentSide = dx * (segment.position.y - origY) - dy * (segment.position.x - origX) > 0 ? true : false;
+                bool currentSide = dx * (segment.position.y - origY) - dy * (segment.position.x - origX) > 0;
 
                 // A side change between segment j-1 and j means that link may cross the cut; the
                 // segment test below confirms it lies within the line's extent.

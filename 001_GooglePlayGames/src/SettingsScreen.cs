@@ -212,7 +212,7 @@ public class SettingsScreen : MonoBehaviour
         Go.killAllTweensWithTarget(buttonContainer);
         Go.killAllTweensWithTarget(backgroundSprite);
         Go.killAllTweensWithTarget(closeButton);
-        buttonContainer.TweenLocalYPosition(-6.5f, tweenSettings.duration, tweenSettings.easeType, null, GoUpdateType.TimeScaleIndependentUpdate);
+        buttonContainer.TweenLocalYPosition(-screenSlideY, tweenSettings.duration, tweenSettings.easeType, null, GoUpdateType.TimeScaleIndependentUpdate);
         backgroundSprite.TweenAlpha(0, tweenSettings.duration, tweenSettings.easeType, 0f, GoUpdateType.TimeScaleIndependentUpdate);
         closeButton.FadeOutSprites(tweenSettings.duration, tweenSettings.easeType);
     }
@@ -296,7 +296,7 @@ public class SettingsScreen : MonoBehaviour
         Debug.Log("GPGSButton");
         if (Social.localUser.authenticated) {
             Debug.Log("SignOut");
-            GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); ;
+            GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
             GameModel.instance.SignedOut = true;
             UpdateGPGSStatus();
         } else {

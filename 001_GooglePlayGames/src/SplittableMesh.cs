@@ -379,7 +379,7 @@ public class SplittableMesh : MonoBehaviour {
     {
       // Turning dynamic on also turns dynamic bounds on; turning it off turns them off.
       if ( isDynamic != value )
-        MarkDynamic( value, value ? true : false );
+        MarkDynamic( value, value );
     }
   }
 
@@ -697,8 +697,9 @@ public class SplittableMesh : MonoBehaviour {
         if ( !value )
         {
           _oldLayer = gameObject.layer;
-          // Hidden meshes move to layer 8 and get their earlier layer back when shown again.
-          gameObject.layer = 8;
+          // Hidden meshes move to the invisible layer and get their earlier layer back when shown
+          // again.
+          gameObject.layer = Layers.INVISIBLE_INT;
         }
         else
         {

@@ -13,8 +13,8 @@ public class TempLevelSelectController : MonoBehaviour {
 		// How many whole spacing steps fit between the start and right edge, e.g. width 10 over
 		// spacing 3 gives 3.33.
 		float widthRatio = (rightEdgePoint.position.x - startingPoint.position.x) / spacing.x;
-		// Spreads the leftover fraction over the whole steps so buttons fill the width: 3 +
-		// 0.33*3/3 = 4 (three steps of 4 span 12 from 10? no: spacing becomes 3.33, 3 steps = 10).
+		// Spreads the leftover fraction over the whole steps so buttons fill the width: spacing 3
+		// becomes 3.33, and 3 steps span 10.
 		// A width below one spacing floors to zero and divides by zero.
 		spacing.x += (widthRatio - Mathf.Floor(widthRatio)) * spacing.x / Mathf.Floor(widthRatio);
 		// One button per level, left to right, starting a new row below once past the right edge.

@@ -118,10 +118,7 @@ public class TornEdgeGeometry : MonoBehaviour {
 	
 	public void Regenerate() {
 		_dirty = false;
-		Vector2 maskEndDims = new Vector2(dimensions.x * maskEnd.x, dimensions.y * maskEnd.y);
-		// chunkCount is computed but not used. A zero texSize.y gives a division by zero here and
-		// in the V coordinates below.
-		int chunkCount = Mathf.CeilToInt(maskEndDims.y/texSize.y);
+		// A zero texSize.y gives a division by zero in the V coordinates below.
 		
 		if (meshBuilder == null) {
 			meshBuilder = new MeshBuilder();

@@ -156,8 +156,6 @@ public class TornEdgeGeometry2 : MonoBehaviour {
 
 	public void Regenerate() {
 		_dirty = false;
-		Vector2 maskEndDims = new Vector2(dimensions.x * maskEnd.x, dimensions.y * maskEnd.y);
-		int chunkCount = Mathf.CeilToInt(maskEndDims.y/texSize.y);
 		
 		if (meshBuilder == null) {
 			meshBuilder = new MeshBuilder();

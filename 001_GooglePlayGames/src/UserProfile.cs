@@ -97,7 +97,7 @@ public class UserProfile{
 
             if(v != VERSION)
             {
-                if(!ApplyMigrations((Dictionary<string, object>)data.dictionary))
+                if(!ApplyMigrations(data.dictionary))
                 {
                     UnityEngine.Debug.LogError("failed to apply UserProfile migrations on startup.");
                     AnalyticsTracker.OnError( "UserProfileLoadMigrationFail" );

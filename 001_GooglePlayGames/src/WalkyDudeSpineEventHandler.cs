@@ -18,7 +18,7 @@ public class WalkyDudeSpineEventHandler : MonoBehaviour
 	{
 		// Subscribed in Start, so spineAnim.state must already exist by then; events fired earlier
 		// are never seen.
-		this.spineAnim.state.Event += new AnimationState.EventDelegate(OnSpineEvent);
+		this.spineAnim.state.Event += OnSpineEvent;
 	}
 
 	void OnSpineEvent(AnimationState state, int trackIndex, Spine.Event e)

@@ -83,6 +83,6 @@ public class WaterArea : ForceArea
         startPosition = GetClosestPointToArea(startPosition);
         // The splash is rotated 90° from the velocity direction, and the sign flips between
         // entering and leaving.
-        var fx = (GameObject)Instantiate(splashEffect, startPosition, Quaternion.AngleAxis(body.velocity.VectorToDeg() + 90 * (entering ? 1 : -1) , Vector3.forward));
+        Instantiate(splashEffect, startPosition, Quaternion.AngleAxis(body.velocity.VectorToDeg() + 90 * (entering ? 1 : -1) , Vector3.forward));
     }
 }

@@ -224,7 +224,7 @@ public class TatInstance
     float GetControlValue(TatRtpcItem item)
     {
         float output;
-        switch ((TatManager.gameParameters)item.inputParameter)
+        switch (item.inputParameter)
         {
             case TatManager.gameParameters.rtpc:
                 output = TatRtpcDict.GetValue(item.rtpcName);

@@ -257,7 +257,7 @@ public class TatPoolHostController : MonoBehaviour
     public TatChildController CreateNewVoice()
     {
         voiceEnum++;
-        GameObject go = (GameObject)Instantiate(AudioChildPrefab as GameObject, transform);
+        GameObject go = Instantiate(AudioChildPrefab, transform);
         NameChild(go);
         TatChildController controller = go.GetComponent<TatChildController>();
         controller.Reset(false);

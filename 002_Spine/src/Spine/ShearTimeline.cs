@@ -14,7 +14,7 @@ namespace Spine {
 			Bone bone = skeleton.bones.Items[boneIndex];
 			// PREV_X and PREV_Y count back from the array end to the last key's values. Alpha 1
 			// sets the target, and 0 leaves the bone unchanged.
-			if (time >= frames[frames.Length - 3]) { // Time is after last frame.
+			if (time >= frames[frames.Length - ENTRIES]) { // Time is after last frame.
 				bone.shearX += (bone.data.shearX + frames[frames.Length + PREV_X] - bone.shearX) * alpha;
 				bone.shearY += (bone.data.shearY + frames[frames.Length + PREV_Y] - bone.shearY) * alpha;
 				return;
