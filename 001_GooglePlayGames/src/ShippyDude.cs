@@ -20,7 +20,7 @@ public class ShippyDude : MonoBehaviour {
 	public bool movingToSlot = false;
 	// Use this for initialization
 	void OnEnable () {
-		xform = base.transform;
+		xform = transform;
 		xPos = xform.localPosition.x;
 	}
 
