@@ -7,7 +7,7 @@ using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// A1–A13: the Tat audio system of 002_Spine/src, started from its manager prefab and driven through engine frames.
+// A1–A13: the Tat audio system, started from its manager prefab and driven through engine frames.
 public class AudioTests : EngineTest
 {
 	readonly TatConfig config = ScriptableObject.CreateInstance<TatConfig>();

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// U1–U14: the shared utilities of 002_Spine/src, driven through the engine stand-in's frames.
+// U1–U14: the shared utilities, driven through the engine stand-in's frames.
 public class SharedUtilityTests : EngineTest
 {
 	[Fact]
