@@ -139,7 +139,7 @@ public class LevelSelectPlanet : MonoBehaviour
 	public float PlanetObjectVisibility
 	{
 		get { return objectVisibility; }
-		// Tweened by name through GoKit as "PlanetObjectAnimation"; renaming this property breaks
+		// Tweened by name through GoKit as "PlanetObjectVisibility"; renaming this property breaks
 		// TweenPlanetVisibility.
 		set { objectVisibility = value; UpdateVisibility(); }
 	}

@@ -275,8 +275,8 @@ public class ShiftInputManager : MonoBehaviour
 
 				var reverseShiftNormal = mouseCurrentShiftPoint - mouseDownShiftPoint;
 
-				mouseCurrentShiftPoint += (Vector3)reverseShiftNormal.normalized * -reverseShiftAmount;
-				shiftDelta = (mouseCurrentShiftPoint - lastShiftPoint) * 1;
+				mouseCurrentShiftPoint += reverseShiftNormal.normalized * -reverseShiftAmount;
+				shiftDelta = mouseCurrentShiftPoint - lastShiftPoint;
 
 				OnOverslide(1 - target);
 			}

@@ -190,7 +190,7 @@ public class SplitLineVisuals : MonoBehaviour
                 tornEdgeGeometry.Dimensions = tornEdgeGeometry.Dimensions.SetX(tangentWidth + baseEdgeWidth);
 
             //dat center
-            tornEdgeShading.xform.localPosition = new Vector3(baseShadingOffset - (tangentWidth) * 0.5f, -data.LeftShiftFloat, 0f) + (Vector3)tornEdgeGeometry.xform.localPosition;
+            tornEdgeShading.xform.localPosition = new Vector3(baseShadingOffset - (tangentWidth) * 0.5f, -data.LeftShiftFloat, 0f) + tornEdgeGeometry.xform.localPosition;
             lastTangentPos = tweenTearShift;
         }
 
