@@ -645,18 +645,20 @@ public class GameController : MonoBehaviour
 				return false;
 			}
 
-			// if the next link is for a different planet
+			// if the next link is for a different planet, or is not found,
 			// then dont auto advance.
 			var nextLinkLevel = Globals.instance.GetLevelDataByID(NextLevelID);
 			if (nextLinkLevel != null)
 			{
-				// Planet is only compared when the next level exists; a missing next level falls
-				// through to the checks below.
 				if (nextLinkLevel.planetID != levelConfig.planet.id)
 				{
 					Debug.Log("next planet is diff");
 					return false;
 				}
+			}
+			else
+			{
+				return false;
 			}
 
 			// this flag forces auto advancement

@@ -387,6 +387,25 @@ public class CritterTests : EngineTest
 		Assert.True(GameModel.instance.HasCompletedLevel("1-1"));
 	}
 
+	// With auto-advance on, a win loads the linked level; a link to a level that is not found shows the level select.
+	[Theory]
+	[InlineData("1-2", "Level2")]
+	[InlineData("1-9", "LevelSelect")]
+	public void P9_WinAdvancesToLinkedLevelUnlessItIsMissing(string link, string expectedScene)
+	{
+		GameController gc = LoadLevel(g =>
+		{
+			Block(-10, -1, 12, 0);
+			Critter(4, 0.5f, d => d.waitOnStart = true);
+		});
+		EngineHost.RegisterScene("Level2", () => { });
+		Globals.instance.alwaysExitToLevelSelect = false;
+		Globals.instance.GetLevelDataByID("1-1").links = new[] { link };
+		EngineHost.RunSeconds(20f);
+		Assert.True(gc.winning);
+		Assert.Equal(expectedScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
 	// A critter walks into lava: the camera goes to it, the level restarts through the card as a retry.
 	[Fact]
 	public void P10_CritterDiesAndLevelRestarts()
