@@ -209,6 +209,11 @@ public class Cutter : MonoBehaviour
 
         bool madeSplit = false;
 
+        // Physics outlines are cut once, with the first submesh; the first piece made on each
+        // side takes that side's polygons, so later pieces come from the plain mesh pool.
+        FastList<PhysicsCutter.OutputPoly> physicsPolysLeft = null;
+        FastList<PhysicsCutter.OutputPoly> physicsPolysRight = null;
+
         for (int s = 0; s < unityMesh.subMeshCount; s++)
         {
             var triangles = mesh.GetCachedTriangles(s);
@@ -248,10 +253,6 @@ public class Cutter : MonoBehaviour
 
                 //create physics polys
                 PhysicsCutter.ConcavePolygonOutput physicsOutputLeft = null;
-                FastList<PhysicsCutter.OutputPoly> physicsPolysLeft = null;
-                FastList<PhysicsCutter.OutputPoly> physicsPolysRight = null;
-                // Physics outlines are cut once, with the first submesh, so later submesh pieces
-                // get no polygons and come from the plain mesh pool.
                 if (mesh.hasPhysics && isFirstSubmesh)
                 {
                     physicsOutputLeft = PhysicsCutter.CutPhysics(mesh , localPointOne, localPointTwo,output);
@@ -268,6 +269,7 @@ public class Cutter : MonoBehaviour
                     newBuilder.AddMeshBuilder(_leftMeshBuilder);
 
                     var leftSplitMesh = CreateGameObjectForMesh(newBuilder, material, mesh, true, physicsPolysLeft);
+                    physicsPolysLeft = null;
 
                     output.newObjects.Add(leftSplitMesh);
                     output.left.Add(leftSplitMesh.splittableMesh);
@@ -281,6 +283,7 @@ public class Cutter : MonoBehaviour
                     newBuilder.AddMeshBuilder(_rightMeshBuilder);
 
                     var rightSplitMesh = CreateGameObjectForMesh(newBuilder, material, mesh, false, physicsPolysRight);
+                    physicsPolysRight = null;
 
                     output.newObjects.Add(rightSplitMesh);
                     output.right.Add(rightSplitMesh.splittableMesh);

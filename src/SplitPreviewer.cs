@@ -103,8 +103,8 @@ public class SplitPreviewer : MonoBehaviour
         {
             previewSound = AudioLibrary.sfx(AudioLibrary.instance.splitPreviewStart);
         }
-        // Unlike the preview sound, the rotate sound starts even when SFX are muted.
-        rotationSound = AudioLibrary.sfx(AudioLibrary.instance.splitRotateStart);
+        // Like the preview sound, the rotate sound stays silent while SFX are muted.
+        rotationSound = GameModel.instance.MuteSFX ? null : AudioLibrary.sfx(AudioLibrary.instance.splitRotateStart);
     }
 
     void UpdatePreviewRotation(Vector2 from, Vector2 to)

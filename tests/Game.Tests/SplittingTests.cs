@@ -446,6 +446,49 @@ public class SplittingTests : EngineTest
 		Assert.False(L.sm.previewer.previewLine.gameObject.activeSelf);
 	}
 
+	// A mesh of two submeshes whose first lies wholly right of the cut: the left piece still gets the left outline's collider.
+	[Fact]
+	public void P1_CutOfTwoSubmeshMeshGivesEachSideItsCollider()
+	{
+		Level L = Build(Square);
+		Mesh mesh = new Mesh();
+		mesh.vertices = new[] { new Vector3(-4, -4), new Vector3(2, -4), new Vector3(2, 4), new Vector3(-4, 4), new Vector3(4, -4), new Vector3(4, 4) };
+		mesh.uv = mesh.uv2 = new Vector2[6];
+		mesh.colors32 = new Color32[6];
+		mesh.subMeshCount = 2;
+		mesh.SetTriangles(new[] { 1, 4, 5, 1, 5, 2 }, 0);
+		mesh.SetTriangles(new[] { 0, 1, 2, 0, 2, 3 }, 1);
+		L.terrain.meshFilter.sharedMesh = mesh;
+		L.terrain.meshRenderer.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
+		EngineHost.RunSeconds(1.2f);
+		Drag(L, CutA, CutB);
+		EngineHost.RunSeconds(1.5f);
+
+		SplitData sd = L.sm.CurrentSplit;
+		Assert.Equal(3, Pieces(L.terrain).Count);
+		SplittableMesh left = Assert.Single(sd.leftList);
+		Assert.Equal(1, left.NumActivePhysics);
+		Assert.True(left.GetCollider(0).enabled);
+		Assert.Equal((1, 0), (sd.rightList[0].NumActivePhysics, sd.rightList[1].NumActivePhysics));
+	}
+
+	// With sound effects muted, previewing a cut starts none of its sounds.
+	[Fact]
+	public void P1_PreviewIsSilentWithSoundEffectsMuted()
+	{
+		Level L = Play(Square);
+		L.cam.gameObject.AddComponent<TatListener>();
+		GameModel.instance.MuteSFX = true;
+		EngineHost.SetTouches(T(Scr(L, CutA), TouchPhase.Began));
+		EngineHost.Frame();
+		EngineHost.SetTouches(T(Scr(L, CutB), TouchPhase.Moved));
+		EngineHost.RunFrames(3);
+		Assert.True(L.sm.previewer.previewLine.gameObject.activeSelf);
+		var splitSounds = TatPoolHostController.Instance.activeVoices.FindAll(v => v.source.isPlaying && v.source.clip.name.StartsWith("split"));
+		GameModel.instance.MuteSFX = false;	// the saved settings outlive this test
+		Assert.Empty(splitSounds);
+	}
+
 	[Fact]
 	public void P2_DraggingBesideTheLineSlidesTheHalvesApart()
 	{
