@@ -207,11 +207,10 @@ public class TatCoreLogic
 
             return false;
         }
-        // Pops the level pushed by HirearchySet. This pop also runs when the volume gate failed
-        // and nothing was pushed. In that case Remove finds nothing, but currentLevel still drops
-        // by one.
-        soundHierarchy.Remove(input);
-        currentLevel--;
+        // Pops the level pushed by HirearchySet. When the volume gate failed nothing was pushed,
+        // Remove finds nothing and currentLevel stays.
+        if (soundHierarchy.Remove(input))
+            currentLevel--;
         // The playlist scratch values go back to impossible sentinels (-1, -2, -3), so they never
         // match a real index in LastPlayedCheck before PlaylistLogic loads them.
         CrearInstanceVariables();
@@ -383,15 +382,19 @@ public class TatCoreLogic
 
     /// <summary>
     /// Sets up a one-shot voice with fixed distance settings: a linear rolloff from 0.5 to 200
-    /// units. A null clip plays nothing, but the returned instance was already taken from the pool
-    /// by the caller.
+    /// units. A null clip, or no voice to be had, plays nothing, but the returned instance was
+    /// already taken from the pool by the caller.
     /// </summary>
     private bool RunClip(AudioClip clip, float volume = 1, bool loop = false, float spacialBlend = 1, UnityEngine.Audio.AudioMixerGroup mixerGroup = null)
     {
         if (clip != null)
         {
             // With input null, the voice is requested at priority 0 and named by the clip's hash.
+            // The clip's voice belongs to returnInstance alone, not to the last trigger's instance.
+            soundInstance = null;
             var childController = InstanciateChild(null, clip);
+            if (childController == null)
+                return false;
             returnInstance.AddChild(childController);
 
             childController.source.volume = volume;
@@ -544,16 +547,19 @@ public class TatCoreLogic
                 if (input.playbackProp != null && input.playbackProp.WeightedPlayback && input is TatSound)
                 {
                     int totalWeight = 0;
+                    int weightedItems = 0;
                     TatSound sound = input as TatSound;
                     for (int i = 0; i < length; i++)
                     {
                         totalWeight += sound.Items[i].weight;
+                        if (sound.Items[i].weight > 0)
+                            weightedItems++;
                     }
 
                     int choice = -1;
-                    // This loop rolls until LastPlayedCheck passes. It never ends if the no-repeat
-                    // rule excludes every index that has weight, or if the total weight is 0
-                    // (Random.Range(0, 0) always gives 0).
+                    // This loop rolls until LastPlayedCheck passes. The no-repeat rule counts only
+                    // the items that have weight, so with one or none it passes at once (a total
+                    // weight of 0 always gives item 0).
                     while (true)
                     {
                         // An example: weights {1, 3} make a total of 4. Rolls 0 to 3 give 0 → item
@@ -561,7 +567,7 @@ public class TatCoreLogic
                         choice = Random.Range(0, totalWeight);
                         _playlistIndex = GetWeightedClip(input, choice, totalWeight);
 
-                        if (LastPlayedCheck(length))
+                        if (LastPlayedCheck(weightedItems))
                         {
                             success = true;
                             break;
@@ -817,7 +823,7 @@ public class TatCoreLogic
         bool output = false;
         for (int i = 0; i <= currentLevel; i++)
         {
-            if (soundHierarchy[currentLevel].audioProp != null && soundHierarchy[currentLevel].audioProp.LowFilterEnable)
+            if (soundHierarchy[i].audioProp != null && soundHierarchy[i].audioProp.LowFilterEnable)
             {
                 output = true;
                 return true;
@@ -832,9 +838,9 @@ public class TatCoreLogic
         float freq = 22000;
         for (int i = 0; i <= currentLevel; i++)
         {
-            if (soundHierarchy[currentLevel].audioProp != null)
+            if (soundHierarchy[i].audioProp != null)
             {
-                float thisFreq = soundHierarchy[currentLevel].audioProp.LowFilterFreq;
+                float thisFreq = soundHierarchy[i].audioProp.LowFilterFreq;
                 if (thisFreq < freq)
                     freq = thisFreq;
             }
@@ -848,9 +854,9 @@ public class TatCoreLogic
         float q = 1;
         for (int i = 0; i <= currentLevel; i++)
         {
-            if (soundHierarchy[currentLevel].audioProp != null)
+            if (soundHierarchy[i].audioProp != null)
             {
-                float thisQ = soundHierarchy[currentLevel].audioProp.LowFilterQ;
+                float thisQ = soundHierarchy[i].audioProp.LowFilterQ;
                 if (thisQ > q)
                     q = thisQ;
             }
@@ -863,7 +869,7 @@ public class TatCoreLogic
         bool output = false;
         for (int i = 0; i <= currentLevel; i++)
         {
-            if (soundHierarchy[currentLevel].audioProp != null && soundHierarchy[currentLevel].audioProp.HighFilterEnable)
+            if (soundHierarchy[i].audioProp != null && soundHierarchy[i].audioProp.HighFilterEnable)
             {
                 output = true;
                 return true;
@@ -875,13 +881,14 @@ public class TatCoreLogic
 
     private float AccumHpfFreq()
     {
-        float freq = 22000;
+        // High-pass cutoff accumulation starts at 10 Hz and keeps the highest value it finds.
+        float freq = 10;
         for (int i = 0; i <= currentLevel; i++)
         {
-            if (soundHierarchy[currentLevel].audioProp != null)
+            if (soundHierarchy[i].audioProp != null)
             {
-                float thisFreq = soundHierarchy[currentLevel].audioProp.HighFilterFreq;
-                if (thisFreq < freq)
+                float thisFreq = soundHierarchy[i].audioProp.HighFilterFreq;
+                if (thisFreq > freq)
                     freq = thisFreq;
             }
         }
@@ -893,9 +900,9 @@ public class TatCoreLogic
         float q = 1;
         for (int i = 0; i <= currentLevel; i++)
         {
-            if (soundHierarchy[currentLevel].audioProp != null)
+            if (soundHierarchy[i].audioProp != null)
             {
-                float thisQ = soundHierarchy[currentLevel].audioProp.HighFilterQ;
+                float thisQ = soundHierarchy[i].audioProp.HighFilterQ;
                 if (thisQ > q)
                     q = thisQ;
             }

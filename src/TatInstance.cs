@@ -121,9 +121,12 @@ public class TatInstance
             {
                 if (instanceChildren[i]._parentSound == target)
                 {
-                    // Once volume or pitch reaches zero, no more controls are evaluated on this
-                    // branch, but the zero is still written to the children.
-                    if ((volume != 0f) && (pitch != 0f) && (target.rtpcProp != null))
+                    // Each child starts from the values handed in, so the controls apply once per
+                    // child. Once volume or pitch reaches zero, no more controls are evaluated on
+                    // this branch, but the zero is still written to the children.
+                    float childVolume = volume;
+                    float childPitch = pitch;
+                    if ((childVolume != 0f) && (childPitch != 0f) && (target.rtpcProp != null))
                     {
                         //Set controls - so they apply everywhere
                         for (int k = 0; k < target.rtpcProp.rtpcItems.Count; k++)
@@ -139,11 +142,11 @@ public class TatInstance
                                 {
                                     case TatManager.RtpcTargets.volume:
                                         //Apply volume console control
-                                        volume *= GetControlValue(target.rtpcProp.rtpcItems[k]);
+                                        childVolume *= GetControlValue(target.rtpcProp.rtpcItems[k]);
                                         break;
                                     case TatManager.RtpcTargets.pitch:
                                         //Apply pitch console control
-                                        pitch *= GetControlValue(target.rtpcProp.rtpcItems[k]);
+                                        childPitch *= GetControlValue(target.rtpcProp.rtpcItems[k]);
                                         break;
                                     default:
                                         break;
@@ -151,8 +154,8 @@ public class TatInstance
                             }
                         }
                     }
-                    instanceChildren[i].instanceVolume = volume;
-                    instanceChildren[i].instancePitch = pitch;
+                    instanceChildren[i].instanceVolume = childVolume;
+                    instanceChildren[i].instancePitch = childPitch;
                     instanceChildren[i].InstanceUpdate();
                 }
             }

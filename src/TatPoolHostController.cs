@@ -148,8 +148,9 @@ public class TatPoolHostController : MonoBehaviour
         else if (margin != 0)
         {
             // The counter is stepped back after Devirtualize, which assumes it removes the voice
-            // from virtualVoices; otherwise the loop would repeat the same entry.
-            for (int i = 0; i < virtualVoices.Count; i++)
+            // from virtualVoices; otherwise the loop would repeat the same entry. Voices are
+            // devirtualized only while the margin lasts.
+            for (int i = 0; i < virtualVoices.Count && margin > 0; i++)
             {
                 float timestamp = TatUtil.Timestamp();
 
@@ -244,7 +245,9 @@ public class TatPoolHostController : MonoBehaviour
                 {
                 if (((maxCapacity - activeVoices.Count) < (bufferSize)))
                 {
-                    PutVoice(StealVoice(80));
+                    var stolen = StealVoice(80);
+                    if (stolen != null)
+                        PutVoice(stolen);
                 }
                 else
                 {

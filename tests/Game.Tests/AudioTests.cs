@@ -175,6 +175,10 @@ public class AudioTests : EngineTest
 		EngineHost.RunSeconds(0.8f);
 		Assert.Empty(pool.activeVoices);
 		Assert.Contains(onT, pool.availableInstances);
+		// A clip played after a sound object stays out of that sound's instance.
+		TatInstance tick = Sound("tick", Clip("tick")).Play(Vector3.zero);
+		TatManager.PlayClip(clip, Vector3.zero);
+		Assert.Single(tick.instanceChildren);
 	}
 
 	[Fact]
@@ -211,6 +215,8 @@ public class AudioTests : EngineTest
 		TatInstance other = hum.Play(At(2f));
 		inst.MergeInstance(other);
 		Assert.Equal(2, inst.instanceChildren.Count);
+		inst.InputParameter01 = 0.5f;
+		Assert.All(inst.instanceChildren, c => Assert.Equal(0.5f, c.source.volume, 3));
 		Assert.Contains(other, pool.availableInstances);
 		inst.Stop(0.2f);
 		EngineHost.RunFrames(3);
@@ -448,6 +454,21 @@ public class AudioTests : EngineTest
 		var seen = new List<TatSoundObject>();
 		for (int i = 0; i < 6; i++) seen.Add(Assert.Single(pick.Play(Vector3.zero).instanceChildren)._parentSound);
 		for (int i = 1; i < 6; i++) Assert.NotSame(seen[i - 1], seen[i]);
+
+		// A container's filters reach a child that has none; a sibling under the volume gate leaves the next child's levels alone.
+		TatSoundContainer filtered = Obj<TatSoundContainer>("filtered");
+		filtered.MainVolume = 0.5f;
+		filtered.audioProp = new TatAudioProp { LowFilterEnable = true, LowFilterFreq = 1000f, HighFilterEnable = true, HighFilterFreq = 200f };
+		TatSound plain = Sound("plain", Clip("plain"));
+		plain.MainVolume = 0.8f;
+		plain.audioProp = new TatAudioProp();
+		filtered.containerItems.Add(new TatSoundContainer.Item { sound = plain });
+		TatChildController f = Assert.Single(filtered.Play(Vector3.zero).instanceChildren);
+		Assert.Equal((true, 1000f, true, 200f), (f.lpf.enabled, f.lpf.cutoffFrequency, f.hpf.enabled, f.hpf.cutoffFrequency));
+		TatSound quiet = Sound("quiet", Clip("quiet"));
+		quiet.MainVolume = quiet.MinimumVolume = 0.2f;
+		filtered.containerItems.Insert(0, new TatSoundContainer.Item { sound = quiet });
+		Assert.Equal(0.4f, Assert.Single(filtered.Play(Vector3.zero).instanceChildren).source.volume, 3);
 	}
 
 	[Fact]
@@ -472,6 +493,32 @@ public class AudioTests : EngineTest
 		for (int i = 2; i < 30; i++) Assert.DoesNotContain(r[i], new[] { r[i - 1], r[i - 2] });
 		Assert.Equal("0 1 2 3 0 1", string.Join(" ", s.GetRange(0, 6)));
 		Assert.Equal(new[] { "2" }, w);
+
+		// With one weighted item, the no-repeat rule lets it play again.
+		weighted.playbackProp.DontRepeatLast = true;
+		Assert.True(System.Threading.Tasks.Task.Run(() => { weighted.Play(Vector3.zero); weighted.Play(Vector3.zero); }).Wait(5000));
+	}
+
+	// Loops at priority 0 cannot be stolen: the pool grows to its limit, a clip past it plays nothing, and only the
+	// room left brings virtual voices back.
+	[Fact]
+	public void VoicePoolKeepsToItsLimitWhenNoVoiceCanBeStolen()
+	{
+		config.MinVoiceCount = 1;
+		config.MaxVoiceCount = 3;
+		TatPoolHostController pool = Boot();
+		TatSound hum = Sound("hum", Clip("hum", 5f));
+		hum.audioProp = new TatAudioProp { Looping = true };
+		hum.Priority = 0;
+		for (int i = 0; i < 3; i++) { hum.Play(At(i)); EngineHost.Frame(); }
+		Assert.Equal(3, Playing(pool).Count);
+		Assert.Empty(TatManager.PlayClip(Clip("zap"), Vector3.zero).instanceChildren);
+
+		pool.activeVoices[0].Virtualize();
+		pool.activeVoices[0].Virtualize();
+		hum.Play(At(5f));
+		EngineHost.Frame();
+		Assert.Equal((3, 1), (pool.activeVoices.Count, pool.virtualVoices.Count));
 	}
 
 	[Fact]
